@@ -1,0 +1,6 @@
+namespace AppInfo
+{
+
+	public delegate void OtherInstanceCallback(string[] args);
+
+}

@@ -1,0 +1,20 @@
+using System.Drawing.Imaging;
+using System.Windows.Forms;
+
+using ViewerControls;
+using WelmeRa.Controls;
+using WelmeRa.Components;
+using Database;
+using Dataweb.Utilities.XML;
+using AppInfo;
+using CommandInterface;
+
+using ImagingShop.Controls;
+using ImagingShop.Dialogs;
+using ImagingShop.Forms;
+
+namespace ImagingShop.Services
+{
+	#region Enumerations
+	#endregion
+}

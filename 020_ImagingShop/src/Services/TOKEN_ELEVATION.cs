@@ -1,0 +1,31 @@
+using System.Drawing.Imaging;
+using System.Windows.Forms;
+
+using ViewerControls;
+using WelmeRa.Controls;
+using WelmeRa.Components;
+using Database;
+using Dataweb.Utilities.XML;
+using AppInfo;
+using CommandInterface;
+
+using ImagingShop.Controls;
+using ImagingShop.Dialogs;
+using ImagingShop.Forms;
+
+namespace ImagingShop.Services
+{
+	#region Enumerations
+	#endregion
+
+	#region Structures
+
+	/// <summary>
+	/// Layout used with the Windows token elevation query; nonzero means the process is elevated.
+	/// </summary>
+	public struct TOKEN_ELEVATION
+	{
+		public uint TokenIsElevated;
+	}
+	#endregion
+}
