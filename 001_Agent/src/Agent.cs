@@ -223,7 +223,14 @@ namespace Agent
 		
 		private void MenuOnline(object obj,EventArgs ea)
 		{
-			Process.Start("http://www.vendor-site.example");
+			try
+			{
+				Process.Start("http://www.vendor-site.example");
+			}
+			catch(Exception ex)
+			{
+				MessageBox.Show(ex.Message,"Error: Agent",MessageBoxButtons.OK,MessageBoxIcon.Error);
+			}
 		}
 		
 		private void MenuClose(object obj,EventArgs ea)

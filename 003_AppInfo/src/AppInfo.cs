@@ -506,8 +506,9 @@ namespace AppInfo {
 
 			XmlTextWriter writer = null;
 			try {
-				// The whole file is rewritten; any existing write failure, such as a missing
-				// directory, is silently ignored.
+				// The whole file is rewritten, in a folder made first if it is missing; any other
+				// write failure is silently ignored.
+				Directory.CreateDirectory(GetApplicationDataPath(globalSettings));
 				writer = new XmlTextWriter(data, Encoding.UTF8);
 				writer.Formatting = Formatting.Indented;
 				writer.WriteStartDocument();

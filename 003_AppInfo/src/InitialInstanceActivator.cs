@@ -75,6 +75,9 @@ namespace AppInfo
 		{
 			bool createdNew;
 			mutex = new Mutex(true, GetMutexName(channelName), out createdNew);
+			// Where named mutexes are private to a process (Mono), a port already bound tells that another instance runs.
+			if (createdNew && !RegisterLocalChannel(channelName))
+				createdNew = false;
 
 			if (!createdNew)
 			{
@@ -86,8 +89,7 @@ namespace AppInfo
 			}
 			else
 			{
-				// It is the initial application instance, create the TCP channel and register the object
-				ChannelServices.RegisterChannel(CreateLocalChannel(GetPort(channelName)), false);
+				// It is the initial application instance, the TCP channel is registered: register the object
 				RemotingServices.Marshal(new MainFormActivator(context, callback), channelName);
 				return false;
 			}
@@ -105,6 +107,9 @@ namespace AppInfo
 		{
 			bool createdNew;
 			mutex = new Mutex(true, GetMutexName(channelName), out createdNew);
+			// Where named mutexes are private to a process (Mono), a port already bound tells that another instance runs.
+			if (createdNew && !RegisterLocalChannel(channelName))
+				createdNew = false;
 
 			if (!createdNew)
 			{
@@ -122,9 +127,21 @@ namespace AppInfo
 			}
 			else
 			{
-				// It is the initial application instance, create the TCP channel and register the object
-				ChannelServices.RegisterChannel(CreateLocalChannel(GetPort(channelName)), false);
+				// It is the initial application instance, the TCP channel is registered: register the object
 				RemotingServices.Marshal(new ControlActivator(control, callback), channelName);
+				return false;
+			}
+		}
+
+		private static bool RegisterLocalChannel(string channelName)
+		{
+			try
+			{
+				ChannelServices.RegisterChannel(CreateLocalChannel(GetPort(channelName)), false);
+				return true;
+			}
+			catch (System.Net.Sockets.SocketException)
+			{
 				return false;
 			}
 		}
