@@ -11,19 +11,15 @@ using System.Media;
 using ImagingShop.Dialogs;
 using ImagingShop.Forms;
 
-using FreeImageAPI;
 
 using CommandInterface;
-using CommandInterface.Tools.Drawing;
 
 using Languages;
 
-using System.Data.SQLite;
 
 using System.Runtime.CompilerServices;
 
 using WelmeRa.Forms;
-using Pictures.Adjusts;
 using AppInfo;
 using ImagingShop.Services;
 using ViewerControls;
@@ -360,6 +356,10 @@ namespace ImagingShop
             // This fills regSettings.appLanguage, which forms the language file name below, for
             // example ImagingShop_<language>.xml.
             MainClass.appInfo.GetApplicationLanguage(ref languageName, ref MainClass.regSettings.appLanguage, MainClass.globalSettings);
+            // Nothing stored yet (first start): the default language.
+            if (MainClass.regSettings.appLanguage.Length == 0)
+                MainClass.regSettings.appLanguage = AppInfo.RegSettings.DEFAULT_LANGUAGE;
+            MainClass.appInfo.GetTrayIcon(ref MainClass.regSettings.trayIcon, MainClass.globalSettings);
 
             // load language file
             string filename = Application.StartupPath + "\\Languages\\" + MainClass.LANGUAGE_PREFIX + MainClass.regSettings.appLanguage + ".xml";
@@ -446,11 +446,11 @@ namespace ImagingShop
                     // so the check runs. At exactly 7 days it does not.
                     TimeSpan span = DateTime.Now.Subtract(commonSettings.LastUpdate);
 
-                    if (period.Equals(UpdatePeriod.Always) ||
-                        (period.Equals(UpdatePeriod.Daily) && span.TotalDays > 1) ||
-                        (period.Equals(UpdatePeriod.Weekly) && span.TotalDays > 7) ||
-                        (period.Equals(UpdatePeriod.Monthly) && span.TotalDays > 30) ||
-                        (period.Equals(UpdatePeriod.Yearly) && span.TotalDays > 365))
+                    if (period.Equals(UpdatePeriod.EveryStart) ||
+                        (period.Equals(UpdatePeriod.EveryDay) && span.TotalDays > 1) ||
+                        (period.Equals(UpdatePeriod.EveryWeek) && span.TotalDays > 7) ||
+                        (period.Equals(UpdatePeriod.EveryMonth) && span.TotalDays > 30) ||
+                        (period.Equals(UpdatePeriod.EveryYear) && span.TotalDays > 365))
                     {
                         UpdateService updateService = new UpdateService();
                         updateService.CheckDownloadUpdate(true);

@@ -32,15 +32,15 @@ namespace ImagingShop.Forms
 			// help
 			IconMenuItem _menuHelp = new IconMenuItem( "Help" );
 			// The numeric item ids index the defaultItems array handed to the constructor.
-			_menuHelp.MenuItems.Add( new IconMenuItem( "&User Guide...", (int)BaseMenuItems.UserGuide, "Show full featured guidebook", new EventHandler( MenuHelpUserGuide ), Shortcut.F1 ) );
+			_menuHelp.MenuItems.Add( new IconMenuItem( "&User Guide...", (int)MenuItems.HelpUserGuide, "Show full featured guidebook", new EventHandler( MenuHelpUserGuide ), Shortcut.F1 ) );
 			_menuHelp.MenuItems.Add( new IconMenuItem( "&Online Help" ) );
-			_menuHelp.MenuItems[1].MenuItems.Add( new IconMenuItem( "&ImagingShop Website...", (int)BaseMenuItems.Imagingshop, "Go to ImagingShop website", new EventHandler( MenuHelpImagingShop ) ) );
-			_menuHelp.MenuItems[1].MenuItems.Add( new IconMenuItem( "&Brightlane Home...", (int)BaseMenuItems.Dataweb, "Go to Brightlane home site", new EventHandler( MenuHelpDataweb) ) );
+			_menuHelp.MenuItems[1].MenuItems.Add( new IconMenuItem( "&ImagingShop Website...", (int)MenuItems.HelpOnlineImagingShop, "Go to ImagingShop website", new EventHandler( MenuHelpImagingShop ) ) );
+			_menuHelp.MenuItems[1].MenuItems.Add( new IconMenuItem( "&Brightlane Home...", (int)MenuItems.HelpOnlineDataweb, "Go to Brightlane home site", new EventHandler( MenuHelpDataweb) ) );
 			_menuHelp.MenuItems.Add( new IconMenuItem( "-" ) );
-			_menuHelp.MenuItems.Add( new IconMenuItem( "Check for &Updates...", (int)BaseMenuItems.Update, "Go to ImagingShop update page", new EventHandler( MenuHelpCheckUpdates ) ) );
-			_menuHelp.MenuItems.Add( new IconMenuItem( "Send &Feedback...", (int)BaseMenuItems.Feedback, "Send feedback mail", new EventHandler( MenuHelpFeedback ) ) );
+			_menuHelp.MenuItems.Add( new IconMenuItem( "Check for &Updates...", (int)MenuItems.HelpCheckUpdates, "Go to ImagingShop update page", new EventHandler( MenuHelpCheckUpdates ) ) );
+			_menuHelp.MenuItems.Add( new IconMenuItem( "Send &Feedback...", (int)MenuItems.HelpSendFeedback, "Send feedback mail", new EventHandler( MenuHelpFeedback ) ) );
 			_menuHelp.MenuItems.Add( new IconMenuItem( "-" ) );
-			_menuHelp.MenuItems.Add( new IconMenuItem( "&About...", (int)BaseMenuItems.About, "Show brief information about ImagingShop", new EventHandler( MenuHelpAbout ), Shortcut.F11 ) );
+			_menuHelp.MenuItems.Add( new IconMenuItem( "&About...", (int)MenuItems.HelpAbout, "Show brief information about ImagingShop", new EventHandler( MenuHelpAbout ), Shortcut.F11 ) );
 			// Ordering entry is only added in trial mode and has id -1, so it is not tied to a
 			// base item.
 			if( MainClass.Trial )
@@ -52,7 +52,7 @@ namespace ImagingShop.Forms
 			menuItem = _menuHelp;
 			// Marks the user guide as an available base item; defaultItems must be long enough for
 			// that index.
-			defaultItems[(int)BaseMenuItems.UserGuide] = true;
+			defaultItems[(int)MenuItems.HelpUserGuide] = true;
 		}
 
 		#endregion

@@ -105,7 +105,7 @@ namespace ImagingShop.Wizards.Export
 						break;
 
 					case ExportType.Html:
-						page = new ExportPage2_Html();
+						page = new ExportPage3_Html();
 						break;
 
 					case ExportType.Wallpaper:
