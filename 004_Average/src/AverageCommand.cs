@@ -62,7 +62,7 @@ namespace Average
 		}
 
 		public AverageCommand(Language language)
-			: base(language, SelectionSupport.Enabled)
+			: base(language, SelectionSupport.Optional)
 		{
 			SetPreset(DefaultPreset);
 		}

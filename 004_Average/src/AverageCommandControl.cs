@@ -15,7 +15,7 @@ namespace Average {
     private Label label1;
     private NumericUpDown nudIterations;
 
-    private TrackBarText tbtRadius;
+    private TrackBoxText tbtRadius;
     /// <summary>
     /// Set while the view is loaded from the command, so the control events this causes neither
     /// write back to the command nor raise ValueChanged.
@@ -39,7 +39,7 @@ namespace Average {
       this.Text = cmd.Text;
       language.Translate(this, this.Name);
 
-      this.tbtRadius = new TrackBarText();
+      this.tbtRadius = new TrackBoxText();
       this.tbtRadius.Dock = System.Windows.Forms.DockStyle.Fill;
       this.tbtRadius.Minimum = 1;
       this.tbtRadius.Maximum = 300;
@@ -78,6 +78,7 @@ namespace Average {
       this.tbtRadius.Value = rnd.Next(1, 300);
       this.nudIterations.Value = rnd.Next(1, 1);
       this.updating = false;
+      this.PerformValueChanged();
     }
 
     ///<summary>

@@ -505,7 +505,7 @@ namespace Bokeh
         }
 
         public BokehCommand(Language language)
-            : base(language, SelectionSupport.Mask)
+            : base(language, SelectionSupport.Optional)
         {
             this.SetPreset(DefaultPreset);
         }

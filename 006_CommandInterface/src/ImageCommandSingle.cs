@@ -81,9 +81,9 @@ namespace CommandInterface
         #region Fields
 
         /// <summary>
-        /// Selection support. Can be null.
+        /// Selection support.
         /// </summary>
-        protected SelectionSupport selectionSupport = null;
+        protected SelectionSupport selectionSupport = SelectionSupport.None;
 
         /// <summary>
         /// Command performer.
@@ -319,7 +319,7 @@ namespace CommandInterface
             presets.Clear();
             // The presets file lives in the application's startup folder and is shared by all
             // commands, each under its own Command element.
-            string path = Application.StartupPath + "\\" + FILE_PRESETS;
+            string path = Path.Combine(Application.StartupPath, FILE_PRESETS);
             XmlTextReader reader = null;
             try
             {
@@ -407,7 +407,7 @@ namespace CommandInterface
             // This is the same collection object, not a copy, so the removal and addition below
             // also change presets in memory.
             PresetCollection newPresets = presets;
-            string path = Application.StartupPath + "\\" + FILE_PRESETS;
+            string path = Path.Combine(Application.StartupPath, FILE_PRESETS);
             ArrayList arrCommandItems = new ArrayList();
             XmlTextReader reader = null;
             try
@@ -487,7 +487,7 @@ namespace CommandInterface
             }
             // The current preset is renamed and added as "last used" on every save.
             Preset item = CurrentPreset;
-            item.Name = LAST_PRESET_NAME;
+            if (item != null) item.Name = LAST_PRESET_NAME;
             commandItem.Presets.Add(item);
             arrCommandItems.Add(commandItem);
             XmlTextWriter writer = null;
@@ -593,6 +593,8 @@ namespace CommandInterface
         /// <param name="writer">XML writer.</param>
         public void ToXML(XmlTextWriter writer)
         {
+            // A command without a name (e.g. the perspective command) has no element to write.
+            if (Name == null) return;
             writer.WriteStartElement(Name);
             Preset preset = CurrentPreset;
             if (preset != null)

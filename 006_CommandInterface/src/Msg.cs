@@ -41,8 +41,6 @@ namespace CommandInterface
 			MessageBoxIcon msgIcon = MessageBoxIcon.None;
 			string strCaption = "";
             
-			// A type not matched below keeps the defaults: OK button, no icon and an empty
-			// caption.
 			switch(type)
 			{
 				case MsgType.Error:
@@ -71,6 +69,35 @@ namespace CommandInterface
 					msgButtons = MessageBoxButtons.YesNoCancel;
 					msgIcon = MessageBoxIcon.Question;
 					strCaption = language.Translate("Question", CLASS_NAME);
+					break;
+				}
+				case MsgType.YesNo:
+				case MsgType.YesNoQuestion:
+				{
+					msgButtons = MessageBoxButtons.YesNo;
+					msgIcon = MessageBoxIcon.Question;
+					strCaption = language.Translate("Question", CLASS_NAME);
+					break;
+				}
+				case MsgType.ExclamationYesNo:
+				{
+					msgButtons = MessageBoxButtons.YesNo;
+					msgIcon = MessageBoxIcon.Exclamation;
+					strCaption = language.Translate("Warning", CLASS_NAME);
+					break;
+				}
+				case MsgType.Warning:
+				{
+					msgButtons = MessageBoxButtons.OK;
+					msgIcon = MessageBoxIcon.Exclamation;
+					strCaption = language.Translate("Warning", CLASS_NAME);
+					break;
+				}
+				case MsgType.Critical:
+				{
+					msgButtons = MessageBoxButtons.OK;
+					msgIcon = MessageBoxIcon.Stop;
+					strCaption = language.Translate("Error", CLASS_NAME);
 					break;
 				}
 			}

@@ -99,7 +99,7 @@ namespace Deinterlace
 		#region Constructors
 
 		public DeinterlaceCommand(Language language, ushort method, bool odd)
-			: base(language, SelectionSupport.allowSelections)
+			: base(language, SelectionSupport.Optional)
 		{
 			this.method = method;
 			this.odd = odd;
@@ -109,7 +109,7 @@ namespace Deinterlace
 		/// Starts from the default preset, which is method 0 with odd set to false.
 		/// </summary>
 		public DeinterlaceCommand(Language language)
-			: base(language, SelectionSupport.allowSelections)
+			: base(language, SelectionSupport.Optional)
 		{
 			SetPreset(DefaultPreset);
 		}

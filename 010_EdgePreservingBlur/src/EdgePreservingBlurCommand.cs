@@ -44,14 +44,14 @@ namespace EdgePreservingBlur
 			set { treshold = Math.Min(Math.Max(value, EdgePreservingBlurCommand.MIN_TRESHOLD), EdgePreservingBlurCommand.MAX_TRESHOLD); }
 		}
 		public EdgePreservingBlurCommand(Language language, float radius, ushort treshold)
-			: base(language, SelectionSupport.SelectOnlyBackground)
+			: base(language, SelectionSupport.Optional)
 		{
 			// These fields are set directly, bypassing the clamping in Radius and Treshold.
 			this.radius = radius;
 			this.treshold = treshold;
 		}
 		public EdgePreservingBlurCommand(Language language)
-			: base(language, SelectionSupport.SelectOnlyBackground)
+			: base(language, SelectionSupport.Optional)
 		{
 			SetPreset(DefaultPreset);
 		}

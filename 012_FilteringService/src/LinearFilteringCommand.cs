@@ -90,7 +90,7 @@ namespace FilteringService
         /// vertically over height taps.
         /// </summary>
         public LinearFilteringCommand(double[,] kernel, int width, int height, double factor, double bias, bool grays, bool linear)
-            : base(null, SelectionSupport.NoMask)
+            : base(null, SelectionSupport.Rectangle)
         {
             this.kernel = kernel;
 

@@ -148,7 +148,7 @@ namespace Dilate
 		public override Preset CurrentPreset => null;
 		protected override bool RememberLastUsedPreset => true;
 
-		public DilateCommand(Language language) : base(language, SelectionSupport.Preview)	{ }
+		public DilateCommand(Language language) : base(language, SelectionSupport.Optional)	{ }
 		public override object Clone()
 		{
 			DilateCommand myClone = new DilateCommand(language);

@@ -16,7 +16,7 @@ namespace GaussianBlur
 		public const double MAX_RADIUS = 64.0;
 		private double radius;
 
-		public GaussianBlurCommand(Language language) : base(language, SelectionSupport.Polygon)
+		public GaussianBlurCommand(Language language) : base(language, SelectionSupport.Optional)
 		{
 			// A new command starts from the default preset, so Radius is 3 until changed.
 			SetPreset(DefaultPreset);

@@ -44,7 +44,7 @@ namespace Grain
 			set { lightness = value; }
 		}
 
-		public GrainCommand(Language language) : base(language, SelectionSupport.Simple)
+		public GrainCommand(Language language) : base(language, SelectionSupport.Rectangle)
 		{
 			SetPreset(DefaultPreset);
 		}

@@ -419,9 +419,9 @@ namespace Jitter
             Rectangle rectAll = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
 			// The output is a separate bitmap, so every pixel is read from the unchanged source.
 			// Moved pixels can never be picked up a second time.
-			Bitmap newBitmap = new Bitmap(bitmap.Width, bitmap.Height, BITMAP_PIXEL_FORMAT);
-			BitmapData bmGet = bitmap.LockBits(rectAll, ImageLockMode.ReadOnly, BITMAP_PIXEL_FORMAT);
-			BitmapData bmSet = newBitmap.LockBits(rectAll, ImageLockMode.WriteOnly, BITMAP_PIXEL_FORMAT);
+			Bitmap newBitmap = new Bitmap(bitmap.Width, bitmap.Height, PixelFormat.Format32bppPArgb);
+			BitmapData bmGet = bitmap.LockBits(rectAll, ImageLockMode.ReadOnly, PixelFormat.Format32bppPArgb);
+			BitmapData bmSet = newBitmap.LockBits(rectAll, ImageLockMode.WriteOnly, PixelFormat.Format32bppPArgb);
 			int stride = bmGet.Stride;
 			int width = bmGet.Width;
 
@@ -453,11 +453,11 @@ namespace Jitter
 					// copy pixel
 					byte* destPixel = (byte*)bmGet.Scan0 + yOffset[destY] + xOffset[destX];
 					byte* ptrPixel = (byte*)bmSet.Scan0 + yOffset[y] + xOffset[x];
-					// Alpha is forced to fully opaque, whatever the source alpha was.
-					ptrPixel[COLOR_COMPONENTS.alpha] = 255;
-					ptrPixel[COLOR_COMPONENTS.red] = destPixel[COLOR_COMPONENTS.red];
-					ptrPixel[COLOR_COMPONENTS.green] = destPixel[COLOR_COMPONENTS.green];
-					ptrPixel[COLOR_COMPONENTS.blue] = destPixel[COLOR_COMPONENTS.blue];
+					// Bytes are B, G, R, A (32bpp PArgb); alpha is forced to fully opaque, whatever the source alpha was.
+					ptrPixel[3] = 255;
+					ptrPixel[2] = destPixel[2];
+					ptrPixel[1] = destPixel[1];
+					ptrPixel[0] = destPixel[0];
 
 					// check escape job and update progress bar
 					if(spea.Covered % barCounter == 0)

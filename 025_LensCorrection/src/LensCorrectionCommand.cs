@@ -86,14 +86,14 @@ namespace LensCorrection
         #region Constructors and Destructor
 
         public LensCorrectionCommand(Language language, short amount, bool highQuality)
-            : base(language, SelectionSupport.Yes)
+            : base(language, SelectionSupport.Optional)
         {
             this.amount = amount;
             this.highQuality = highQuality;
         }
 
         public LensCorrectionCommand(Language language)
-            : base(language, SelectionSupport.Yes)
+            : base(language, SelectionSupport.Optional)
         {
             // SetPreset feeds each default pair through SetValue, so amount starts at 25 and
             // highQuality at true.

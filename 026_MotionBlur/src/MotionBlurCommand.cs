@@ -133,7 +133,7 @@ namespace MotionBlur
 			}
 		}
 
-		public MotionBlurCommand(Language language) : base(language, SelectionSupport.MakeSelectionAndIgnore)
+		public MotionBlurCommand(Language language) : base(language, SelectionSupport.Optional)
 		{
 			SetPreset(DefaultPreset);
 		}

@@ -26,12 +26,12 @@ namespace MotionBlur
 
 			MotionBlurCommand cmd = (MotionBlurCommand)cmdImage;
 
-			Progress.Covered	= 0;
+			spea.Covered	= 0;
 			// Progress counts only pixels in the bounding box. notifyFreq checks for a stop and
 			// redraws about every 1% of them, and at least every pixel.
-			Progress.Total		= boundingBox.Width*boundingBox.Height;
-			Progress.Message	= language.Translate("Blurring image...", CLASS_NAME);
-			int notifyFreq		= Math.Max(Progress.Total/100, 1);
+			spea.Total		= boundingBox.Width*boundingBox.Height;
+			spea.Message	= language.Translate("Blurring image...", CLASS_NAME);
+			int notifyFreq		= Math.Max(spea.Total/100, 1);
 
 			PerformShowProgress();
 
@@ -117,7 +117,7 @@ namespace MotionBlur
 						*(pDst+1)	= (byte)(avg[1]/num);
 						*(pDst+0)	= (byte)(avg[0]/num);
 
-						if(Progress.Covered%notifyFreq==0)
+						if(spea.Covered%notifyFreq==0)
 						{
 							// On a stop, control jumps to END. The bitmaps are still unlocked and
 							// swapped, so the result is only partly blurred.
@@ -127,7 +127,7 @@ namespace MotionBlur
 							PerformShowProgress();
 						}
 
-						Progress.Covered++;
+						spea.Covered++;
 					}
 				}
 			}
@@ -201,7 +201,7 @@ namespace MotionBlur
 						*(pDst+1)	= (byte)(avg[1]/num);
 						*(pDst+0)	= (byte)(avg[0]/num);
 
-						if(Progress.Covered%notifyFreq==0)
+						if(spea.Covered%notifyFreq==0)
 						{
 							if(PerformCheckStop())
 								goto END;
@@ -209,7 +209,7 @@ namespace MotionBlur
 							PerformShowProgress();
 						}
 
-						Progress.Covered++;
+						spea.Covered++;
 					}
 				}
 			}

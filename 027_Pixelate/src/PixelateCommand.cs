@@ -141,7 +141,7 @@ namespace Pixelate
     /// </summary>
     /// <param name="language">The language.</param>
     public PixelateCommand (Language language)
-      : base (language, SelectionSupport.Mandatory)
+      : base (language, SelectionSupport.Required)
     {
       // The constructor loads the defaults, 5 by 5 and square, before any remembered preset is
       // applied.

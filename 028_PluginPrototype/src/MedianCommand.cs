@@ -68,7 +68,7 @@ namespace PluginPrototype
 		}
 		
 		// Constructor
-		public MedianCommand(Language language): base(language, SelectionSupport.TransformCoordinates)
+		public MedianCommand(Language language): base(language, SelectionSupport.Optional)
 		{
 			// Sets initial preset
 			SetPreset(DefaultPreset);

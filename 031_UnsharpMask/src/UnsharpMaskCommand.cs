@@ -102,7 +102,7 @@ namespace UnsharpMask {
 
         public UnsharpMaskCommand(Language language): base(
 			language,
-            SelectionSupport.Mono
+            SelectionSupport.Optional
         ) {
             // Runs the setters, so defaults are clamped like any other input.
             SetPreset(DefaultPreset);

@@ -599,7 +599,7 @@ namespace ViewerControls
 			if (imageBox.Picture == null)
 				return;
 
-			imageBox.ChangeZoom(1);
+			imageBox.ChangeZoom(0);
 
 			imageBox.ShowScrollBars = true;
 		}

@@ -38,7 +38,7 @@ namespace Watermark
 		/// </summary>
 		public WatermarkCommand(Language language, String fontFamily, Single fontSize, FontStyle fontStyle, Color fontColor,
 			Byte alpha, Boolean antiAlias, Byte alignment, UInt16 hOffset, UInt16 vOffset, String strText)
-            : base(language, SelectionSupport.No)
+            : base(language, SelectionSupport.None)
 		{
 			this.fontFamily = fontFamily;
 			this.fontSize = fontSize;
@@ -53,7 +53,7 @@ namespace Watermark
 		}
 
 		public WatermarkCommand(Language language)
-            : base(language, SelectionSupport.No)
+            : base(language, SelectionSupport.None)
 		{
 			// Starts from the default preset, so every field has a value before the control or the
 			// job reads it.

@@ -44,9 +44,10 @@ namespace Watermark
 
 		public void Init()
 		{
-            // Resets the counter so that the changes made while loading settings below do not
-            // write back or preview.
+            // Resets the counter and marks the loading, so that the changes made while loading
+            // settings below do not write back or preview.
             invalidCnt = 0;
+            loading = true;
 
             // translate labels
             labelFont.Text = this.language.Translate(
@@ -90,7 +91,9 @@ namespace Watermark
             }
 
 			// loads settings to the controls
-			comboBoxFontFamily.SelectedIndex = GetIndexFontFamily(this.cmdImage.FontFamily);
+			// The family is looked up by the name of the font it gives, which is the family the
+			// job draws with where the named one is not installed.
+			comboBoxFontFamily.SelectedIndex = GetIndexFontFamily(new Font(this.cmdImage.FontFamily, Font.Size).Name);
 			// Values outside the numeric control's range throw here.
 			numericFontSize.Value = (Decimal)this.cmdImage.FontSize;
 			Boolean isBold = (this.cmdImage.FontStyle & FontStyle.Bold) == FontStyle.Bold;
@@ -143,6 +146,7 @@ namespace Watermark
 			numericHorizontal.Value = (Decimal)this.cmdImage.HOffset;
 			numericVertical.Value = (Decimal)this.cmdImage.VOffset;
 			textBoxText.Text = this.cmdImage.StrText;
+			loading = false;
 		}
 
 		/// <summary>
@@ -203,9 +207,9 @@ namespace Watermark
 		// invalidation management
 		private void Invalidate()
 		{
-			// Only the call that brings the counter to exactly 1 writes the controls back and
-			// previews. Any call before that, or after it, only increments the counter.
-			if (invalidCnt == 1)
+			// Changes made while Init loads the settings are only counted; every later change
+			// writes the controls back and previews.
+			if (!loading)
 			{
 				// This throws if no font family is selected.
 				this.cmdImage.FontFamily = ((InstalledFont)comboBoxFontFamily.SelectedItem).Font.Name;

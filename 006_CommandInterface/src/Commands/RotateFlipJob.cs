@@ -74,7 +74,7 @@ namespace CommandInterface.Commands
 			// Normalize to (0,0)
 			int nx = Math.Min(Math.Min(Math.Min(points[0].X, points[1].X), points[2].X), points[3].X);
 			int ny = Math.Min(Math.Min(Math.Min(points[0].Y, points[1].Y), points[2].Y), points[3].Y);
-			for (int i=0;i<3;i++)
+			for (int i=0;i<4;i++)
 			{
 				points[i].X -= nx;
 				points[i].Y -= ny;

@@ -61,7 +61,7 @@ namespace CommandInterface.Tools
 			Point[] aptPixel = CorrectByPixelSize(apt, pixelSize);
 			Aim aim = new Aim();
 			
-			if(mode == ToolSelectionMode.None || points == null)
+			if(mode == ToolSelectionMode.Empty || points == null)
 			{
 				aim.type = AimType.None;
 				return aim;

@@ -126,7 +126,7 @@ namespace CommandInterface.Tools
             // and bottom edges sit on the far side of the last pixel, where they are drawn.
             Point[] aptCorrect = CorrectByPixelSize(apt, pixelSize);
             Aim aim = new Aim();
-            if (mode == ToolSelectionMode.Idle || points == null)
+            if (mode == ToolSelectionMode.Empty || points == null)
             {
                 aim.type = AimType.None;
                 return aim;

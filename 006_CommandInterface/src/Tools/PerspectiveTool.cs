@@ -124,7 +124,7 @@ namespace CommandInterface.Tools
 			Point[] apts = CorrectByPixelSize(apt, pixelSize);
 			Aim aim = new Aim();
 
-			if(mode == ToolSelectionMode.None || apts == null)
+			if(mode == ToolSelectionMode.Empty || apts == null)
 			{
 				aim.type = AimType.None;
 				return aim;

@@ -96,7 +96,7 @@ namespace CommandInterface.Tools
 
 			// When the cursor is over no vertex the result has index -1, which OnMouseUp takes as
 			// the signal to add a new point.
-			if(mode == ToolSelectionMode.NONE || correctedCorners == null)
+			if(mode == ToolSelectionMode.Empty || correctedCorners == null)
 				return aim;
 			
 			// Creating

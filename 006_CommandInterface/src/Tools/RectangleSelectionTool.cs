@@ -113,7 +113,7 @@ namespace CommandInterface.Tools
 			Point[] cpt = CorrectByPixelSize(apt, pixelSize);
 			Aim aim = new Aim();
 			// no selection
-			if (mode == ToolSelectionMode.None || points == null)
+			if (mode == ToolSelectionMode.Empty || points == null)
 			{
 				aim.type = AimType.None;
 				return aim;

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using WelmeRa.Controls;
-using WelmeRa.Drawing;
 
 namespace CommandInterface.Tools
 {
@@ -401,9 +400,9 @@ namespace CommandInterface.Tools
 
 			// Name is read here before derived constructors run, so overrides must not depend on
 			// fields those constructors set.
-			opacity = (ushort)settings.GetItemValue("Opacity", this.Name, typeof(ushort), (ushort)0);
-			blur = (ushort)settings.GetItemValue("Blur", this.Name, typeof(ushort), (ushort)0);
-			inverse = (bool)settings.GetItemValue("Inverse", this.Name, typeof(bool), false);
+			opacity = (ushort)settings.GetItemValue(this.Name, "Opacity", typeof(ushort), (ushort)0);
+			blur = (ushort)settings.GetItemValue(this.Name, "Blur", typeof(ushort), (ushort)0);
+			inverse = (bool)settings.GetItemValue(this.Name, "Inverse", typeof(bool), false);
 		}
 
 		#endregion

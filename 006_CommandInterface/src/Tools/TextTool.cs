@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Languages;
 using CommandInterface;
 using CommandInterface.Commands;
-using Mapack;
 
 namespace CommandInterface.Tools
 {
@@ -180,7 +179,7 @@ namespace CommandInterface.Tools
 		{
 			Aim aim = new Aim();
 
-			if(mode == ToolSelectionMode.None || points == null)
+			if(mode == ToolSelectionMode.Empty || points == null)
 			{
 				aim.type = AimType.None;
 				return aim;

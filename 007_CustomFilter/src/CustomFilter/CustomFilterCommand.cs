@@ -89,7 +89,7 @@ namespace CustomFilter
 
 		#region Construction
 		public CustomFilterCommand(Language language)
-			: base(language, SelectionSupport.Yes)
+			: base(language, SelectionSupport.Optional)
 		{	//informa o filtro inicial
 			// Setting the default preset here fills the kernel before any Kernel read or Clone
 			// call.

@@ -249,7 +249,7 @@ namespace WelmeRa.Controls
         /// <param name="texts">
         /// Array de cadenas con los datos del ítem
         /// </param>
-        public GroupListBoxItem(string[] texts)
+        public GroupListBoxItem(params string[] texts)
         {
             // Inicializa las variables miembro
             this.isTitle = false;

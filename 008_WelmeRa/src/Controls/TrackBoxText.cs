@@ -110,6 +110,12 @@ namespace WelmeRa.Controls {
 			tbNumber.TextChanged += new EventHandler(TextBoxNumberOnValueChanged);
 		}
 
+		/// <summary>
+		/// Without a caption or range: the caller sets Text, Minimum and Maximum afterwards.
+		/// </summary>
+		public TrackBoxText(): this(null, 0, 100) {
+		}
+
 		private void TrackBoxOnValueChanged(object obj, EventArgs ea) {
 			if(updating) {
 				return;

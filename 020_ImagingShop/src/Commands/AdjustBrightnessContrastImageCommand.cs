@@ -83,7 +83,7 @@ namespace ImagingShop.Commands
 
 		#endregion
 
-		public AdjustBrightnessContrastImageCommand() : base(MainClass.Language, SelectionSupport.Outside)
+		public AdjustBrightnessContrastImageCommand() : base(MainClass.Language, SelectionSupport.Optional)
 		{
 		}
 

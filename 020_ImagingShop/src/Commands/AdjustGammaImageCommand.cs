@@ -73,7 +73,7 @@ namespace ImagingShop.Commands
 		#region Constructor
 
         public AdjustGammaImageCommand()
-            : base(MainClass.Language, SelectionSupport.RequiredExtended)
+            : base(MainClass.Language, SelectionSupport.Required)
 		{
 		}
 

@@ -80,7 +80,7 @@ namespace ImagingShop.Commands
 
 		#region Public methods
 
-		public AdjustHSLImageCommand() : base(MainClass.Language, SelectionSupport.AllAndEach)
+		public AdjustHSLImageCommand() : base(MainClass.Language, SelectionSupport.Optional)
 		{
 		}
 

@@ -56,15 +56,17 @@ namespace ImagingShop.Commands
 			this.SaturateMatrix(ref colorMatrix, saturation);
 			this.OffsetMatrix(ref colorMatrix, luminance, luminance, luminance);
 			
+			Bitmap source = (Bitmap)bitmap.Clone();
 			Graphics gr = Graphics.FromImage(bitmap);
 			ImageAttributes attr = new ImageAttributes();
 			attr.SetColorMatrix(colorMatrix);
-			// The bitmap is drawn onto itself with the matrix, restricted to the bounding box at
-			// the same place.
-			gr.DrawImage(bitmap, boundingBox, boundingBox.X, boundingBox.Y, boundingBox.Width, boundingBox.Height, GraphicsUnit.Pixel, attr);
+			// A copy of the bitmap is drawn onto it with the matrix, restricted to the bounding
+			// box at the same place.
+			gr.DrawImage(source, boundingBox, boundingBox.X, boundingBox.Y, boundingBox.Width, boundingBox.Height, GraphicsUnit.Pixel, attr);
 
 			attr.Dispose();
 			gr.Dispose();
+			source.Dispose();
 			#endregion
 		}//Run
 

@@ -79,7 +79,7 @@ namespace ImagingShop.Commands
 		/// default preset.
 		/// </summary>
 		public AdjustRGBImageCommand()
-			: base(MainClass.Language, SelectionSupport.SimpleRectangle)
+			: base(MainClass.Language, SelectionSupport.Rectangle)
 		{
 		}
 

@@ -74,7 +74,7 @@ namespace ImagingShop.Commands
 			this.Text = cmd.Text;
 			
 			this.tbR = new TrackBox();
-			this.tbR.DisplayMode = TrackBoxDisplayMode.BoxOnly;
+			this.tbR.DisplayMode = TrackBoxDisplayMode.None;
 			this.tbR.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.tbR.Parent = this.pR;
 			this.tbR.Minimum = -255;
@@ -82,7 +82,7 @@ namespace ImagingShop.Commands
 			this.tbR.Round = 0;
 
 			this.tbG = new TrackBox();
-			this.tbG.DisplayMode = TrackBoxDisplayMode.BoxOnly;
+			this.tbG.DisplayMode = TrackBoxDisplayMode.None;
 			this.tbG.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.tbG.Parent = this.pG;
 			this.tbG.Minimum = -255;
@@ -90,7 +90,7 @@ namespace ImagingShop.Commands
 			this.tbG.Round = 0;
 			
 			this.tbB = new TrackBox();
-			this.tbB.DisplayMode = TrackBoxDisplayMode.BoxOnly;
+			this.tbB.DisplayMode = TrackBoxDisplayMode.None;
 			this.tbB.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.tbB.Parent = this.pB;
 			this.tbB.Minimum = -255;

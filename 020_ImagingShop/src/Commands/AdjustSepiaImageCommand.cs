@@ -6,11 +6,9 @@ using System.Drawing.Imaging;
 
 using System.Windows.Forms;
 
-using FenviriaTools.Controls;
 
 using CommandInterface;
 using ImagingShop.Controls;
-using ImagingShop.CommandPresets;
 
 #endregion
 
@@ -76,7 +74,7 @@ namespace ImagingShop.Commands
 		
 		#region Constructor
 
-		public AdjustSepiaImageCommand() : base(MainClass.Language, SelectionSupport.Supported)
+		public AdjustSepiaImageCommand() : base(MainClass.Language, SelectionSupport.Optional)
 		{
 		}
 

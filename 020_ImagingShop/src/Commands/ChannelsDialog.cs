@@ -29,7 +29,7 @@ namespace ImagingShop.Commands
             InitializeComponent();
             this.cmd = cmd;
             ((Command)cmd).LoadLastPreset();
-            new DatawebForm(this, pOK, pCancel, null, null);
+            new FenviriaForm(this, pOK, pCancel, null, null);
             Text = cmd is SplitChannelImageCommand ? "Split Channel" : "Combine Channel";
             var list = new System.Collections.ArrayList();
             list.Add("RGB (Red, Green, Blue)");

@@ -41,7 +41,7 @@ namespace ImagingShop.Commands
 		}
 
 		public override bool CreateControl(ref CommandInterface.IImageCommandControl commandCtrl) {
-			commandCtrl = new Controls.ChannelsDialog(this);
+			commandCtrl = new ChannelsDialog(this);
 			return true;
 		}
 

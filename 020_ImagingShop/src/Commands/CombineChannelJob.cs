@@ -121,7 +121,7 @@ namespace ImagingShop.Commands
 							    d1 = _ptrD1[0];
 							    d2 = _ptrD2[0];
 						    }
-						    cscon.CMYToRGB( d0, d1, d2, out r, out g, out b );
+						    cscon.CMYToRGB( d0, d1, d2, ref r, ref g, ref b );
 						    _ptrDOut[3] = 255;
 						    _ptrDOut[2] = ClampByte( r );
 						    _ptrDOut[1] = ClampByte( g );
@@ -169,7 +169,7 @@ namespace ImagingShop.Commands
 							    d2 = _ptrD2[0];
                                 d4 = _ptrD3[0];
 						    }
-						    cscon.CMYKToRGB( d0, d1, d2, d4, out r, out g, out b );
+						    cscon.CMYKToRGB( d0, d1, d2, d4, ref r, ref g, ref b );
 						    _ptrDOut[3] = 255;
 						    _ptrDOut[2] = ClampByte( r );
 						    _ptrDOut[1] = ClampByte( g );
@@ -201,7 +201,7 @@ namespace ImagingShop.Commands
 					    for( int _x=0 ; _x<_output_data.Width ; _x++ )
 					    {
 						    // Graphics.FromHdc could not be used for the PixelFormat Format32bppPArgb
-						    cscon.HSLToRGB( _ptrD0[0] / 255.0, _ptrD1[0] / 255.0, _ptrD2[0] / 255.0, out r, out g, out b );
+						    cscon.HSLToRGB( _ptrD0[0] / 255.0, _ptrD1[0] / 255.0, _ptrD2[0] / 255.0, ref r, ref g, ref b );
 						    _ptrDOut[3] = 255;
 						    _ptrDOut[2] = ClampByte( r );
 						    _ptrDOut[1] = ClampByte( g );
@@ -231,7 +231,7 @@ namespace ImagingShop.Commands
 					    for( int _x=0 ; _x<_output_data.Width ; _x++ )
 					    {
 						    // Graphics.FromHdc could not be used for the PixelFormat Format32bppPArgb
-						    cscon.YCbCrToRGB( (double)_ptrD0[0], (double)_ptrD1[0], (double)_ptrD2[0], out r, out g, out b );
+						    cscon.YCbCrToRGB( (double)_ptrD0[0], (double)_ptrD1[0], (double)_ptrD2[0], ref r, ref g, ref b );
 						    _ptrDOut[3] = 255;
 						    _ptrDOut[2] = ClampByte( r );
 						    _ptrDOut[1] = ClampByte( g );
@@ -261,7 +261,7 @@ namespace ImagingShop.Commands
 					    for( int _x=0 ; _x<_output_data.Width ; _x++ )
 					    {
 						    // Graphics.FromHdc could not be used for the PixelFormat Format32bppPArgb
-						    cscon.YIQToRGB( (double)_ptrD0[0], (double)_ptrD1[0], (double)_ptrD2[0], out r, out g, out b );
+						    cscon.YIQToRGB( (double)_ptrD0[0], (double)_ptrD1[0], (double)_ptrD2[0], ref r, ref g, ref b );
 						    _ptrDOut[3] = 255;
 						    _ptrDOut[2] = ClampByte( r );
 						    _ptrDOut[1] = ClampByte( g );
@@ -291,7 +291,7 @@ namespace ImagingShop.Commands
 					    for( int _x=0 ; _x<_output_data.Width ; _x++ )
 					    {
 						    // Graphics.FromHdc could not be used for the PixelFormat Format32bppPArgb
-						    cscon.XYZToRGB( _ptrD0[0] / 95.047, _ptrD1[0] / 100.000, _ptrD2[0] / 108.883, out r, out g, out b );
+						    cscon.XYZToRGB( _ptrD0[0] / 95.047, _ptrD1[0] / 100.000, _ptrD2[0] / 108.883, ref r, ref g, ref b );
 						    _ptrDOut[3] = 255;
 						    _ptrDOut[2] = ClampByte( r );
 						    _ptrDOut[1] = ClampByte( g );

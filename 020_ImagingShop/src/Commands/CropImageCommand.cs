@@ -77,7 +77,7 @@ namespace ImagingShop.Commands
 			{
 				auto = value;
 				// reset selection support according to "auto" level
-				selectionSupport = value ? SelectionSupport.None : SelectionSupport.BoundingBox;
+				selectionSupport = value ? SelectionSupport.None : SelectionSupport.Rectangle;
 			}
 			get
 			{
@@ -86,7 +86,7 @@ namespace ImagingShop.Commands
 		}
  
 		public CropImageCommand(bool auto):
-			base(MainClass.Language, auto ? SelectionSupport.None : SelectionSupport.BoundingBox)
+			base(MainClass.Language, auto ? SelectionSupport.None : SelectionSupport.Rectangle)
 		{
 			this.auto = auto;
 		}

@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using AppInfo;
-using DatawebTools;
-using DatawebTools.Controls;
 using CommandInterface;
 
 namespace ImagingShop.Commands

@@ -38,7 +38,7 @@ namespace ImagingShop.Commands
 
 			//////////////////////////////////////////////////////////////////////
 			//Source: 32bppPArgb
-			if (cmd.Method == GreyscaleImageCommandMethod.Custom)
+			if (cmd.Method == GreyscaleImageCommandMethod.WeightedAverageUser)
 			{
 				// Weights are percentages, so 100 becomes 1.0.
 				double r = cmd.R / 100.0;

@@ -19,6 +19,8 @@ namespace ImagingShop.Commands
 
 			switch (name)
 			{
+				case "BrightnessContrast":
+					command = new AdjustBrightnessContrastImageCommand(); break;
 				case "Gamma":
 					command = new AdjustGammaImageCommand(); break;
 				case "HSL":
@@ -37,8 +39,14 @@ namespace ImagingShop.Commands
 					command = new LevelsImageCommand(); break;
 				case "Negative":
 					command = new NegativeImageCommand(); break;
+				case "RedEye":
+					command = new RedEyeImageCommand(); break;
 				case "Resize":
 					command = new ResizeImageCommand(); break;
+				case "Temperature":
+					command = new TemperatureImageCommand(); break;
+				case "IndexedFormat":
+					command = new IndexedImageCommand(); break;
 				case "Thumbnail":
 					command = new ThumbnailImageCommand(); break;
 				case "RotateFlip":

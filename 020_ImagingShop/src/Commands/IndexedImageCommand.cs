@@ -51,11 +51,11 @@ namespace ImagingShop.Commands
 				return new Preset(
 					new string[] {"Colors", "Quantization", "Dithering", "DitheringAmount", "DitheringColor", "PaletteMode", "Palette"},
 					new string[] {"256", 
-									Convert.ToString((ushort)QuantizationMethod.Popularity), 
-									Convert.ToString((ushort)DitheringMethod.Level), 
+									Convert.ToString((ushort)QuantizationMethod.Octree), 
+									Convert.ToString((ushort)DitheringMethod.NearestNeighbor), 
 									"100", 
 									bool.FalseString, 
-									Convert.ToString((ushort)PaletteDetermination.FromImage), 
+									Convert.ToString((ushort)PaletteDetermination.Determine), 
 									"0,0,0,255,255,255"});
 			}
 		}
@@ -154,7 +154,7 @@ namespace ImagingShop.Commands
 		}
 
 		public IndexedImageCommand()
-			: base(MainClass.Language, SelectionSupport.NoUserSelection)
+			: base(MainClass.Language, SelectionSupport.None)
 		{
 			// One IndexedJob per command; Clone shares it, and CreateJob returns it each time
 			// rather than a new job.

@@ -277,7 +277,7 @@ namespace ImagingShop.Commands {
 						palette[i] = System.Drawing.Color.FromArgb(c, c, c);
 					}
 					this.PerformPaletteChanged(palette);
-				} else if (imgCmd.PaletteMode == PaletteDetermination.Quantized || imgCmd.Palette == null || imgCmd.Palette.Length < 2) {
+				} else if (imgCmd.PaletteMode == PaletteDetermination.Determine || imgCmd.Palette == null || imgCmd.Palette.Length < 2) {
 					Quantizer quantizer = null;
 					switch (imgCmd.Quantization) {
 					case QuantizationMethod.Octree:

@@ -1,5 +1,4 @@
 using CommandInterface;
-using CommandInterface.Saving;
 
 namespace ImagingShop.Commands
 {
@@ -193,7 +192,7 @@ namespace ImagingShop.Commands
 		/// default preset.
 		/// </summary>
 		public LevelsImageCommand()
-			: base(MainClass.Language, SelectionSupport.SimpleRectangle)
+			: base(MainClass.Language, SelectionSupport.Rectangle)
 		{
 			SetPreset(DefaultPreset);
 		}

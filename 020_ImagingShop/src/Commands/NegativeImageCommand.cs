@@ -55,7 +55,7 @@ namespace ImagingShop.Commands
 			}
 		}
 
-		public NegativeImageCommand() : base(MainClass.Language, SelectionSupport.ForCrop)
+		public NegativeImageCommand() : base(MainClass.Language, SelectionSupport.Rectangle)
 		{
 		}
 

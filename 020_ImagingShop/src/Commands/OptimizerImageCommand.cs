@@ -155,7 +155,7 @@ namespace ImagingShop.Commands
 		/// Resolution, property items and input size describe the source image and are read-only
 		/// afterwards.
 		/// </summary>
-		public OptimizerImageCommand(SizeF resolution, PropertyItem[] propertyItems, long inputSize, OptimizerJob optimizerJob) : base(MainClass.Language, SelectionSupport.No)
+		public OptimizerImageCommand(SizeF resolution, PropertyItem[] propertyItems, long inputSize, OptimizerJob optimizerJob) : base(MainClass.Language, SelectionSupport.None)
 		{
 			this.resolution = resolution;
 			this.propertyItems = propertyItems;

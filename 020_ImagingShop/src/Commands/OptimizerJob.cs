@@ -7,7 +7,6 @@ using System.IO;
 using System.Windows.Forms;
 
 using CommandInterface;
-using CommandInterface.Services;
 
 using ImagingShop.Services;
 

@@ -3,7 +3,6 @@ using System.Drawing.Imaging;
 using CommandInterface;
 
 using ViewerControls;
-using Dataweb.Diagnostics;
 using Pictures;
 
 namespace ImagingShop.Commands

@@ -7,15 +7,9 @@ using System.Collections.Generic;
 using CommandInterface;
 using WelmeRa;
 using WelmeRa.Controls;
-using WelmeRa.Views;
 using WelmeRa.Components;
 using WelmeRa.Forms;
-using WelmeRa.Dialogs;
 using Pictures;
-using Database;
-using Viewport;
-using ImagingShop.Components;
-using ImagingShop.Lists;
 using ImagingShop.Dialogs;
 
 namespace ImagingShop.Commands {
@@ -197,8 +191,8 @@ namespace ImagingShop.Commands {
 			
 			this.cmd						= cmd;
 			
-			// DatawebForm
-			DatawebForm df = new DatawebForm(this, pOK, pCancel, pDefaults, null);
+			// FenviriaForm
+			FenviriaForm df = new FenviriaForm(this, pOK, pCancel, pDefaults, null);
 				
 			// Button handling
 			PushButton pbCommonSizes		= new PushButton("Common Sizes...");

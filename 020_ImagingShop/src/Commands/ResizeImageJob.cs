@@ -68,8 +68,8 @@ namespace ImagingShop.Commands
 				// For example, 800 wide with Left -50 and Right 20 gives 770.
 				newSize = new Size(bitmap.Width + cropImage.Left + cropImage.Right, bitmap.Height + cropImage.Top + cropImage.Bottom);
 				
-				// The bitmap is only built when at least one side stays positive.
-				if (newSize.Width > 0 || newSize.Height > 0)
+				// The bitmap is only built when both sides stay positive.
+				if (newSize.Width > 0 && newSize.Height > 0)
 				{
 					originalBitmap = new Bitmap(newSize.Width, newSize.Height, PixelFormat.Format32bppPArgb);
 					graphics = Graphics.FromImage(originalBitmap);

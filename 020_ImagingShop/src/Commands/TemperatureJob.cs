@@ -6,7 +6,6 @@ using System.Threading;
 using System.Windows.Forms;
 
 using CommandInterface;
-using CommandInterface.Services;
 
 using ImagingShop.Services;
 

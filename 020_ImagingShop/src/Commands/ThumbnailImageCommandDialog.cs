@@ -22,7 +22,7 @@ namespace ImagingShop.Commands
             // Loaded before UpdateView so that the controls open with the last preset's values.
             cmd.LoadLastPreset();
 
-            DatawebForm df = new DatawebForm(this, pOK, pCancel, null, null);
+            FenviriaForm df = new FenviriaForm(this, pOK, pCancel, null, null);
 
             nbWidth = new NumberBox();
             nbWidth.Dock = DockStyle.Fill;

@@ -24,7 +24,7 @@ namespace ImagingShop.Controls
 
 		#region Constants
 
-		public const string DEFAULT_CAPTION_TEXT_IMAGE = "[Filename][Extension]\r\n[DateTime:L], [DateTime:T]\r\n[XResolution> DPI|-][ApertureValue<, F:.][ISOSpeedRatings<, ISO ]";
+		public const string DEFAULT_CAPTION_TEXT_IMAGE = "[Filename][FileExtension]\r\n[DateTime:L], [DateTime:T]\r\n[XResolution> DPI|-][ApertureValue<, F:.][ISOSpeedRatings<, ISO ]";
 		public const string DEFAULT_TOOLTIP_TEXT_IMAGE = "[XPTitle:<l]: [XPTitle|-]\r\n[XPSubject:<l]: [XPSubject|-]\r\n[XPAuthor:<l]: [XPAuthor|-]\r\n[XPKeywords:<l]: [XPKeywords|-]\r\n[XPComment:<l]: [XPComment|-]";
 		private const bool DEFAULT_HIDE_NOTES = true;
 		private const string FILE_ICON_VIEWER = "Dialog.Viewer.ico";
@@ -333,7 +333,7 @@ namespace ImagingShop.Controls
 		for(int i = 0; i < newThumbnails.Count; i ++)
 		{
 			// If thumbnail is updating, set need repaint
-			if(oldThumbnails[i].State == ThumbnailState.Updating)
+			if(oldThumbnails[i].State == ThumbnailState.None)
 				needRefresh = true;
 			
 			bool ok = true;

@@ -274,7 +274,7 @@ namespace ImagingShop.Controls
 		public override void LoadThumbnail()
 		{
 			// only in default (unloaded) state
-			if( State != ThumbnailState.Default )
+			if( State != ThumbnailState.None )
 				return;
 			// load directory album info
 			if( loadInfo && !LoadDirectoryAlbumInfo() )
@@ -305,7 +305,7 @@ namespace ImagingShop.Controls
 							ImageFileService _ifs = new ImageFileService();
 							// list all files
 							string[] _astrFile = null;
-							_ifs.GetImageFiles( Path, false, out _astrFile );
+							_ifs.GetImageFiles( Path, false, ref _astrFile );
 							if( ( _astrFile == null ) || ( _astrFile.Length == 0 ) )
 							{
 								// any image file
@@ -321,7 +321,7 @@ namespace ImagingShop.Controls
 						}
 						// thumbnail loading
 						if( ( _maskFile != null ) && System.IO.File.Exists( _maskFile ) )
-							ThumbnailService.LoadThumbnail( out _img, _maskFile, new Size( MASK_WIDTH, MASK_HEIGHT ) );
+							ThumbnailService.LoadThumbnail( ref _img, _maskFile, new Size( MASK_WIDTH, MASK_HEIGHT ) );
 					}
 					else if( ( maskFile != null ) && ( maskFile != "" ) )
 					{

@@ -4,7 +4,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using WelmeRa.Components;
-using ImagingShop.Controls.FilesTabClasses;
 
 namespace ImagingShop.Controls {
 	/* This class represents the directory tree in the

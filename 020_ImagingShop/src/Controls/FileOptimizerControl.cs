@@ -168,7 +168,7 @@ namespace ImagingShop.Controls
             bCommonSizes.Parent = pCommonSizes;
             //----
             tbQuality = new TrackBox();
-            tbQuality.DisplayMode = TrackBoxDisplayMode.intValue;
+            tbQuality.DisplayMode = TrackBoxDisplayMode.Value;
             tbQuality.Dock = DockStyle.Fill;
             // The quality range is 0 to 99. It is stored as UInt16 and later passed on as a long.
             tbQuality.Minimum = 0;

@@ -56,7 +56,7 @@ namespace ImagingShop.Controls
 		public override void LoadThumbnail()
 		{
 			// only in default (unloaded) state
-			if( State != ThumbnailState.Default )
+			if( State != ThumbnailState.None )
 				return;
 			// load thumbnail image
 			try

@@ -6,7 +6,6 @@ namespace ImagingShop.Controls
 	using System.IO;
 	using System.Collections;
 	using System.Runtime.CompilerServices;
-	using WIALib;
 	using AppInfo;
 	using Pictures;
 	using ViewerControls;
@@ -417,12 +416,12 @@ namespace ImagingShop.Controls
 			dlg.ShowDialog();
 
 			// save settings
-			MainClass.Settings.SetItemValue(Name, "SlideshowMinutes", minutes);
-			MainClass.Settings.SetItemValue(Name, "SlideshowSeconds", seconds);
-			MainClass.Settings.SetItemValue(Name, "SlideshowTiming", timing);
-			MainClass.Settings.SetItemValue(Name, "SlideshowLoop", loop);
-			MainClass.Settings.SetItemValue(Name, "SlideshowOrder", order);
-			MainClass.Settings.SetItemValue(Name, "SlideshowSingleSeconds", singleSeconds);
+			MainClass.Settings.SetItemValue(Name, "SlideshowMinutes", dlg.Minutes);
+			MainClass.Settings.SetItemValue(Name, "SlideshowSeconds", dlg.Seconds);
+			MainClass.Settings.SetItemValue(Name, "SlideshowTiming", dlg.Timing);
+			MainClass.Settings.SetItemValue(Name, "SlideshowLoop", dlg.Loop);
+			MainClass.Settings.SetItemValue(Name, "SlideshowOrder", dlg.Order);
+			MainClass.Settings.SetItemValue(Name, "SlideshowSingleSeconds", dlg.SingleSeconds);
 		}
 
 
@@ -832,7 +831,7 @@ namespace ImagingShop.Controls
 					return;
 
 			// check selection support
-			if(cmdImage.SelectionSupport.Equals(SelectionSupport.Selection))
+			if(cmdImage.SelectionSupport.Equals(SelectionSupport.Required))
 			{
 				MainClass.Msg.Show(this, "This type command works with selections only.", MsgType.Warning, Name);
 				return;
@@ -933,7 +932,7 @@ namespace ImagingShop.Controls
 			///////////////////
 			// run control
 			IImageCommandControl control = null;
-			if(cmdImage.CreateControl(out control))
+			if(cmdImage.CreateControl(ref control))
 			{
 				string message = "";
 				Picture[] pictures = null;

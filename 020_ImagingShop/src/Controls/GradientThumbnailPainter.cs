@@ -6,7 +6,7 @@ namespace ImagingShop.Controls
 	using System.Drawing.Drawing2D;
 	using System.Drawing.Text;
 	using System.Windows.Forms;
-	using ImagingShop.Pictures;
+	using Pictures;
 
 	public sealed class GradientThumbnailPainter : ThumbnailPainter, IThumbnailPainterUpdate
 	{

@@ -8,7 +8,6 @@ using System.IO;
 
 using WelmeRa.Controls;
 using WelmeRa.Components;
-using Dataweb;
 using Pictures;
 using ViewerControls;
 

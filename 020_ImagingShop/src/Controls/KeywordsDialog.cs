@@ -52,7 +52,7 @@ namespace ImagingShop.Controls
 		{
 			this.InitializeComponent();
 
-			DatawebForm datawebForm = new DatawebForm(this, this.pOK, this.pCancel, null, null);
+			FenviriaForm datawebForm = new FenviriaForm(this, this.pOK, this.pCancel, null, null);
 
 			this.bAdd = new PushButton("Add");
 			this.bAdd.Dock = DockStyle.Fill;

@@ -256,11 +256,11 @@ namespace ImagingShop.Controls
 						if(thumbnails.Count == 1)
 						{
 								ImagingShop.Services.MetadataCollection tags = ((ImageThumbnail)thumbnails[0]).Metadata;
-								SetText(tbTitle, tags, TagKey.DocumentTitle);
-								SetText(tbSubject, tags, TagKey.DocumentSubject);
-								SetText(tbAuthor, tags, TagKey.DocumentAuthor);
-								SetText(tbKeywords, tags, TagKey.DocumentKeywords);
-								SetText(tbComment, tags, TagKey.UserComment);
+								SetText(tbTitle, tags, TagKey.XPTitle);
+								SetText(tbSubject, tags, TagKey.XPSubject);
+								SetText(tbAuthor, tags, TagKey.XPAuthor);
+								SetText(tbKeywords, tags, TagKey.XPKeywords);
+								SetText(tbComment, tags, TagKey.XPComment);
 						}
 						else
 						{
@@ -277,9 +277,9 @@ namespace ImagingShop.Controls
 												thumbnail = (ImageThumbnail)tnThumbnail;
 
 												ImagingShop.Services.MetadataCollection tags = thumbnail.Metadata;
-												if(tags.ContainsTag(TagKey.DocumentTitle))
+												if(tags.ContainsTag(TagKey.XPTitle))
 												{
-														spTitles.Push(tags.GetTag(TagKey.DocumentTitle).Data);
+														spTitles.Push(tags.GetTag(TagKey.XPTitle).Data);
 												}
 												else
 												{
@@ -289,33 +289,33 @@ namespace ImagingShop.Controls
 														// with a title.
 														spTitles.Push(string.Empty);
 												}
-												if(tags.ContainsTag(TagKey.DocumentSubject))
+												if(tags.ContainsTag(TagKey.XPSubject))
 												{
-														spSubjects.Push(tags.GetTag(TagKey.DocumentSubject).Data);
+														spSubjects.Push(tags.GetTag(TagKey.XPSubject).Data);
 												}
 												else
 												{
 														spSubjects.Push(string.Empty);
 												}
-												if(tags.ContainsTag(TagKey.DocumentAuthor))
+												if(tags.ContainsTag(TagKey.XPAuthor))
 												{
-														spAuthors.Push(tags.GetTag(TagKey.DocumentAuthor).Data);
+														spAuthors.Push(tags.GetTag(TagKey.XPAuthor).Data);
 												}
 												else
 												{
 														spAuthors.Push(string.Empty);
 												}
-												if(tags.ContainsTag(TagKey.DocumentKeywords))
+												if(tags.ContainsTag(TagKey.XPKeywords))
 												{
-														spKeywords.Push(tags.GetTag(TagKey.DocumentKeywords).Data);
+														spKeywords.Push(tags.GetTag(TagKey.XPKeywords).Data);
 												}
 												else
 												{
 														spKeywords.Push(string.Empty);
 												}
-												if(tags.ContainsTag(TagKey.UserComment))
+												if(tags.ContainsTag(TagKey.XPComment))
 												{
-														spComments.Push(tags.GetTag(TagKey.UserComment).Data);
+														spComments.Push(tags.GetTag(TagKey.XPComment).Data);
 												}
 												else
 												{
@@ -330,11 +330,11 @@ namespace ImagingShop.Controls
 								// values equal; the text is then read from the last image
 								// thumbnail seen, which holds that shared value, and otherwise the
 								// box is left empty.
-								SetText(tbTitle, spTitles, sameValues, thumbnail.Metadata, TagKey.DocumentTitle);
-								SetText(tbSubject, spSubjects, sameValues, thumbnail.Metadata, TagKey.DocumentSubject);
-								SetText(tbAuthor, spAuthors, sameValues, thumbnail.Metadata, TagKey.DocumentAuthor);
-								SetText(tbKeywords, spKeywords, sameValues, thumbnail.Metadata, TagKey.DocumentKeywords);
-								SetText(tbComment, spComments, sameValues, thumbnail.Metadata, TagKey.UserComment);
+								SetText(tbTitle, spTitles, sameValues, thumbnail.Metadata, TagKey.XPTitle);
+								SetText(tbSubject, spSubjects, sameValues, thumbnail.Metadata, TagKey.XPSubject);
+								SetText(tbAuthor, spAuthors, sameValues, thumbnail.Metadata, TagKey.XPAuthor);
+								SetText(tbKeywords, spKeywords, sameValues, thumbnail.Metadata, TagKey.XPKeywords);
+								SetText(tbComment, spComments, sameValues, thumbnail.Metadata, TagKey.XPComment);
 
 								sameValues = null;
 						}
@@ -423,7 +423,7 @@ namespace ImagingShop.Controls
 								// Only keywords are normalised; this happens on the single-image
 								// path, and on the multi-image path only when all keyword values
 								// match.
-								if(key.Equals(TagKey.DocumentKeywords))
+								if(key.Equals(TagKey.XPKeywords))
 								{
 										tb.Text = UnifyKeywords(tb.Text);
 								}

@@ -276,7 +276,7 @@ namespace ImagingShop.Controls
 			this.bFont.Tag          = "Tahoma";
 			this.fontSize = 8.25F;
 			this.cbAntiAliasing.SelectedIndex = 0; // default
-			this.captionFormatStringCtrl.FormatString   = "[Filename][Extension]\r\n[DateTime:L], [DateTime:T]\r\n[XResolution> DPI|-][ApertureValue<, F:.][ISOSpeedRatings<, ISO ]";
+			this.captionFormatStringCtrl.FormatString   = "[Filename][FileExtension]\r\n[DateTime:L], [DateTime:T]\r\n[XResolution> DPI|-][ApertureValue<, F:.][ISOSpeedRatings<, ISO ]";
 			this.chbToolTipText.Checked          = true;
 			this.toolTipFormatStringCtrl.FormatString   = "[XPTitle:<l]: [XPTitle|-]\r\n[XPSubject:<l]: [XPSubject|-]\r\n[XPAuthor:<l]: [XPAuthor|-]\r\n[XPKeywords:<l]: [XPKeywords|-]\r\n[XPComment:<l]: [XPComment|-]";
 			

@@ -275,7 +275,7 @@ namespace ImagingShop.Dialogs {
 				}
 			}
 
-			if (!thumbnail.Plugin.Instance.CreateCommand(lang).CreateControl(out control)) {
+			if (!thumbnail.Plugin.Instance.CreateCommand(lang).CreateControl(ref control)) {
 				MainClass.Msg.Show(this, "This plugin does not have any settings.", MsgType.Warning, this.Name);
 			} else if (control is Form) {
 				((Form) control).Dispose();

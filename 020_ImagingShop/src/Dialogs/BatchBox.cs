@@ -128,7 +128,7 @@ namespace ImagingShop.Dialogs
 			// stored choice survives.
 			bool moveDelete = moveDeleteDefault || (bool)MainClass.Settings.GetItemValue(this.Name, "MoveDelete", typeof(bool), false);
 
-			DatawebForm datawebForm = new DatawebForm(this, pOK, pCancel, null, null);
+			FenviriaForm datawebForm = new FenviriaForm(this, pOK, pCancel, null, null);
 
 			string emptyText = MainClass.Language.Translate("Insert valid directory name.", this.Name);
 			string invalidText = MainClass.Language.Translate("Invalid directory name.", this.Name);

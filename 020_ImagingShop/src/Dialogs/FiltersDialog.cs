@@ -32,7 +32,7 @@ namespace ImagingShop.Dialogs
 		public FiltersDialog()
 		{
 			InitializeComponent();
-			DatawebForm form=new DatawebForm(this,pOK,pCancel,pDefaults,null);
+			FenviriaForm form=new FenviriaForm(this,pOK,pCancel,pDefaults,null);
 
 			switch(MainClass.CommonSettings.CaseChange)
 			{
@@ -98,7 +98,7 @@ namespace ImagingShop.Dialogs
 				}
 				else
 				{
-					MainClass.CommonSettings.CaseChange=CaseChange.None;
+					MainClass.CommonSettings.CaseChange=CaseChange.NoChange;
 				}
 
 				MainClass.CommonSettings.RemoveCzechAccents=chbCzechAccents.Checked;

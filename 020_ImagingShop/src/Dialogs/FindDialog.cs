@@ -32,7 +32,7 @@ namespace ImagingShop.Dialogs
 			bool allowSubdirectories = (bool)MainClass.Settings.GetItemValue(this.Name,
 				"AllowSubdirectories", typeof(System.Boolean), true);
 
-			DatawebForm form = new DatawebForm(this, pFind, pCancel, pDefaults, null);
+			FenviriaForm form = new FenviriaForm(this, pFind, pCancel, pDefaults, null);
 			form.ButtonOK.Text = MainClass.Language.Translate("Find", this.Name);
 
 			IFindControl[] fcontrols = new IFindControl[] 

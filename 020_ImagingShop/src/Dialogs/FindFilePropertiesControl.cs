@@ -7,9 +7,6 @@ using Microsoft.Win32;
 
 using ImagingShop;
 using ImagingShop.Services;
-using ImagingShop.DB;
-using ImagingShop.Language;
-using ImagingShop.Types;
 
 using WelmeRa.Controls;
 

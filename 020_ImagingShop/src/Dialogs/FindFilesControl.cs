@@ -7,8 +7,6 @@ using System.IO;
 using System.Text;
 
 using CommandInterface;
-using CommandInterface.Drawing;
-using CommandInterface.Services;
 using AppInfo;
 
 using ImagingShop.Services;

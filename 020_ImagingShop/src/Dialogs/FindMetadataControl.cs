@@ -4,9 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using WelmeRa.Components;
-using WelmeRa.Windows;
 
-using ImagingShop.Controllers;
 using ImagingShop.Services;
 using ImagingShop.Dialogs;
 

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using CommandInterface;
 using WelmeRa.Forms;
-using WelmeRa.Utilities;
 
 namespace ImagingShop.Dialogs
 {
@@ -25,7 +24,7 @@ namespace ImagingShop.Dialogs
 		public IndexingDialog()
 		{
 			InitializeComponent();
-			WelmeRa.Forms.DatawebForm df = new WelmeRa.Forms.DatawebForm(this, pOK, pCancel, pDefaults, null);
+			WelmeRa.Forms.FenviriaForm df = new WelmeRa.Forms.FenviriaForm(this, pOK, pCancel, pDefaults, null);
 
 			string sPleaseInsert = MainClass.Language.Translate("Insert valid number", this.Name)+" ";
 			string sPleaseWrongScope = MainClass.Language.Translate("Invalid number, should be in range", this.Name)+" ";

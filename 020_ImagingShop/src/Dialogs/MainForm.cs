@@ -3,24 +3,10 @@ using System.IO;
 using System.Windows.Forms;
 using System.Collections;
 using WelmeRa.Forms;
-using WelmeRa.Dialogs;
 using WelmeRa.Controls;
 using WelmeRa.Components;
 using System.Drawing.Imaging;
-using Viewer = ViewerControls.ImageViewer;
-using Thumb = ImagingShop.Controls.ThumbnailControl;
-using TD = ImagingShop.Components.ThumbnailData;
-using DB = ImagingShop.Components.DBEngine;
-using REC = ImagingShop.Components.RecentItems;
-using TA = ImagingShop.Components.TagsAssignment;
-using UC = ImagingShop.Controls.UpdatesControl;
-using IM = System.Drawing.Imaging;
-using WinApi;
-using WiaLib;
-using DisplayImage;
 using System.Resources;
-using Language = Languages.LanguageResources;
-using SLDrawing;
 
 namespace ImagingShop.Dialogs
 {

@@ -67,7 +67,7 @@ namespace ImagingShop.Dialogs {
 			bool paperPortrait = (bool)MainClass.Settings.GetItemValue(this.Name, "Orientation", typeof(bool), false);
 			bool symmetric = (bool)MainClass.Settings.GetItemValue(this.Name, "Symmetric", typeof(bool), true);
 	
-			WelmeRa.Forms.DatawebForm datawebForm = new WelmeRa.Forms.DatawebForm(this, this.pOK, this.pCancel, null, null);
+			WelmeRa.Forms.FenviriaForm datawebForm = new WelmeRa.Forms.FenviriaForm(this, this.pOK, this.pCancel, null, null);
 
 			string invalid = "Insert valid number (0-1000)";
 			string message = "Invalid number, should be (0-1000)";

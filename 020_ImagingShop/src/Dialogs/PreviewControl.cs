@@ -359,7 +359,7 @@ namespace ImagingShop.Dialogs
 				Parent = this.pSetDefaults};
 
 			tbPercentage = new TrackBox() {
-				DisplayMode = TrackBoxDisplayMode.Text,
+				DisplayMode = TrackBoxDisplayMode.Message,
 				Editable = false,
 				Parent = this.pPercentage};
 

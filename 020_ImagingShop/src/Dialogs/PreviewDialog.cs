@@ -84,7 +84,7 @@ namespace ImagingShop.Dialogs
 			MinimumSize = previewCtrl.MinimumSize;
 
 			// Set Caption / OK / Cancel Buttons
-			new DatawebForm(this, previewCtrl.PanelOK, previewCtrl.PanelCancel, null, null);
+			new FenviriaForm(this, previewCtrl.PanelOK, previewCtrl.PanelCancel, null, null);
 			MainClass.Language.Translate(this, Name);
 			previewCtrl.Translate();
 

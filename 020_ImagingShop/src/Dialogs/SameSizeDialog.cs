@@ -132,7 +132,7 @@ namespace ImagingShop.Dialogs
 			ushort height = (ushort)MainClass.Settings.GetItemValue( Name, "Height", typeof( ushort ), (ushort)1000 );
 
 			// WelmeRa
-			DatawebForm datawebForm = new DatawebForm( this, pOK, pCancel, null, null );
+			FenviriaForm datawebForm = new FenviriaForm( this, pOK, pCancel, null, null );
 			
 			// Control Init
 			nbWidth = new NumberBox();

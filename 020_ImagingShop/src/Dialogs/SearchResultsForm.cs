@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 
-using ImagingShop.AppInfo;
 using ImagingShop.Controls;
 using ImagingShop.Forms;
 using ImagingShop.Services;

@@ -46,7 +46,7 @@ namespace ImagingShop.Dialogs
 		public SizesDialog()
 		{
 			InitializeComponent();
-			DatawebForm form=new DatawebForm(this,pOK,pCancel,null,null);
+			FenviriaForm form=new FenviriaForm(this,pOK,pCancel,null,null);
 			
 			char[] seps1={'|'};
 			char[] seps2={'x'};

@@ -3,10 +3,9 @@ using System.Drawing;
 using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Datawebset = WelmeRa.Forms.DatawebForm;
+using Datawebset = WelmeRa.Forms.FenviriaForm;
 
 using AppInfo;
-using ImagingShop.AppInfo;
 using ImagingShop.Services;
 
 namespace ImagingShop.Dialogs {
@@ -73,7 +72,7 @@ namespace ImagingShop.Dialogs {
         // Defaults select the UniqueFileName entry. Setting SelectedIndex raises
         // SelectedIndexChanged, which refreshes the numeric box. If the entry is absent, the
         // selection stays as it was.
-        if ((TagKey)((ListBoxItem)lbItems.Items[i]).Tag == (TagKey)TagKey.UniqueFileName) {
+        if ((TagKey)((ListBoxItem)lbItems.Items[i]).Tag == (TagKey)TagKey.FileName) {
           lbItems.SelectedIndex = i;
           break;
         }

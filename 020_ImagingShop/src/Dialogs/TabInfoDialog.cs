@@ -71,7 +71,7 @@ namespace ImagingShop.Dialogs
 		/// The datawebForm object helping to make the correct
 		/// calls to the buttons OK, Cancel etc.
 		/// </summary>
-		private DatawebForm datawebForm;
+		private FenviriaForm datawebForm;
 
 		/// <summary>
 		/// Array of panels this dialog hosts.
@@ -191,7 +191,7 @@ namespace ImagingShop.Dialogs
 				Math.Max(MinimumSize.Height, Size.Height));
 
 			// Null leaves that button out, which is why both buttons are checked before wiring.
-			datawebForm = new DatawebForm(this, pOK, pCancel, defaults ? pDefaults : null, apply ? pApply : null);
+			datawebForm = new FenviriaForm(this, pOK, pCancel, defaults ? pDefaults : null, apply ? pApply : null);
 			MainClass.Language.Translate(this, Name);
 
 			if (datawebForm.ButtonDefaults != null)

@@ -1,7 +1,7 @@
 using System.Drawing ;
 using System.Windows.Forms;
 
-using ImagingShop.Pictures;
+using Pictures;
 
 namespace ImagingShop.Dialogs {
 	/// <summary>

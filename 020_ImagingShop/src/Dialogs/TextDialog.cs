@@ -17,7 +17,7 @@ namespace ImagingShop.Dialogs
 		private System.Windows.Forms.Panel pCancel;
 		private System.Windows.Forms.Panel pBrowse;
 		private System.ComponentModel.Container components = null;
-		private DatawebForm datawebForm;
+		private FenviriaForm datawebForm;
 		private WelmeRa.Components.TextBoxValidator textBoxValidator;
 
 		/// <summary>
@@ -35,7 +35,7 @@ namespace ImagingShop.Dialogs
 			this.InitializeComponent();
 
 			this.Text = caption;
-			this.datawebForm = new DatawebForm (this, this.pOK, this.pCancel, null, null); 
+			this.datawebForm = new FenviriaForm (this, this.pOK, this.pCancel, null, null); 
 
 			this.tbText.Text = text;
 			// With no validator, any text, including empty, is accepted.

@@ -23,7 +23,7 @@ namespace ImagingShop.Dialogs
 		private System.Windows.Forms.Label label6;
 		private System.Windows.Forms.Label lTime;
 		private System.ComponentModel.Container components;
-		private DatawebForm datawebForm;
+		private FenviriaForm datawebForm;
 		private System.Windows.Forms.MaskedTextBox tbSerial;
 		
 		ValidationService validationService = new ValidationService();
@@ -49,7 +49,7 @@ namespace ImagingShop.Dialogs
 		{
 			InitializeComponent();
 			
-			datawebForm = new DatawebForm( this, pOK, pCancel, null, null );
+			datawebForm = new FenviriaForm( this, pOK, pCancel, null, null );
 			PushButton bTrial = new PushButton( "Trial Run" );
 			bTrial.DialogResult = DialogResult.OK;
 			bTrial.Dock = DockStyle.Fill;

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using WelmeRa.Components;
-using MyBox;
 using ImagingShop.Dialogs;
 
 namespace ImagingShop.Forms

@@ -70,7 +70,7 @@ namespace ImagingShop.Forms
         {
             get
             {
-                return this.menuItem.MenuItems[0].MenuItems;
+                return this.miRunScript.MenuItems;
             }
         }
 

@@ -5,11 +5,9 @@ using System.Windows.Forms;
 
 using WelmeRa.Components;
 using WelmeRa.Controls;
-using MyBox;
 using CommandInterface;
 using ImagingShop.Commands;
 using ImagingShop.Controls;
-using ImagingShop.Controls.ImagingThumbnails;
 using ImagingShop.Dialogs;
 
 

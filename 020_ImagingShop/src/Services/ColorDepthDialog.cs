@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Datawebset = WelmeRa.Forms.DatawebForm;
+using Datawebset = WelmeRa.Forms.FenviriaForm;
 
 using ImagingShop.AppInfo;
 

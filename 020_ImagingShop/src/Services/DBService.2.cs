@@ -51,8 +51,8 @@ namespace ImagingShop.Services
 				string filename = FILE_DB_NAME + "." +
 				                                        "1.32".Replace(".","") + FILE_DB_EXTENSION;
 				// Example: with the name and extension above, the file is
-				// <CommonApplicationData>\ImagingShop\ImagingShop.Images.132.db.
-				return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\ImagingShop\\" + filename; 
+				// <LocalApplicationData>\ImagingShop\ImagingShop.Images.132.db, a folder the user can write.
+				return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\ImagingShop\\" + filename; 
 			}
 		}
 		private bool NewDB
@@ -139,11 +139,11 @@ namespace ImagingShop.Services
 				
 				// Create index hints to speed up the queries
 				command.CommandText = "CREATE INDEX IF NOT EXISTS VolumeSerialNumbers "
-										+ "ON Images (" + AppInfo.TagKey.TAG_APP_VOL_SN.ToString() + ")";
+										+ "ON Images (" + AppInfo.TagKey.VolumeSerialNumber.ToString() + ")";
 				command.ExecuteNonQuery();
 				
 				command.CommandText = "CREATE INDEX IF NOT EXISTS DirectoryHashes "
-										+ "ON Images (" + AppInfo.TagKey.TAG_APP_DIR_HASH.ToString() + ")";
+										+ "ON Images (" + AppInfo.TagKey.DirectoryHash.ToString() + ")";
 				command.ExecuteNonQuery();
 				
 				command.Dispose();
@@ -417,15 +417,15 @@ namespace ImagingShop.Services
 			// and INSERT; parameters left over from an earlier statement would otherwise still be
 			// attached.
 			command.Parameters.Clear();
-			AddTextParameter(command, "@volumeSerial", tags.GetTag(AppInfo.TagKey.TAG_APP_VOL_SN).Data.ToString());
-			AddTextParameter(command, "@directoryHash", (string)tags.GetTag(AppInfo.TagKey.TAG_APP_DIR_HASH).Data);
-			AddTextParameter(command, "@fileCreated", (string)tags.GetTag(AppInfo.TagKey.TAG_APP_FILE_CREATED).Data);
-			AddTextParameter(command, "@fileWritten", (string)tags.GetTag(AppInfo.TagKey.TAG_APP_FILE_WRITTEN).Data);
+			AddTextParameter(command, "@volumeSerial", tags.GetTag(AppInfo.TagKey.VolumeSerialNumber).Data.ToString());
+			AddTextParameter(command, "@directoryHash", (string)tags.GetTag(AppInfo.TagKey.DirectoryHash).Data);
+			AddTextParameter(command, "@fileCreated", Convert.ToString(tags.GetTag(AppInfo.TagKey.FileCreationTime).Data));
+			AddTextParameter(command, "@fileWritten", Convert.ToString(tags.GetTag(AppInfo.TagKey.FileWriteTime).Data));
 
-			return "(" + AppInfo.TagKey.TAG_APP_VOL_SN.ToString() + "=@volumeSerial" +
-				" AND " + AppInfo.TagKey.TAG_APP_DIR_HASH.ToString() + "=@directoryHash" +
-				" AND " + AppInfo.TagKey.TAG_APP_FILE_CREATED.ToString() + "=@fileCreated" +
-				" AND " + AppInfo.TagKey.TAG_APP_FILE_WRITTEN.ToString() + "=@fileWritten)";
+			return "(" + AppInfo.TagKey.VolumeSerialNumber.ToString() + "=@volumeSerial" +
+				" AND " + AppInfo.TagKey.DirectoryHash.ToString() + "=@directoryHash" +
+				" AND " + AppInfo.TagKey.FileCreationTime.ToString() + "=@fileCreated" +
+				" AND " + AppInfo.TagKey.FileWriteTime.ToString() + "=@fileWritten)";
 		}
 
 		private void AddTextParameter(SQLiteCommand command, string name, string value)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Data.SQLite;
 using System.IO;
 using AppInfo;
 
@@ -50,7 +49,7 @@ namespace ImagingShop.Services {
         public DBItem[] GetDBItems() {
             DBService dbService = MainClass.DBService;
 
-            ArrayList mcs = dbService.GetMetadata(new TagKey[] {TagKey.PictureDate, TagKey.FileSize}, string.Empty);
+            ArrayList mcs = dbService.GetMetadata(new TagKey[] {TagKey.FileCreationTime, TagKey.FileSize}, string.Empty);
 
             if (mcs == null) return null;
 
@@ -58,7 +57,7 @@ namespace ImagingShop.Services {
 
             for (int i = 0; i < mcs.Count; i++) {
                 MetadataCollection mc = (MetadataCollection) mcs[i];
-                items[i] = new DBItem(Convert.ToInt64(mc.GetTag(TagKey.FileSize).Data), Convert.ToInt64(mc.GetTag(TagKey.PictureDate).Data));
+                items[i] = new DBItem(Convert.ToInt64(mc.GetTag(TagKey.FileSize).Data), Convert.ToInt64(mc.GetTag(TagKey.FileCreationTime).Data));
             }
 
             Array.Sort(items);
@@ -79,7 +78,7 @@ namespace ImagingShop.Services {
 
 			if (dbdata.RemoveOrphans)
 			{
-				mcs = MainClass.DBService.GetMetadata(new TagKey[] {TagKey.ID, TagKey.Hash, TagKey.FilePath, TagKey.FileName, TagKey.FileExtension}, string.Empty);
+				mcs = MainClass.DBService.GetMetadata(new TagKey[] {TagKey.VolumeSerialNumber, TagKey.DirectoryHash, TagKey.FileCreationTime, TagKey.FileWriteTime, TagKey.FilePath, TagKey.FileName, TagKey.FileExtension}, string.Empty);
 				spea.Total = mcs.Count;					
 				for (int i = 0; i < mcs.Count; i++)
 				{
@@ -108,7 +107,7 @@ namespace ImagingShop.Services {
 			{
 				// Selects entries whose picture date, in ticks, is below the earliest date and
 				// deletes them without checking the files.
-				mcs = MainClass.DBService.GetMetadata(new TagKey[] {TagKey.ID, TagKey.Hash, TagKey.FileName, TagKey.FileExtension, TagKey.PictureDate} , TagKey.PictureDate.ToString() + " < " + dbdata.EarliestDate.ToString());
+				mcs = MainClass.DBService.GetMetadata(new TagKey[] {TagKey.VolumeSerialNumber, TagKey.DirectoryHash, TagKey.FileName, TagKey.FileExtension, TagKey.FileCreationTime, TagKey.FileWriteTime} , TagKey.FileCreationTime.ToString() + " < " + dbdata.EarliestDate.ToString());
 				spea.Total = mcs.Count;
 				for (int i = 0; i < mcs.Count; i++)
 				{

@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using ViewerControls;
 using WelmeRa.Controls;
 using WelmeRa.Components;
-using Database;
-using Dataweb.Utilities.XML;
 using AppInfo;
 using CommandInterface;
 

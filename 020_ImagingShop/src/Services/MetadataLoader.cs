@@ -1,12 +1,10 @@
 using System;
 using System.Collections;
-using MetadataGroup;
 using ImagingShop.Controls;
 using System.IO;
 using CommandInterface;
 using System.Windows.Forms;
 using WelmeRa;
-using MessageGroup;
 using ViewerControls;
 
 namespace ImagingShop.Services
@@ -61,7 +59,7 @@ namespace ImagingShop.Services
 									// The key is title plus extension, lowercased, e.g. "Img" +
 									// ".JPG" gives "img.jpg". Duplicate keys keep the first
 									// record.
-									string check= string.Concat( ( ( string ) metadataCollection.GetTag( AppInfo.TagKey.ENIG_TITLE ).Data ).ToLower() , ( ( string ) metadataCollection.GetTag( AppInfo.TagKey.ENIG_EXTENSION ).Data ).ToLower() );
+									string check= string.Concat( ( ( string ) metadataCollection.GetTag( AppInfo.TagKey.FileName ).Data ).ToLower() , ( ( string ) metadataCollection.GetTag( AppInfo.TagKey.FileExtension ).Data ).ToLower() );
 									if( ! oldMetadata.ContainsKey( check ) )
 									{
 										oldMetadata.Add( check , metadataCollection );
@@ -83,7 +81,7 @@ namespace ImagingShop.Services
 											// Metadaten entnehmen.
 											metadataCollection=( MetadataCollection ) oldMetadata[ check ];
 											// Prüfung - hat sich die Datei verändert?
-											long fileAlter= Convert.ToInt64( metadataCollection.GetTag( AppInfo.TagKey.ENIG_MODIFIED_RECORD ).Data );
+											long fileAlter= Convert.ToInt64( metadataCollection.GetTag( AppInfo.TagKey.FileWriteTime ).Data );
 											// The stored write time in ticks decides reuse. Any
 											// difference reloads the metadata from the file.
 											if( fileAlter.Equals( data.AFileInfo[ data.Covered ].LastWriteTime.Ticks ) )
@@ -227,22 +225,22 @@ namespace ImagingShop.Services
 			}
 			
 			// Die Metadata-Befehle.
-			tags.SetTag( AppInfo.TagKey.ENIG_HASH_PATH_DIR , TagDBType.TEXT , hash );
-			tags.SetTag( AppInfo.TagKey.ENIG_HDD_NAME , TagDBType.TEXT , volumeName );
-			tags.SetTag( AppInfo.TagKey.ENIG_HDD_SN , TagDBType.INTEGER , volumeSN );
-			tags.SetTag( AppInfo.TagKey.ENIG_PATH_DIR , TagDBType.TEXT , pathDir );
-			tags.SetTag( AppInfo.TagKey.ENIG_TITLE , TagDBType.TEXT , Path.GetFileNameWithoutExtension( fi.FullName ) );
-			tags.SetTag( AppInfo.TagKey.ENIG_EXTENSION , TagDBType.TEXT , Path.GetExtension( fi.FullName ) );
-			tags.SetTag( AppInfo.TagKey.ENIG_MODIFIED_RECORD , TagDBType.INTEGER , fi.LastWriteTime.Ticks );
-			tags.SetTag( AppInfo.TagKey.ENIG_RAW , TagDBType.TEXT , RawService.IsRaw( fi.FullName ).ToString() );
-			tags.SetTag( AppInfo.TagKey.ENIG_BYTESIZE , TagDBType.INTEGER , fi.Length );
-			tags.SetTag( AppInfo.TagKey.ENIG_FILETYPE , TagDBType.INTEGER , (int) SafeLoader.GetImageFormat( fi.FullName ) );
+			tags.SetTag( AppInfo.TagKey.DirectoryHash , TagDBType.TEXT , hash );
+			tags.SetTag( AppInfo.TagKey.VolumeName , TagDBType.TEXT , volumeName );
+			tags.SetTag( AppInfo.TagKey.VolumeSerialNumber , TagDBType.INTEGER , volumeSN );
+			tags.SetTag( AppInfo.TagKey.FilePath , TagDBType.TEXT , pathDir );
+			tags.SetTag( AppInfo.TagKey.FileName , TagDBType.TEXT , Path.GetFileNameWithoutExtension( fi.FullName ) );
+			tags.SetTag( AppInfo.TagKey.FileExtension , TagDBType.TEXT , Path.GetExtension( fi.FullName ) );
+			tags.SetTag( AppInfo.TagKey.FileWriteTime , TagDBType.INTEGER , fi.LastWriteTime.Ticks );
+			tags.SetTag( AppInfo.TagKey.Raw , TagDBType.TEXT , RawService.IsRaw( fi.FullName ).ToString() );
+			tags.SetTag( AppInfo.TagKey.FileSize , TagDBType.INTEGER , fi.Length );
+			tags.SetTag( AppInfo.TagKey.ImageFormat , TagDBType.INTEGER , (int) SafeLoader.GetImageFormat( fi.FullName ) );
 			// Set after the other tags so the row size counts them.
-			tags.SetTag( AppInfo.TagKey.ENIG_RECORD_LENGTH , TagDBType.INTEGER , MetadataService.GetRowSize( tags ) );
+			tags.SetTag( AppInfo.TagKey.RowSize , TagDBType.INTEGER , MetadataService.GetRowSize( tags ) );
 
 			// Keeps an existing creation time and only fills it when missing.
-			if(! tags.ContainsTag(AppInfo.TagKey.TIME_CREATED)){
-				tags.SetTag( AppInfo.TagKey.TIME_CREATED , TagDBType.INTEGER , fi.CreationTime.Ticks );
+			if(! tags.ContainsTag(AppInfo.TagKey.FileCreationTime)){
+				tags.SetTag( AppInfo.TagKey.FileCreationTime , TagDBType.INTEGER , fi.CreationTime.Ticks );
 			}
 
 		}

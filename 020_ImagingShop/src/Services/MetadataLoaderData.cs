@@ -5,7 +5,6 @@ using ImagingShop.Controls;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
-using MetadataGroup;
 using ImagingShop.Dialogs;
 
 namespace ImagingShop.Services
@@ -245,7 +244,7 @@ namespace ImagingShop.Services
 				this.GetFileInfos( pathsImages );
 
 				// Alte Metadata aus der DB holen.
-				this.oldMetadata= MainClass.DBService.GetMetadata( null , AppInfo.TagKey.ENIG_HDD_SN + "=" + volumeSN.ToString() + " AND " + AppInfo.TagKey.ENIG_HASH_PATH_DIR + "='" + hash + "'" );
+				this.oldMetadata= MainClass.DBService.GetMetadata( null , AppInfo.TagKey.VolumeSerialNumber + "=" + volumeSN.ToString() + " AND " + AppInfo.TagKey.DirectoryHash + "='" + hash + "'" );
 			}
 			catch
 			{
@@ -287,7 +286,7 @@ namespace ImagingShop.Services
 					this.aVolumeSN[i]= volumeSN;
 
 					// Metadata aus der DB beschaffen.
-					ArrayList metadata= MainClass.DBService.GetMetadata( null , AppInfo.TagKey.ENIG_HDD_SN + "=" + volumeSN.ToString() + " AND " + AppInfo.TagKey.ENIG_HASH_PATH_DIR + "='" + this.aHash[i] + "' AND " + AppInfo.TagKey.ENIG_TITLE + "='" + Path.GetFileNameWithoutExtension( pathsImages[i] ).Replace( "'" , "''" ) + "' AND " + AppInfo.TagKey.ENIG_EXTENSION + "='" + Path.GetExtension( pathsImages[i] ).Replace( "'" , "''" ) + "'"   );
+					ArrayList metadata= MainClass.DBService.GetMetadata( null , AppInfo.TagKey.VolumeSerialNumber + "=" + volumeSN.ToString() + " AND " + AppInfo.TagKey.DirectoryHash + "='" + this.aHash[i] + "' AND " + AppInfo.TagKey.FileName + "='" + Path.GetFileNameWithoutExtension( pathsImages[i] ).Replace( "'" , "''" ) + "' AND " + AppInfo.TagKey.FileExtension + "='" + Path.GetExtension( pathsImages[i] ).Replace( "'" , "''" ) + "'"   );
 					if( metadata != null )
 					{
 						this.oldMetadata.AddRange( metadata );

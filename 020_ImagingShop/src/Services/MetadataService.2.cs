@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using ViewerControls;
 using WelmeRa.Controls;
 using WelmeRa.Components;
-using Database;
-using Dataweb.Utilities.XML;
 using AppInfo;
 using CommandInterface;
 
@@ -39,6 +37,32 @@ namespace ImagingShop.Services
 		Add,
 		Delete,
 		Update
+	}
+
+	/// <summary>
+	/// Types of the GDI+ property items (PropertyItem.Type).
+	/// </summary>
+	public enum TagType : short
+	{
+		Byte = 1,
+		Ascii = 2,
+		Short = 3,
+		Long = 4,
+		Rational = 5,
+		Undefined = 7,
+		SLong = 9,
+		SRational = 10
+	}
+
+	/// <summary>
+	/// Storage classes of the photo database; the names are the SQL column types.
+	/// </summary>
+	public enum TagDBType
+	{
+		INTEGER,
+		REAL,
+		TEXT,
+		BLOB
 	}
 
 	#endregion

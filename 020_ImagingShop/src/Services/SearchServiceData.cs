@@ -249,7 +249,7 @@ namespace ImagingShop.Services
 					{
 						// The filename check is a substring test, so "cat" matches "concatenate".
 						// The FILE_NAME tag is assumed to be present and to hold a string.
-						int index = ((string)metadata.GetTag(AppInfo.TagKey.FILE_NAME).Data).IndexOf(filename);
+						int index = ((string)metadata.GetTag(AppInfo.TagKey.FileName).Data).IndexOf(filename);
 						if (index.Equals(-1))
 						{
 							return false;
@@ -257,7 +257,7 @@ namespace ImagingShop.Services
 					}
 					else
 					{
-						int index = ((string)metadata.GetTag(AppInfo.TagKey.FILE_NAME).Data).ToLower().IndexOf(filename);
+						int index = ((string)metadata.GetTag(AppInfo.TagKey.FileName).Data).ToLower().IndexOf(filename);
 						if (index.Equals(-1))
 						{
 							return false;
@@ -269,7 +269,7 @@ namespace ImagingShop.Services
 				{
 					if (extensionCase)
 					{
-						int index = ((string)metadata.GetTag(AppInfo.TagKey.FILE_EXTENSION).Data).IndexOf(extension);
+						int index = ((string)metadata.GetTag(AppInfo.TagKey.FileExtension).Data).IndexOf(extension);
 						if (index.Equals(-1))
 						{
 							return false;
@@ -277,7 +277,7 @@ namespace ImagingShop.Services
 					}
 					else
 					{
-						int index = ((string)metadata.GetTag(AppInfo.TagKey.FILE_EXTENSION).Data).ToLower().IndexOf(extension);
+						int index = ((string)metadata.GetTag(AppInfo.TagKey.FileExtension).Data).ToLower().IndexOf(extension);
 						if (index.Equals(-1))
 						{
 							return false;
@@ -329,24 +329,24 @@ namespace ImagingShop.Services
 			{
 				if (cmpTitle)
 				{
-					if ( !metadata.ContainsTag(AppInfo.TagKey.TITLE) ||	
-						 !CompareStrings((string)metadata.GetTag(AppInfo.TagKey.TITLE).Data, title, titleCase) )
+					if ( !metadata.ContainsTag(AppInfo.TagKey.XPTitle) ||	
+						 !CompareStrings((string)metadata.GetTag(AppInfo.TagKey.XPTitle).Data, title, titleCase) )
 					{
 						return false;
 					}
 				}
 				if (cmpSubject)
 				{
-					if ( !metadata.ContainsTag(AppInfo.TagKey.SUBJECT) ||	
-						 !CompareStrings((string)metadata.GetTag(AppInfo.TagKey.SUBJECT).Data, subject, subjectCase) )
+					if ( !metadata.ContainsTag(AppInfo.TagKey.XPSubject) ||	
+						 !CompareStrings((string)metadata.GetTag(AppInfo.TagKey.XPSubject).Data, subject, subjectCase) )
 					{
 						return false;
 					}
 				}
 				if (cmpAuthor)
 				{
-					if ( !metadata.ContainsTag(AppInfo.TagKey.AUTHOR) ||	
-						 !CompareStrings((string)metadata.GetTag(AppInfo.TagKey.AUTHOR).Data, author, authorCase) )
+					if ( !metadata.ContainsTag(AppInfo.TagKey.XPAuthor) ||	
+						 !CompareStrings((string)metadata.GetTag(AppInfo.TagKey.XPAuthor).Data, author, authorCase) )
 					{
 						return false;
 					}
@@ -356,9 +356,9 @@ namespace ImagingShop.Services
 					// When the file has no KEYWORDS tag, only the NO mode matches. When the tag is
 					// present but empty, ParseKeywords returns an empty array, so AND and OR fail
 					// and NOT passes.
-					if (metadata.ContainsTag(AppInfo.TagKey.KEYWORDS))
+					if (metadata.ContainsTag(AppInfo.TagKey.XPKeywords))
 					{
-						string[] fileKeywords = ParseKeywords((string)metadata.GetTag(AppInfo.TagKey.KEYWORDS).Data);
+						string[] fileKeywords = ParseKeywords((string)metadata.GetTag(AppInfo.TagKey.XPKeywords).Data);
 						switch (keywordCmpType)
 						{
 							// AND requires every query keyword to be in the file. An empty query
@@ -423,8 +423,8 @@ namespace ImagingShop.Services
 				}
 				if (cmpComment)
 				{
-					if ( !metadata.ContainsTag(AppInfo.TagKey.COMMENT) ||	
-						 !CompareStrings((string)metadata.GetTag(AppInfo.TagKey.COMMENT).Data, comment, commentCase) )
+					if ( !metadata.ContainsTag(AppInfo.TagKey.XPComment) ||	
+						 !CompareStrings((string)metadata.GetTag(AppInfo.TagKey.XPComment).Data, comment, commentCase) )
 					{
 						return false;
 					}
@@ -438,32 +438,32 @@ namespace ImagingShop.Services
 				{
 					// File values and table values are compared as plain doubles. With Equal, only
 					// an exact binary match passes.
-					if ( !metadata.ContainsTag(AppInfo.TagKey.MAX_APERTURE) ||	
-						 !CompareNumbers((double)metadata.GetTag(AppInfo.TagKey.MAX_APERTURE).Data, lensApertureValues[lensAperture], lensApertureType) )
+					if ( !metadata.ContainsTag(AppInfo.TagKey.MaxApertureValue) ||	
+						 !CompareNumbers((double)metadata.GetTag(AppInfo.TagKey.MaxApertureValue).Data, lensApertureValues[lensAperture], lensApertureType) )
 					{
 						return false;
 					}
 				}
 				if (cmpExposureTime)
 				{
-					if ( !metadata.ContainsTag(AppInfo.TagKey.EXPOSURE_TIME) ||	
-						 !CompareNumbers((double)metadata.GetTag(AppInfo.TagKey.EXPOSURE_TIME).Data, exposureTimeValues[exposureTime], exposureTimeType) )
+					if ( !metadata.ContainsTag(AppInfo.TagKey.ExposureTime) ||	
+						 !CompareNumbers((double)metadata.GetTag(AppInfo.TagKey.ExposureTime).Data, exposureTimeValues[exposureTime], exposureTimeType) )
 					{
 						return false;
 					}
 				}
 				if (cmpISO)
 				{
-					if ( !metadata.ContainsTag(AppInfo.TagKey.ISO_SPEED_RATINGS) ||	
-						!CompareNumbers(System.Convert.ToDouble(metadata.GetTag(AppInfo.TagKey.ISO_SPEED_RATINGS).Data), isoValues[iso], isoType) )
+					if ( !metadata.ContainsTag(AppInfo.TagKey.ISOSpeedRatings) ||	
+						!CompareNumbers(System.Convert.ToDouble(metadata.GetTag(AppInfo.TagKey.ISOSpeedRatings).Data), isoValues[iso], isoType) )
 					{
 						return false;
 					}
 				}
 				if (cmpExposureBias)
 				{
-					if ( !metadata.ContainsTag(AppInfo.TagKey.EXPOSURE_BIAS_VALUE) ||	
-						 !CompareNumbers((double)metadata.GetTag(AppInfo.TagKey.EXPOSURE_BIAS_VALUE).Data, exposureBiasValues[exposureBias], exposureBiasType) )
+					if ( !metadata.ContainsTag(AppInfo.TagKey.ExposureBiasValue) ||	
+						 !CompareNumbers((double)metadata.GetTag(AppInfo.TagKey.ExposureBiasValue).Data, exposureBiasValues[exposureBias], exposureBiasType) )
 					{
 						return false;
 					}
@@ -472,8 +472,8 @@ namespace ImagingShop.Services
 				{
 					// The flash value must be exactly equal to the enum's integer value. No bits
 					// are masked out.
-					if ( !metadata.ContainsTag(AppInfo.TagKey.FLASH) ||	
-						 !( ((int)flash).Equals(System.Convert.ToInt32(metadata.GetTag(AppInfo.TagKey.FLASH).Data)) ) )
+					if ( !metadata.ContainsTag(AppInfo.TagKey.Flash) ||	
+						 !( ((int)flash).Equals(System.Convert.ToInt32(metadata.GetTag(AppInfo.TagKey.Flash).Data)) ) )
 					{
 						return false;
 					}

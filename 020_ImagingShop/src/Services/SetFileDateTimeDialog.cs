@@ -21,7 +21,7 @@ namespace ImagingShop.Services {
     /// </summary>
     private System.ComponentModel.Container components = null;
 
-    private DatawebForm datawebForm;
+    private FenviriaForm datawebForm;
 
     public bool SetCreationDateTime {
       get { return chbCreationDateTime.Checked; }
@@ -34,7 +34,7 @@ namespace ImagingShop.Services {
     public SetFileDateTimeDialog() {
       InitializeComponent();
 
-      datawebForm = new DatawebForm(this, pOK, pCancel, null, null);
+      datawebForm = new FenviriaForm(this, pOK, pCancel, null, null);
 
       // Each box reads false when no value is stored yet.
       bool bSetCreationDateTime = (bool)MainClass.Settings.GetItemValue(this.Name, "SetCreationDateTime", typeof(bool), false);

@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using ViewerControls;
 using WelmeRa.Controls;
 using WelmeRa.Components;
-using Database;
-using Dataweb.Utilities.XML;
 using AppInfo;
 using CommandInterface;
 

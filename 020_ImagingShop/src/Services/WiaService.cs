@@ -63,7 +63,7 @@ namespace ImagingShop.Services {
 				}
 				// The collection entry is wrapped as an ItemClass so Transfer can be called; the
 				// wrapper is released on its own in the finally block.
-				item=(System.Runtime.InteropServices.Marshal.CreateWrapperOfType(col[0],typeof(WIALib.ItemClass)) as WIALib.ItemClass);
+				item=Marshal.IsComObject(col[0]) ? (System.Runtime.InteropServices.Marshal.CreateWrapperOfType(col[0],typeof(WIALib.ItemClass)) as WIALib.ItemClass) : (col[0] as WIALib.ItemClass);
 				if(!Directory.Exists(MainClass.TempDirectory)) Directory.CreateDirectory(MainClass.TempDirectory);
 				string inname=MainClass.Language.Translate("image",CLASS_NAME);
 				int cnt=0;
@@ -80,14 +80,14 @@ namespace ImagingShop.Services {
 				}
 				item.Transfer(tmpwiapath,false);
 				foreach(object wiaitem in col) {
-					Marshal.ReleaseComObject(wiaitem);
+					if(Marshal.IsComObject(wiaitem)) Marshal.ReleaseComObject(wiaitem);
 				}
 			} catch(Exception ex) {
 				MainClass.Msg.Show(this,MainClass.Language.Translate("Acquire failed.",CLASS_NAME),ex);
 				return false;
 			} finally {
-				if(col!=null) Marshal.ReleaseComObject(col);
-				if(item!=null) Marshal.ReleaseComObject(item);
+				if(col!=null && Marshal.IsComObject(col)) Marshal.ReleaseComObject(col);
+				if(item!=null && Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
 				if(parentCtrl!=null) parentCtrl.Cursor=Cursors.Default;
 			}
 			try {
@@ -140,15 +140,15 @@ namespace ImagingShop.Services {
 				MainClass.Msg.Show(this,"Device selection failed.",ex);
 				return false;
 			} finally {
-				if(col!=null) Marshal.ReleaseComObject(col);
+				if(col!=null && Marshal.IsComObject(col)) Marshal.ReleaseComObject(col);
 			}
 			return true;
 		}
 		public void Dispose() {
-			if(wiaManager!=null) {
+			if(wiaManager!=null && Marshal.IsComObject(wiaManager)) {
 				Marshal.ReleaseComObject(wiaManager);
 			}
-			if(wiaRoot!=null) {
+			if(wiaRoot!=null && Marshal.IsComObject(wiaRoot)) {
 				Marshal.ReleaseComObject(wiaRoot);
 			}
 		}

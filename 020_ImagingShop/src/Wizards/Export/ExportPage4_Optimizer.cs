@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using ImagingShop.Controls;
-using ImagingShop.Pages;
 using ImagingShop.Services;
 
 namespace ImagingShop.Wizards.Export

@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using CommandInterface;
+using CommandInterface.Commands;
+using ImagingShop.Commands;
+using Xunit;
+
+// Issue 9: the built-in image commands run as the program runs them, through ImageProcessor
+// (single input with the selection, multi input, multi output, scripts), and the undo history.
+public class CommandsTests
+{
+	static Bitmap Make(int w, int h, Func<int, int, Color> color)
+	{
+		Bitmap b = new Bitmap(w, h);
+		for (int y = 0; y < h; y++)
+			for (int x = 0; x < w; x++)
+				b.SetPixel(x, y, color(x, y));
+		return b;
+	}
+
+	static Bitmap[] Process(ICommand cmd, params Bitmap[] input)
+	{
+		ImageProcessorData data = new ImageProcessorData(cmd, input);
+		ImageProcessor processor = new ImageProcessor();
+		bool ok = false;
+		processor.Finished += (o, e) => ok = e.OK;
+		processor.Start(data);
+		Assert.True(ok);
+		return data.Bitmaps;
+	}
+
+	static Color Colorful(int x, int y)
+	{
+		return Color.FromArgb(255, 40 * x + 10, 30 * y + 20, 200 - 20 * x);
+	}
+
+	static SelectionInfo Rectangle(int x1, int y1, int x2, int y2)
+	{
+		return new SelectionInfo("RectangleSelection", x1 + "," + y1 + "," + x2 + "," + y1 + "," + x1 + "," + y2 + "," + x2 + "," + y2, 0, 0, false);
+	}
+
+	[Fact]
+	public void NegativeInvertsOnlyTheSelection()
+	{
+		NegativeImageCommand cmd = new NegativeImageCommand();
+		cmd.SelectionInfo = Rectangle(1, 1, 2, 2);
+		Bitmap b = Process(cmd, Make(4, 4, Colorful))[0];
+		Color inside = b.GetPixel(1, 2), outside = b.GetPixel(3, 0);
+		Assert.Equal(Color.FromArgb(255, 255 - 50, 255 - 80, 255 - 180), inside);
+		Assert.Equal(Colorful(3, 0), outside);
+	}
+
+	[Fact]
+	public void GreyscaleEqualisesChannels()
+	{
+		Bitmap b = Process(new GreyscaleImageCommand(), Make(3, 3, Colorful))[0];
+		for (int y = 0; y < 3; y++)
+			for (int x = 0; x < 3; x++)
+			{
+				Color c = b.GetPixel(x, y);
+				Assert.True(c.R == c.G && c.G == c.B);
+			}
+		Color src = Colorful(2, 1);
+		Assert.Equal((299 * src.R + 587 * src.G + 114 * src.B) / 1000, b.GetPixel(2, 1).R);
+	}
+
+	[Fact]
+	public void ResizeGivesTheSizeAsked()
+	{
+		ResizeImageCommand cmd = new ResizeImageCommand();
+		cmd.Width = 7;
+		cmd.Height = 3;
+		Assert.Equal(new Size(7, 3), Process(cmd, Make(10, 10, Colorful))[0].Size);
+	}
+
+	[Fact]
+	public void AddBordersNeedsBothSidesPositive()
+	{
+		ResizeImageCommand cmd = new ResizeImageCommand(true);
+		cmd.Left = -20;
+		cmd.Right = 5;
+		Assert.Equal(new Size(10, 10), Process(cmd, Make(10, 10, Colorful))[0].Size);
+	}
+
+	[Fact]
+	public void CropBySelectionKeepsTheBox()
+	{
+		CropImageCommand cmd = new CropImageCommand(false);
+		cmd.SelectionInfo = Rectangle(1, 2, 3, 4);
+		Bitmap b = Process(cmd, Make(6, 6, Colorful))[0];
+		Assert.Equal(new Size(3, 3), b.Size);
+		Assert.Equal(Colorful(1, 2), b.GetPixel(0, 0));
+	}
+
+	[Fact]
+	public void Rotate90SwapsTheSize()
+	{
+		RotateFlipImageCommand cmd = new RotateFlipImageCommand(ImagingShop.MainClass.Language, RotateFlipType.Rotate90FlipNone, true);
+		Bitmap b = Process(cmd, Make(5, 3, Colorful))[0];
+		Assert.Equal(new Size(3, 5), b.Size);
+		Assert.Equal(Colorful(0, 2), b.GetPixel(0, 0));
+	}
+
+	[Fact]
+	public void LevelsAndCurvesMapKnownValues()
+	{
+		LevelsImageCommand levels = new LevelsImageCommand();
+		levels.RgbIn2 = 127;
+		Bitmap b = Process(levels, Make(1, 1, (x, y) => Color.FromArgb(255, 127, 0, 64)))[0];
+		Assert.Equal(Color.FromArgb(255, 255, 0, 128), b.GetPixel(0, 0));
+
+		CurvesImageCommand curves = new CurvesImageCommand();
+		curves.AptRgb = new Point[] {new Point(0, 255), new Point(255, 0)};
+		b = Process(curves, Make(1, 1, (x, y) => Color.FromArgb(255, 0, 255, 255)))[0];
+		Assert.Equal(Color.FromArgb(255, 255, 0, 0), b.GetPixel(0, 0));
+	}
+
+	[Fact]
+	public void SplitThenCombineGivesTheImageBack()
+	{
+		Bitmap src = Make(4, 3, Colorful);
+		Bitmap[] channels = Process(new SplitChannelImageCommand(ColorSpace.RGB), (Bitmap)src.Clone());
+		Assert.Equal(3, channels.Length);
+		Bitmap b = Process(new CombineChannelImageCommand(ColorSpace.RGB), channels)[0];
+		for (int y = 0; y < 3; y++)
+			for (int x = 0; x < 4; x++)
+				Assert.Equal(src.GetPixel(x, y), b.GetPixel(x, y));
+	}
+
+	[Theory]
+	[InlineData(QuantizationMethod.Octree)]
+	[InlineData(QuantizationMethod.MedianCut)]
+	public void QuantizeLeavesAtMostNColours(QuantizationMethod method)
+	{
+		IndexedImageCommand cmd = new IndexedImageCommand();
+		cmd.Colors = 4;
+		cmd.Quantization = method;
+		cmd.Dithering = DitheringMethod.NearestNeighbor;
+		cmd.PaletteMode = PaletteDetermination.Determine;
+		Bitmap b = Process(cmd, Make(16, 16, (x, y) => Color.FromArgb(255, x * 16, y * 16, (x * y) % 256)))[0];
+		HashSet<Color> colours = new HashSet<Color>();
+		for (int y = 0; y < 16; y++)
+			for (int x = 0; x < 16; x++)
+				colours.Add(b.GetPixel(x, y));
+		Assert.InRange(colours.Count, 2, 4);
+	}
+
+	[Fact]
+	public void ScriptSavedAndLoadedRunsTheSameSteps()
+	{
+		AdjustRGBImageCommand rgb = new AdjustRGBImageCommand();
+		rgb.R = 20;
+		ScriptCommand script = new ScriptCommand(new ICommand[] {new NegativeImageCommand(), rgb});
+		script.Name = "Test";
+		script.Category = "Tests";
+		string path = Path.Combine(Path.GetTempPath(), "CommandsTests.script.xml");
+		script.Save(path);
+
+		ScriptCommand loaded = new ScriptCommand();
+		loaded.Load(path);
+		File.Delete(path);
+		Assert.Equal("Tests", loaded.Category);
+		Assert.Equal(2, loaded.Commands.Length);
+
+		Bitmap b = Process(loaded, Make(2, 2, (x, y) => Color.FromArgb(255, 100, 50, 0)))[0];
+		Assert.Equal(Color.FromArgb(255, 175, 205, 255), b.GetPixel(1, 1));
+	}
+
+	sealed class CounterPerformer : ICommandPerformer
+	{
+		public int Value;
+		public event CommandPerformedDelegate CommandPerformed { add { } remove { } }
+		public bool DoCommand(ICommand cmd, bool update) { Value += ((ImageInfoCommand)cmd).Type == ImageInfoCommandType.Histogram ? 1 : 10; return true; }
+		public void UndoCommand(ICommand cmd) { Value -= ((ImageInfoCommand)cmd).Type == ImageInfoCommandType.Histogram ? 1 : 10; }
+	}
+
+	[Fact]
+	public void UndoThenRedoOfACommand()
+	{
+		CounterPerformer performer = new CounterPerformer();
+		UndoRedoPerformer history = new UndoRedoPerformer();
+		history.Do(new ImageInfoCommand(performer, ImageInfoCommandType.Histogram), true, true, true);
+		history.Do(new ImageInfoCommand(performer, ImageInfoCommandType.Exposure), true, true, true);
+		Assert.Equal(11, performer.Value);
+
+		history.Undo(true);
+		Assert.Equal(1, performer.Value);
+		Assert.True(history.CanRedo);
+		history.Redo();
+		Assert.Equal(11, performer.Value);
+		Assert.False(history.CanRedo);
+		Assert.Equal(ImageInfoCommandType.Exposure, ((ImageInfoCommand)history.FirstUndoCommand).Type);
+	}
+
+	[Fact]
+	public void HistogramCountsLevels()
+	{
+		HistogramCounterData data = new HistogramCounterData(Make(2, 2, (x, y) => x == 0 ? Color.Black : Color.FromArgb(255, 200, 0, 0)), 1);
+		new HistogramCounter().Start(data);
+		Assert.Equal(4, data.Pixels);
+		Assert.Equal(2, data.Histogram[(int)HistogramType.Red, 200]);
+		Assert.Equal(2, data.Histogram[(int)HistogramType.Red, 0]);
+	}
+}
