@@ -180,7 +180,7 @@ namespace Bokeh
             int[,,] bokeh = new int[4, bitmap.Width, bitmap.Height];
 
             Rectangle lockRect = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
-            BitmapData bitmapData = bitmap.LockBits(lockRect, ImageLockMode.ReadOnly, PixelFormat.Format32bppPArgb);
+            BitmapData bitmapData = bitmap.LockBits(lockRect, ImageLockMode.ReadWrite, PixelFormat.Format32bppPArgb);
 
             // Row padding in bytes, skipped at each row end because Stride can exceed Width*4.
             int off1 = bitmapData.Stride - bitmapData.Width * 4;

@@ -178,11 +178,11 @@ namespace CommandInterface
 					}
 					else if (type.Equals(typeof(float)))
 					{
-						return float.Parse(itemValue.ToString());
+						return float.Parse(itemValue.ToString(), System.Globalization.CultureInfo.InvariantCulture);
 					}
 					else if (type.Equals(typeof(double)))
 					{
-						return double.Parse(itemValue.ToString());
+						return double.Parse(itemValue.ToString(), System.Globalization.CultureInfo.InvariantCulture);
 					}
 					else if (type.Equals(typeof(long)))
 					{
@@ -249,7 +249,8 @@ namespace CommandInterface
 			}
 			else
 			{
-				value = itemValue.ToString();
+				// Numbers are stored in the invariant culture, as GetItemValue reads them.
+				value = Convert.ToString(itemValue, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			// An existing key is overwritten, so each key holds only one value.
 			if (settings.ContainsKey(itemKey))

@@ -135,7 +135,7 @@ namespace Inpaint
 		
 		#region Constructors (3) 
 
-		public InpaintCommand(Language language, ushort radius, ushort iterations, bool byColor, Color color, ushort tolerance, ushort border) : base(language, SelectionSupport.Rectangle) 
+		public InpaintCommand(Language language, ushort radius, ushort iterations, bool byColor, Color color, ushort tolerance, ushort border) : base(language, SelectionSupport.Required) 
 		{
 			Radius = radius;
 			Iterations = iterations;
@@ -148,7 +148,7 @@ namespace Inpaint
 		/// <summary>
 		/// Starts from the default preset, which SetValue applies through the clamping setters.
 		/// </summary>
-		public InpaintCommand(Language language) : base(language, SelectionSupport.Rectangle) 
+		public InpaintCommand(Language language) : base(language, SelectionSupport.Required) 
 		{
 			SetPreset(DefaultPreset);
 		}

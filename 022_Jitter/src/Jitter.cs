@@ -196,7 +196,7 @@ namespace Jitter
         /// <param name="language">Language for message.</param>
         /// <param name="offset">Maximum offset.</param>
 		public JitterCommand(Language language, ushort offset)
-			: base(language, SelectionSupport.Rectangle)
+			: base(language, SelectionSupport.Optional)
 		{
 			this.offset = offset;
 		}
@@ -206,7 +206,7 @@ namespace Jitter
 		/// </summary>
 		/// <param name="language">Language for message.</param>
 		public JitterCommand(Language language)
-			: base(language, SelectionSupport.Rectangle)
+			: base(language, SelectionSupport.Optional)
 		{
 			// The default preset sets the offset to 5 through SetValue.
 			SetPreset(DefaultPreset);

@@ -15,7 +15,7 @@ namespace Pixelate
     /// This key is passed to Translate when looking up the progress message, so it must match the
     /// section used in the language files.
     /// </summary>
-    private const string CLASS_NAME = "GrainJob";
+    private const string CLASS_NAME = "PixelateJob";
     Language language;
 
     /// <summary>

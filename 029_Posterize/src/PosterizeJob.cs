@@ -36,12 +36,12 @@ namespace Posterize
 			Rectangle rectAll = new Rectangle(0,0,bitmap.Width,bitmap.Height);
 			// The whole bitmap is locked as 32-bit premultiplied ARGB, so every pixel is four
 			// bytes in blue, green, red, alpha order.
-			BitmapData bitmapData = bitmap.LockBits(rectAll, ImageLockMode.WriteOnly, PixelFormat.Format32bppPArgb);
+			BitmapData bitmapData = bitmap.LockBits(rectAll, ImageLockMode.ReadWrite, PixelFormat.Format32bppPArgb);
 			
 			try
 			{
-				// Padding bytes at the end of each row, skipped after each row of the area.
-				int offset = bitmapData.Stride - bitmapData.Width * 4;
+				// Bytes from the end of the area's row to its start on the next row.
+				int offset = bitmapData.Stride - boundingBox.Width * 4;
 
 				// Update state.
 				spea.Covered = 0;
@@ -62,7 +62,7 @@ namespace Posterize
 					lookupTable[i] = (byte)(i - i % step);
 
 				// Posterize the specified region.
-				byte* pBitmapData = (byte*)(void*)bitmapData.Scan0;
+				byte* pBitmapData = (byte*)(void*)bitmapData.Scan0 + boundingBox.Y * bitmapData.Stride + boundingBox.X * 4;
 				
 				// The stop check and progress fire on the first pixel, because Covered starts at
 				// 0, and then every tenth of the area.

@@ -79,7 +79,7 @@ namespace UnsharpMask {
             Rectangle r = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
 
             BitmapData dataBlurred = blurred.LockBits(r, ImageLockMode.ReadOnly, PixelFormat.Format32bppPArgb);
-            BitmapData dataBitmap = bitmap.LockBits(r, ImageLockMode.WriteOnly, PixelFormat.Format32bppPArgb);
+            BitmapData dataBitmap = bitmap.LockBits(r, ImageLockMode.ReadWrite, PixelFormat.Format32bppPArgb);
 
             // Both bitmaps share size and format, so one padding value serves both rows.
             int offset = dataBlurred.Stride - dataBlurred.Width * 4;

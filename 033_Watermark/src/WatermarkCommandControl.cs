@@ -30,6 +30,8 @@ namespace Watermark
 			this.cmd = cmdImage;
 			this.cmdImage = cmdImage;
 			this.language = language;
+			// The preview dialog takes its caption from the control.
+			this.Text = cmdImage.Text;
 		}
 
 		#endregion // Constructors

@@ -33,7 +33,7 @@ public class CommandsTests
 
 	static Color Colorful(int x, int y)
 	{
-		return Color.FromArgb(255, 40 * x + 10, 30 * y + 20, 200 - 20 * x);
+		return Color.FromArgb(255, (40 * x + 10) % 256, (30 * y + 20) % 256, (200 + 236 * x) % 256);
 	}
 
 	static SelectionInfo Rectangle(int x1, int y1, int x2, int y2)
@@ -64,6 +64,51 @@ public class CommandsTests
 			}
 		Color src = Colorful(2, 1);
 		Assert.Equal((299 * src.R + 587 * src.G + 114 * src.B) / 1000, b.GetPixel(2, 1).R);
+	}
+
+	[Fact]
+	public void HslWithoutSaturationGivesGrey()
+	{
+		AdjustHSLImageCommand cmd = new AdjustHSLImageCommand();
+		cmd.S = -100;
+		Color c = Process(cmd, Make(2, 2, (x, y) => Color.FromArgb(255, 200, 40, 90)))[0].GetPixel(1, 1);
+		Assert.InRange(Math.Abs(c.R - c.G) + Math.Abs(c.G - c.B), 0, 2);
+		Assert.InRange(c.R, 90, 100);
+	}
+
+	[Fact]
+	public void ThumbnailFitsTheBoxOnTheBackground()
+	{
+		ThumbnailImageCommand cmd = new ThumbnailImageCommand();
+		cmd.FixedHeight = true;
+		cmd.Width = 8;
+		cmd.Height = 8;
+		cmd.Background = Color.Blue;
+		Bitmap b = Process(cmd, Make(16, 8, (x, y) => Color.Red))[0];
+		Assert.Equal(new Size(8, 8), b.Size);
+		Assert.Equal(Color.FromArgb(255, 0, 0, 255), b.GetPixel(4, 0));
+		Assert.Equal(Color.FromArgb(255, 255, 0, 0), b.GetPixel(4, 4));
+	}
+
+	[Fact]
+	public void BrightnessAndContrastMoveLevels()
+	{
+		AdjustBrightnessContrastImageCommand cmd = new AdjustBrightnessContrastImageCommand();
+		cmd.Brightness = 20;
+		cmd.Contrast = -100;
+		Assert.Equal(Color.FromArgb(255, 128, 128, 128), Process(cmd, Make(1, 1, (x, y) => Color.FromArgb(255, 10, 120, 250)))[0].GetPixel(0, 0));
+		cmd.Contrast = 0;
+		Assert.Equal(Color.FromArgb(255, 61, 171, 255), Process(cmd, Make(1, 1, (x, y) => Color.FromArgb(255, 10, 120, 250)))[0].GetPixel(0, 0));
+	}
+
+	[Fact]
+	public void ExposureFindsClippedPixels()
+	{
+		ExposureCounterData data = new ExposureCounterData(Make(3, 1, (x, y) => x == 0 ? Color.Black : x == 1 ? Color.White : Color.Gray));
+		new ExposureCounter().Start(data);
+		Assert.Equal(1, data.UnderexposedPixels);
+		Assert.Equal(1, data.OverexposedPixels);
+		Assert.Equal(Color.FromArgb(255, 255, 0, 0), data.Picture.Bitmap.GetPixel(1, 0));
 	}
 
 	[Fact]

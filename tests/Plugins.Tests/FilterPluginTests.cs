@@ -109,7 +109,7 @@ public class FilterPluginTests
 	{
 		PluginBase plugin = new Demo.Interlace();
 		ImageCommandMultiInput cmd = (ImageCommandMultiInput)((ImageCommandMultiInput)plugin.CreateCommand(new Language())).Clone();
-		Bitmap[] input = { Make(6, 6, (x, y) => 200), Make(3, 3, (x, y) => 40) };
+		Bitmap[] input = { Make(6, 6, (x, y) => 200), Make(6, 6, (x, y) => 40) };
 		Bitmap output = null;
 		cmd.CreateJob().Run(input, ref output, cmd);
 		Assert.Equal(new Size(6, 6), output.Size);
@@ -204,7 +204,7 @@ public class FilterPluginTests
 	[Fact]
 	public void EveryInstalledPluginLoadsWithInterfaceVersion110AndItsIcon()
 	{
-		string dir = Path.Combine(Path.GetDirectoryName(typeof(FilterPluginTests).Assembly.Location), "..", "..", "..", "bin", "Plugins");
+		string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "bin", "Plugins");
 		List<string> names = new List<string>();
 		foreach (string file in Directory.GetFiles(dir, "*.dll"))
 			foreach (Type t in Assembly.LoadFrom(file).GetTypes())

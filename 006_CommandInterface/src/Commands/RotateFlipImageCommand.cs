@@ -109,7 +109,7 @@ namespace CommandInterface.Commands
 			{
 				return new Preset(
 					new string[] {"angle", "color", "keepOriginalSize", "crop", "interpolation"},
-					new string[] {this.angle.ToString(), new ColorSpaceConverter().ColorToHex(colBackground), this.keepOriginalSize.ToString(), this.crop.ToString(), Convert.ToString((int) interpolation)});
+					new string[] {this.angle.ToString(System.Globalization.CultureInfo.InvariantCulture), new ColorSpaceConverter().ColorToHex(colBackground), this.keepOriginalSize.ToString(), this.crop.ToString(), Convert.ToString((int) interpolation)});
 			}
 		}
 		protected override bool RememberLastUsedPreset
@@ -229,9 +229,8 @@ namespace CommandInterface.Commands
 			{
 				case "angle":
 					// Writes the field directly, so the -180..180 limit in Angle is skipped.
-					// float.Parse uses the current culture, the same one ToString used when
-					// writing the preset.
-					angle		= float.Parse(val); break;
+					// Presets and scripts hold numbers in the invariant culture.
+					angle		= float.Parse(val, System.Globalization.CultureInfo.InvariantCulture); break;
 				case "color":
 					colBackground	= new ColorSpaceConverter().HexToColor(val); break;
 				case "keepOriginalSize":

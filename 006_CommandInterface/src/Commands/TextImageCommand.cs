@@ -146,9 +146,9 @@ namespace CommandInterface.Commands
 						TextImageCommand.DEFAULT_OPACITY.ToString(),
 					TextImageCommand.DEFAULT_USE_PEN.ToString(),
 					TextImageCommand.DEFAULT_BRUSH.ToString(), TextImageCommand.DEFAULT_PEN.ToString(),
-					TextImageCommand.DEFAULT_PEN_SIZE.ToString(), TextImageCommand.DEFAULT_PEN_DASH_CAP.ToString(),
+					TextImageCommand.DEFAULT_PEN_SIZE.ToString(System.Globalization.CultureInfo.InvariantCulture), TextImageCommand.DEFAULT_PEN_DASH_CAP.ToString(),
 					TextImageCommand.DEFAULT_ANTIALIASING.ToString(),
-					this.positionX.ToString(), this.positionY.ToString(), TextImageCommand.DEFAULT_ANGLE.ToString()
+					this.positionX.ToString(), this.positionY.ToString(), TextImageCommand.DEFAULT_ANGLE.ToString(System.Globalization.CultureInfo.InvariantCulture)
 						});
 			}
 		}
@@ -178,9 +178,9 @@ namespace CommandInterface.Commands
 						this.opacity.ToString(),
 					this.usePen.ToString(),
 					this.brush.ToString(), this.pen.ToString(),
-					this.penSize.ToString(), this.penDashCap.ToString(),
+					this.penSize.ToString(System.Globalization.CultureInfo.InvariantCulture), this.penDashCap.ToString(),
 					this.antialiasing.ToString(),
-					this.positionX.ToString(), this.positionY.ToString(), this.angle.ToString()
+					this.positionX.ToString(), this.positionY.ToString(), this.angle.ToString(System.Globalization.CultureInfo.InvariantCulture)
 						});
 			}
 		}
@@ -480,7 +480,7 @@ namespace CommandInterface.Commands
 					this.Pen = ushort.Parse(val);
 					break;
 				case "penSize":
-					this.PenSize = float.Parse(val);
+					this.PenSize = float.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 					break;
 				case "penDashCap":
 					this.PenDashCap = ushort.Parse(val);
@@ -495,7 +495,7 @@ namespace CommandInterface.Commands
 					this.PositionY = int.Parse(val);
 					break;
 				case "angle":
-					this.Angle = float.Parse(val);
+					this.Angle = float.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 					break;
 			}
 		}

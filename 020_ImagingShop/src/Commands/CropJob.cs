@@ -401,10 +401,10 @@ namespace ImagingShop.Commands
 				{
 					for (x = 0; x < bmdDest.Width; x++)
 					{
-						pDest[ImageCommand.BAND_A]	= 255;
-						pDest[ImageCommand.BAND_R]	= (byte) ((pSrc2[ImageCommand.BAND_R] * (pSrc3[ImageCommand.BAND_R] / 255.0)) + (pSrc1[ImageCommand.BAND_R] * ((255 - pSrc3[ImageCommand.BAND_R]) / 255.0)));
-						pDest[ImageCommand.BAND_G]	= (byte) ((pSrc2[ImageCommand.BAND_G] * (pSrc3[ImageCommand.BAND_G] / 255.0)) + (pSrc1[ImageCommand.BAND_G] * ((255 - pSrc3[ImageCommand.BAND_G]) / 255.0)));
-						pDest[ImageCommand.BAND_B]	= (byte) ((pSrc2[ImageCommand.BAND_B] * (pSrc3[ImageCommand.BAND_B] / 255.0)) + (pSrc1[ImageCommand.BAND_B] * ((255 - pSrc3[ImageCommand.BAND_B]) / 255.0)));
+						pDest[BlendJob.BAND_A]	= 255;
+						pDest[BlendJob.BAND_R]	= (byte) ((pSrc2[BlendJob.BAND_R] * (pSrc3[BlendJob.BAND_R] / 255.0)) + (pSrc1[BlendJob.BAND_R] * ((255 - pSrc3[BlendJob.BAND_R]) / 255.0)));
+						pDest[BlendJob.BAND_G]	= (byte) ((pSrc2[BlendJob.BAND_G] * (pSrc3[BlendJob.BAND_G] / 255.0)) + (pSrc1[BlendJob.BAND_G] * ((255 - pSrc3[BlendJob.BAND_G]) / 255.0)));
+						pDest[BlendJob.BAND_B]	= (byte) ((pSrc2[BlendJob.BAND_B] * (pSrc3[BlendJob.BAND_B] / 255.0)) + (pSrc1[BlendJob.BAND_B] * ((255 - pSrc3[BlendJob.BAND_B]) / 255.0)));
 
 						// preview
 						spea.Covered++;
@@ -520,10 +520,10 @@ namespace ImagingShop.Commands
 				{
 					for (x = 0; x < bmdDest.Width; x++)
 					{
-						pDest[ImageCommand.BAND_A]	= 255;
-						pDest[ImageCommand.BAND_R]	= blend[pSrc1[ImageCommand.BAND_R], pSrc2[ImageCommand.BAND_R]];
-						pDest[ImageCommand.BAND_G]	= blend[pSrc1[ImageCommand.BAND_G], pSrc2[ImageCommand.BAND_G]];
-						pDest[ImageCommand.BAND_B]	= blend[pSrc1[ImageCommand.BAND_B], pSrc2[ImageCommand.BAND_B]];
+						pDest[BlendJob.BAND_A]	= 255;
+						pDest[BlendJob.BAND_R]	= blend[pSrc1[BlendJob.BAND_R], pSrc2[BlendJob.BAND_R]];
+						pDest[BlendJob.BAND_G]	= blend[pSrc1[BlendJob.BAND_G], pSrc2[BlendJob.BAND_G]];
+						pDest[BlendJob.BAND_B]	= blend[pSrc1[BlendJob.BAND_B], pSrc2[BlendJob.BAND_B]];
 
 						// preview
 						spea.Covered++;

@@ -279,10 +279,8 @@ namespace ImagingShop.Commands
 		{
 			get
 			{
-				// The tension default "0,25" uses a comma decimal separator, so double.Parse reads
-				// it as 0.25 only under a culture that uses a comma.
 				return new Preset(new string[] {"aptRgb", "aptR", "aptG", "aptB", "tension"},
-					new string[] {"0,0;255,255", "0,0;255,255", "0,0;255,255", "0,0;255,255", "0,25"});
+					new string[] {"0,0;255,255", "0,0;255,255", "0,0;255,255", "0,0;255,255", "0.25"});
 			}
 		}
 
@@ -292,7 +290,7 @@ namespace ImagingShop.Commands
 			{
 				return new Preset(new string[] {"aptRgb", "aptR", "aptG", "aptB", "tension"},
 					new string[] {this.PointsToString(this.aptRgb), this.PointsToString(this.aptR),
-					this.PointsToString(this.aptG), this.PointsToString(this.aptB), this.tension.ToString()});
+					this.PointsToString(this.aptG), this.PointsToString(this.aptB), this.tension.ToString(System.Globalization.CultureInfo.InvariantCulture)});
 			}
 		}
 
@@ -450,9 +448,8 @@ namespace ImagingShop.Commands
                     this.aptB = StringToPoints(val);
 					break;
 				case("tension"):
-                    // Parsed with the current culture, which must match the culture that wrote it
-                    // with ToString.
-                    this.tension = double.Parse(val);
+                    // Presets and scripts hold numbers in the invariant culture.
+                    this.tension = double.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 					break;
 			}
 		}

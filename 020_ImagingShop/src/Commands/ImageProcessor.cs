@@ -141,6 +141,15 @@ namespace ImagingShop.Commands
 			job.CheckStopEvent += new CheckStopDelegate(CheckStop);
 		}
 
+		/// <summary>
+		/// Some commands hand out the same job every time, so the handlers go after each run.
+		/// </summary>
+		private void Detach(BitmapJob job)
+		{
+			job.ShowProgress -= new ShowProgressEventHandler(JobOnShowProgress);
+			job.CheckStopEvent -= new CheckStopDelegate(CheckStop);
+		}
+
 		private void JobOnShowProgress(object obj, ShowProgressEventArgs e)
 		{
 			PerformShowProgress(e.Covered, e.Total, stepText + e.Message);
@@ -221,7 +230,14 @@ namespace ImagingShop.Commands
 			else if (mask != null)
 				original = (Bitmap)bitmap.Clone();
 
-			job.Run(ref bitmap, cmd, boundingBox);
+			try
+			{
+				job.Run(ref bitmap, cmd, boundingBox);
+			}
+			finally
+			{
+				Detach(job);
+			}
 			data.Bitmaps[0] = bitmap;
 
 			if (original != null)
@@ -296,7 +312,14 @@ namespace ImagingShop.Commands
 			Attach(job);
 
 			Bitmap output = null;
-			job.Run(inputs, ref output, cmd);
+			try
+			{
+				job.Run(inputs, ref output, cmd);
+			}
+			finally
+			{
+				Detach(job);
+			}
 			foreach (Bitmap input in inputs)
 				input.Dispose();
 			data.Bitmaps = new Bitmap[] {output};
@@ -315,7 +338,14 @@ namespace ImagingShop.Commands
 
 			Bitmap input = data.Bitmaps[0];
 			Bitmap[] outputs = null;
-			job.Run(input, ref outputs, cmd);
+			try
+			{
+				job.Run(input, ref outputs, cmd);
+			}
+			finally
+			{
+				Detach(job);
+			}
 			if (outputs == null)
 				return false;
 			input.Dispose();

@@ -910,10 +910,10 @@ namespace ImagingShop.Controls
         }
         else
         {
-          FileInfo fi;
+          System.IO.FileInfo fi;
           try
           {
-            fi = new FileInfo(th.Path);
+            fi = new System.IO.FileInfo(th.Path);
             totalLength += fi.Length;
           }
           catch {}

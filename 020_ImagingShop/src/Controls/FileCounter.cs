@@ -29,8 +29,31 @@ namespace ImagingShop.Controls
 	/// </summary>
 	public sealed class FileCounter : CommandInterface.Job
 	{
+		private bool background = true;
+		private System.Threading.ThreadPriority priority = System.Threading.ThreadPriority.Normal;
+
+		/// <summary>
+		/// A background count does not keep the program running.
+		/// </summary>
+		public bool Background
+		{
+			get { return background; }
+			set { background = value; }
+		}
+
+		/// <summary>
+		/// Priority of the thread that counts.
+		/// </summary>
+		public System.Threading.ThreadPriority Priority
+		{
+			get { return priority; }
+			set { priority = value; }
+		}
+
 		protected override void Run()
 		{
+			System.Threading.Thread.CurrentThread.IsBackground = background;
+			System.Threading.Thread.CurrentThread.Priority = priority;
 			// Without FileCounterData the job returns without reporting progress or finish.
 			if(this.spea == null || this.spea.Data == null || !(this.spea.Data is FileCounterData))
 				return;
@@ -57,7 +80,7 @@ namespace ImagingShop.Controls
 				{
 					if(this.CheckStop())
 						break;
-					FileInfo fi = new FileInfo(fp);
+					System.IO.FileInfo fi = new System.IO.FileInfo(fp);
 					data.SumSizeTotal += fi.Length;
 					data.Files++;
 					// A negative index means the file is not a picture file.

@@ -694,10 +694,10 @@ namespace ImagingShop.Controls
 		public void DoBatch(IFilterScriptProvider filterScriptProvider, BatchType batchType)
 		{
 			string[] inputFiles = null;
-			// Files mode accepts any non-directory item. The other modes take images, and Raw
+			// Rename mode accepts any non-directory item. The other modes take images, and Raw
 			// takes raw images only. A null result means the selection held other kinds of items,
 			// which has already been reported.
-			if(batchType == BatchType.Files)
+			if(batchType == BatchType.Rename)
 			{
 				FileItem[] filesArray = GetFileItems(FileItemRange.Files, false);
 				if(filesArray == null || filesArray.Length == 0)

@@ -111,7 +111,7 @@ namespace ImagingShop.Controls
 				// A missing file leaves the file group with a header and no rows.
 				if (File.Exists(path))
 				{
-					FileInfo fileInfo = new FileInfo(path);
+					System.IO.FileInfo fileInfo = new System.IO.FileInfo(path);
 					AddItem("File name", fileInfo.Name, "", ref items);
 					AddItem("Path", fileInfo.DirectoryName, "", ref items);
 					long len = fileInfo.Length;

@@ -148,7 +148,6 @@ namespace ImagingShop.Controls
 			foreach(SelectionTool tool in SelectionTools)
 			{
 				tool.CommandPerformed += new CommandPerformedDelegate(undoRedoPerformer.Do);
-				tool.Repaint += new EventHandler(ToolOnRepaint);
 			}
 			commandPerformed += new CommandPerformedDelegate(undoRedoPerformer.Do);
 		}
@@ -877,11 +876,6 @@ namespace ImagingShop.Controls
 			UpdateToolButtons();
 			if(toolChanged != null)
 				toolChanged(this, EventArgs.Empty);
-		}
-
-		private void ToolOnRepaint(object obj, EventArgs ea)
-		{
-			imageBox.Invalidate();
 		}
 
 		private void ZoomToolOnZoomSelected(bool zoomOut, Rectangle zoomRect)

@@ -897,26 +897,32 @@ namespace ImagingShop.Controls
 			layingOut = true;
 			try
 			{
-				int cols = Columns;
-				int rows = (thumbnails.Count + cols - 1) / cols;
-				int usedCols = Math.Min(cols, Math.Max(1, thumbnails.Count));
-				int totalWidth = usedCols * (thumbWidth + thumbnailSpacing) + thumbnailSpacing;
-				int totalHeight = rows * (thumbHeight + thumbnailSpacing) + thumbnailSpacing;
-				int offsetX = thumbnailCenterH ? Math.Max(0, (ClientSize.Width - totalWidth) / 2) : 0;
-				int offsetY = thumbnailCenterV ? Math.Max(0, (ClientSize.Height - totalHeight) / 2) : 0;
-				Point scroll = AutoScrollPosition;
-
-				SuspendLayout();
-				for(int i = 0; i < thumbnails.Count; i++)
+				// a scroll bar that comes or goes changes the width, and so the columns
+				int width = -1;
+				for(int pass = 0; pass < 2 && width != ClientSize.Width; pass++)
 				{
-					int col = i % cols;
-					int row = i / cols;
-					thumbnails[i].Location = new Point(
-						scroll.X + offsetX + thumbnailSpacing + col * (thumbWidth + thumbnailSpacing),
-						scroll.Y + offsetY + thumbnailSpacing + row * (thumbHeight + thumbnailSpacing));
+					width = ClientSize.Width;
+					int cols = Columns;
+					int rows = (thumbnails.Count + cols - 1) / cols;
+					int usedCols = Math.Min(cols, Math.Max(1, thumbnails.Count));
+					int totalWidth = usedCols * (thumbWidth + thumbnailSpacing) + thumbnailSpacing;
+					int totalHeight = rows * (thumbHeight + thumbnailSpacing) + thumbnailSpacing;
+					int offsetX = thumbnailCenterH ? Math.Max(0, (ClientSize.Width - totalWidth) / 2) : 0;
+					int offsetY = thumbnailCenterV ? Math.Max(0, (ClientSize.Height - totalHeight) / 2) : 0;
+					Point scroll = AutoScrollPosition;
+
+					SuspendLayout();
+					for(int i = 0; i < thumbnails.Count; i++)
+					{
+						int col = i % cols;
+						int row = i / cols;
+						thumbnails[i].Location = new Point(
+							scroll.X + offsetX + thumbnailSpacing + col * (thumbWidth + thumbnailSpacing),
+							scroll.Y + offsetY + thumbnailSpacing + row * (thumbHeight + thumbnailSpacing));
+					}
+					ResumeLayout(false);
+					AutoScrollMinSize = new Size(0, totalHeight);
 				}
-				ResumeLayout(false);
-				AutoScrollMinSize = new Size(0, totalHeight);
 			}
 			finally
 			{

@@ -61,8 +61,8 @@ namespace ImagingShop.Dialogs
 		/// </summary>
 		private void ButtonDefaultsOnClick(object obj,EventArgs ea)
 		{
-			CaseChange defaultCaseChange=CaseChange.None;
-			// With the fixed None value, this always lands on the default branch and checks
+			CaseChange defaultCaseChange=CaseChange.NoChange;
+			// With the fixed NoChange value, this always lands on the default branch and checks
 			// rbNoChange.
 			switch(defaultCaseChange)
 			{

@@ -166,7 +166,7 @@ namespace ImagingShop.Dialogs
 				// Einschränkungen beachten.
 				ArrayList selectedPages= new ArrayList();
 
-				if( this.restriction == PageRestriction.None )
+				if( this.restriction == PageRestriction.All )
 				{
 					for( int i= 0; i < this.selection.Length; i++ )
 					{

@@ -8,6 +8,7 @@ using AppInfo;
 using CommandInterface;
 using CommandInterface.Tools;
 using WelmeRa.Controls;
+using ImagingShop.Commands;
 using ImagingShop.Services;
 using Pictures;
 using ViewerControls;
@@ -502,9 +503,9 @@ namespace ImagingShop.Dialogs
 			var ib = (ImageBox) obj;
 
 			btnStretchImage.Pushed = ib.Stretched;
-			// Stretch is copied to the other box only for AutoScroll changes. Other stretch
+			// Stretch is copied to the other box only for Zoom changes. Other stretch
 			// changes reach the other box through the ViewChanged link wired in the constructor.
-			if(reason == StretchChangeReason.AutoScroll)
+			if(reason == StretchChangeReason.Zoom)
 			{
 				if(ib == ibInput)
 					ibOutput.Stretched = ib.Stretched;

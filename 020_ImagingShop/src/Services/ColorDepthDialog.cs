@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Datawebset = WelmeRa.Forms.FenviriaForm;
 
-using ImagingShop.AppInfo;
 
 namespace ImagingShop.Services {
   /// <summary>

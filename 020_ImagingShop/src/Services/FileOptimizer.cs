@@ -280,7 +280,9 @@ namespace ImagingShop.Services {
 					string path = Path.GetDirectoryName(fod.OutputFiles[i]);
 					string name = Path.GetFileNameWithoutExtension(fod.OutputFiles[i]);
 					// The extension is always replaced with .jpg, whatever OutputFiles holds.
-					clon.Save(path + "\\" + name + ".jpg", imageCodecInfo, encoderParams);
+					// Saved through a FileStream, which maps the backslash path on every system.
+					using (FileStream output = new FileStream(path + "\\" + name + ".jpg", FileMode.Create))
+						clon.Save(output, imageCodecInfo, encoderParams);
 					clon.Dispose();
 				// catch.
 				} catch (Exception e) {

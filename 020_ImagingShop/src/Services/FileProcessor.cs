@@ -5,6 +5,7 @@ using System.IO;
 using System.Windows.Forms;
 
 using CommandInterface;
+using ImagingShop.Commands;
 
 namespace ImagingShop.Services {
 	/// <summary>

@@ -146,7 +146,9 @@ namespace ImagingShop.Services
 
 				// A file is saved for every index, so outputThumbFiles stays aligned with
 				// InputFiles.
-				thumbnail.Save(outputThumbFiles[i], codec, parameters);
+				// Saved through a FileStream, which maps the backslash path on every system.
+				using(FileStream thumbStream = new FileStream(outputThumbFiles[i], FileMode.Create))
+					thumbnail.Save(thumbStream, codec, parameters);
 
 				// znič miniaturu, pokud není fixní
 				if(!data.ThumbnailFixed)
@@ -233,6 +235,18 @@ namespace ImagingShop.Services
 		// stopped.
 		Exit:
 			PerformFinish(!CheckStop());
+		}
+
+		/// <summary>
+		/// The text items of an album page that a flag byte switches on, bit 0 first, in the order
+		/// of CommonSettings.TextFlags (file name, title, subject, author, keywords, comment, date).
+		/// </summary>
+		public static bool[] GetFlags(byte textByte)
+		{
+			bool[] flags = new bool[8];
+			for(int i=0; i<flags.Length; i++)
+				flags[i] = (textByte & (1 << i)) != 0;
+			return flags;
 		}
 
 		private void FileOptimizerOnShowProgress(object obj, ShowProgressEventArgs spea)

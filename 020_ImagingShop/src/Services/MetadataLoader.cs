@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using ImagingShop.Controls;
+using FileInfo = System.IO.FileInfo;
 using System.IO;
 using CommandInterface;
 using System.Windows.Forms;

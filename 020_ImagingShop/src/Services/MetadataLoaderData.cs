@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using ImagingShop.Controls;
+using FileInfo = System.IO.FileInfo;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
@@ -356,7 +357,14 @@ namespace ImagingShop.Services
 			string disk= pathDir[0].ToString().ToUpper() + ":\\";
 		    // The return value is ignored. On failure the serial stays 0 and the label stays
 		    // empty.
-		    GetVolumeInformation( disk, volLabel, (uint)volLabel.Capacity, ref serialNo , ref maxCompLen , ref volFlags , sysType , (uint)sysType.Capacity );
+		    try
+		    {
+		    	GetVolumeInformation( disk, volLabel, (uint)volLabel.Capacity, ref serialNo , ref maxCompLen , ref volFlags , sysType , (uint)sysType.Capacity );
+		    }
+		    catch( DllNotFoundException )
+		    {
+		    	// A system without kernel32 counts as a failed call.
+		    }
 
 			// Ergebnisse.
 			volumeName= volLabel.ToString();

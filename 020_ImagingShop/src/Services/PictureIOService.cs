@@ -418,19 +418,19 @@ namespace ImagingShop.Services
 			// unrecognized-format exception.
 			switch (SafeLoader.GetImageFormat(path)) 
 			{
-				case SupportedImageFormat.Bmp:
+				case SupportedImageFormat.BMP:
 					return ImageFormat.Bmp;
-				case SupportedImageFormat.Gif:
+				case SupportedImageFormat.GIF:
 					return ImageFormat.Gif;
-				case SupportedImageFormat.Emf:
+				case SupportedImageFormat.EMF:
 					return ImageFormat.Emf;
-				case SupportedImageFormat.Jpeg:
+				case SupportedImageFormat.JPEG:
 					return ImageFormat.Jpeg;
-				case SupportedImageFormat.Png:
+				case SupportedImageFormat.PNG:
 					return ImageFormat.Png;
-				case SupportedImageFormat.Tiff:
+				case SupportedImageFormat.TIFF:
 					return ImageFormat.Tiff;
-				case SupportedImageFormat.Wmf:
+				case SupportedImageFormat.WMF:
 					return ImageFormat.Wmf;
 				default:
 					return null;

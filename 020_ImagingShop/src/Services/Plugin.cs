@@ -50,7 +50,7 @@ namespace ImagingShop.Services
 		/// </summary>
 		public int	CompareTo(object obj)
 		{
-			return instance.CompareTo(obj);
+			return instance.CompareTo(obj is Plugin ? ((Plugin)obj).instance : obj);
 		}
 
 		#endregion

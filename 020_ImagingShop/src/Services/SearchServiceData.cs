@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using AppInfo = ViewerControls.AppInfo;
+using FileInfo = System.IO.FileInfo;
 using ImagingShop.Controls;
 
 namespace ImagingShop.Services

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using WelmeRa.Forms;
 
-using ImagingShop.AppInfo;
 
 namespace ImagingShop.Services {
   /// <summary>

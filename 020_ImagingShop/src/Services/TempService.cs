@@ -32,7 +32,9 @@ namespace ImagingShop.Services {
                 if (!Directory.Exists(MainClass.TempDirectory))
                     Directory.CreateDirectory(MainClass.TempDirectory);
                 bitmap.SetResolution(picture.Resolution.Width, picture.Resolution.Height);
-                bitmap.Save(pathTemp, ImageFormat.Png);
+                // Saved through a FileStream, which maps the backslash path on every system.
+                using (FileStream stream = new FileStream(pathTemp, FileMode.Create))
+                    bitmap.Save(stream, ImageFormat.Png);
             }
             catch(Exception e) {
                 MainClass.Msg.Show(this, e);

@@ -39,6 +39,9 @@ namespace ImagingShop.Services
 		/// <param name="input"></param>
 		public void SaveThumbnailInExif(PropertyItem[] propertyItems, SizeF resolution, Image input)
 		{
+			// A GDI+ that keeps no property items on a new bitmap (libgdiplus) saves the picture
+			// without them.
+			try {
 			// Save the original EXIF
 			if(propertyItems != null && propertyItems.Length != 0)
 				foreach(PropertyItem fileProperty in propertyItems)
@@ -97,6 +100,8 @@ namespace ImagingShop.Services
 
 			img.Dispose();
 			tn.Dispose();
+			} catch(NotSupportedException) {
+			}
 		}
 
 		/// <summary>

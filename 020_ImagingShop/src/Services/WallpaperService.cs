@@ -9,6 +9,17 @@ using Pictures;
 
 namespace ImagingShop.Services
 {
+	/// <summary>
+	/// How the picture fills the screen; the order is that of the style list in the export wizard.
+	/// </summary>
+	public enum WallpaperStyle
+	{
+		Centered,
+		Tiled,
+		Stretched,
+		Fit
+	}
+
 	public sealed class WallpaperService
 	{
 		#region field variables

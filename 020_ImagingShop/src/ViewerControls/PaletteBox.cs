@@ -84,7 +84,7 @@ namespace ViewerControls
 														new IconMenuItem("Edit Color...", -1, "", new EventHandler(MenuEditColor)),
 														new IconMenuItem("Create New Palette...", -1, "", new EventHandler(MenuCreatePalette))
 													},
-													MainClass.Language, this.Name, !MainClass.SafeMode);
+													ImagingShop.MainClass.Language, this.Name, !ImagingShop.MainClass.SafeMode);
 
 			this.Name = "PaletteBox";
 			this.ResizeRedraw = true;

@@ -127,7 +127,7 @@ namespace ImagingShop.Wizards.Export
 				MainClass.Settings.SetItemValue(this.Name, "ThumbnailFixed", chbFixed.Checked);
 				MainClass.Settings.SetItemValue(this.Name, "ThumbnailBackground", pBackground.BackColor);
 				ExportPackage p = (ExportPackage)package;
-				Services.HtmlServiceData d = p.htmlServiceData;
+				Services.HtmlServiceData d = p.htmlServiceData = new Services.HtmlServiceData(p.Files);
 				d.HtmlDir = HtmlDir;
 				d.ImagesSubdir = tbImagesSubdir.Text;
 				d.ThumbnailsSubdir = tbThumbnailsSubdir.Text;

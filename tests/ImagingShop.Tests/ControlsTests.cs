@@ -1,0 +1,189 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Threading;
+using AppInfo;
+using ImagingShop;
+using ImagingShop.Commands;
+using ImagingShop.Controls;
+using ImagingShop.Services;
+using Xunit;
+
+// Issue 10: the browser and editor controls (thumbnail engine, image tab, clipboard, albums,
+// common settings) as the program drives them.
+public class ControlsTests
+{
+	static readonly string Root = Path.Combine(Path.GetTempPath(), "ctl" + Guid.NewGuid().ToString("N"));
+
+	static ControlsTests()
+	{
+		// the catalogue and the settings of this run stay in the temp folder
+		Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
+		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
+		if (MainClass.DBService == null)
+		{
+			DBService db = new DBService();
+			db.InitializeService();
+			typeof(MainClass).GetField("dbService", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, db);
+		}
+	}
+
+	static string Folder(string name)
+	{
+		string dir = Path.Combine(Root, name);
+		Directory.CreateDirectory(dir);
+		return dir;
+	}
+
+	static void Png(string path, int w, int h, Color color)
+	{
+		using (Bitmap b = new Bitmap(w, h))
+		{
+			using (Graphics g = Graphics.FromImage(b))
+				g.Clear(color);
+			b.Save(path, ImageFormat.Png);
+		}
+	}
+
+	static string[] Names(ThumbnailCollection thumbnails)
+	{
+		ArrayList names = new ArrayList();
+		foreach (Thumbnail th in thumbnails)
+			names.Add(Path.GetFileName(th.Path));
+		return (string[])names.ToArray(typeof(string));
+	}
+
+	[Fact]
+	public void BrowserListsFolderSortsByTagAndCataloguesImages()
+	{
+		string dir = Folder("browse");
+		Directory.CreateDirectory(Path.Combine(dir, "sub"));
+		Png(Path.Combine(dir, "a.png"), 300, 200, Color.Red);
+		Png(Path.Combine(dir, "b.png"), 8, 8, Color.Green);
+		Png(Path.Combine(dir, "c.png"), 60, 40, Color.Blue);
+		File.WriteAllText(Path.Combine(dir, "notes.txt"), "x");
+
+		BrowserControl browser = new BrowserControl();
+		browser.SetCurrentDirectory(dir, true, false);
+		ThumbnailControl ctrl = browser.ThumbnailControl;
+		Assert.Equal(new[] { "sub", "a.png", "b.png", "c.png" }, Names(ctrl.Thumbnails));
+
+		browser.Sort(TagKey.FileSize, true, false);
+		Assert.Equal(new[] { "sub", "a.png", "c.png", "b.png" }, Names(ctrl.Thumbnails));
+
+		// the loader loads every tile and stores the new images in the catalogue
+		for (int i = 0; i < 200 && ctrl.ThumbnailLoaderRunning; i++)
+			Thread.Sleep(50);
+		foreach (Thumbnail th in ctrl.Thumbnails)
+			if (th is ImageThumbnail)
+				Assert.Equal(ThumbnailState.Loaded, th.State);
+		ArrayList rows = MainClass.DBService.GetMetadata(null, TagKey.FileExtension + "='.png'");
+		int found = 0;
+		foreach (MetadataCollection row in rows)
+			if (Convert.ToString(row.GetTag(TagKey.FilePath).Data).TrimEnd('\\', '/').EndsWith("browse"))
+				found++;
+		Assert.Equal(3, found);
+	}
+
+	[Fact]
+	public void NumericSortOrdersNumbersByValue()
+	{
+		ThumbnailCollection c = new ThumbnailCollection();
+		foreach (string n in new[] { "img10.png", "img9.png", "img100.png" })
+			c.Add(new FileThumbnail("/x/" + n, false));
+		c.Sort(TagKey.FileName, false, true);
+		Assert.Equal(new[] { "img9.png", "img10.png", "img100.png" }, Names(c));
+		c.Sort(TagKey.FileName, false, false);
+		Assert.Equal(new[] { "img10.png", "img100.png", "img9.png" }, Names(c));
+	}
+
+	[Fact]
+	public void ImageTabLoadsChangesSavesAndUndoes()
+	{
+		string file = Path.Combine(Folder("edit"), "pic.png");
+		Png(file, 4, 3, Color.FromArgb(255, 10, 20, 30));
+
+		ImageTab tab = new ImageTab();
+		Assert.True(tab.LoadImage(file));
+		tab.DoImageCommand(new NegativeImageCommand());
+		Assert.True(tab.Modified);
+		Assert.True(tab.SaveImage(false));
+		Assert.False(tab.Modified);
+		using (Bitmap saved = new Bitmap(file))
+			Assert.Equal(Color.FromArgb(255, 245, 235, 225), saved.GetPixel(1, 1));
+
+		tab.Undo();
+		Assert.Equal(Color.FromArgb(255, 10, 20, 30), tab.Picture.Bitmap.GetPixel(1, 1));
+	}
+
+	[Fact]
+	public void ClipboardCutMarksThumbnailAndPasteMovesFile()
+	{
+		string src = Folder("cut"), dest = Folder("paste");
+		string file = Path.Combine(src, "m.png");
+		Png(file, 2, 2, Color.White);
+
+		FileClipboard clipboard = new FileClipboard();
+		clipboard.SetFileItems(new[] { new FileItem(file, false) }, true);
+		ThumbnailControl ctrl = new ThumbnailControl();
+		ctrl.Thumbnails = new ThumbnailCollection(new[] { new ImageThumbnail(file, false) });
+		ctrl.UpdateThumbnailsByClipboard(clipboard);
+		Assert.True(ctrl.Thumbnails[0].IsCut);
+
+		// what FilesTab.Paste hands to its command performer
+		FileCommand cmd = new FileCommand(null, FileCommandType.CopyMove, src, clipboard.FileItems, dest, clipboard.Cut, clipboard.Cut);
+		new CopyService(null).Start(cmd);
+		Assert.False(File.Exists(file));
+		Assert.True(File.Exists(Path.Combine(dest, "m.png")));
+	}
+
+	[Fact]
+	public void AlbumInfoWritesAndReadsAlbumXml()
+	{
+		string dir = Folder("album");
+		AlbumInfo album = new AlbumInfo(dir);
+		album.Caption = "Holidays";
+		album.Author = "Ann";
+		album.HasDate = true;
+		album.Date = new DateTime(2020, 7, 1);
+		album.MaskType = MaskType.Preview;
+		album.PreviewFile = "p.jpg";
+		album.SaveChanges();
+		Assert.True(File.Exists(Path.Combine(dir, AlbumInfo.FILE_ALBUM)));
+
+		AlbumInfo read = new AlbumInfo(dir);
+		Assert.True(read.Load());
+		Assert.Equal("Holidays", read.Caption);
+		Assert.Equal("Ann", read.Author);
+		Assert.Equal(new DateTime(2020, 7, 1), read.Date.Date);
+		Assert.Equal(MaskType.Preview, read.MaskType);
+		Assert.Equal("p.jpg", read.PreviewFile);
+	}
+
+	[Fact]
+	public void CommonSettingsSaveAndLoadBack()
+	{
+		CommonSettings cs = new CommonSettings();
+		cs.SortKey = TagKey.FileSize;
+		cs.SortDescending = true;
+		cs.RenamePattern = ":Y-:N";
+		cs.JpegQuality = 77;
+		cs.CaseChange = CaseChange.ToLower;
+		cs.UpdatePeriod = UpdatePeriod.Never;
+		cs.LastUpdate = new DateTime(2021, 2, 3);
+		cs.Save();
+
+		CommonSettings back = new CommonSettings();
+		back.Load();
+		Assert.False(back.FirstRun);
+		Assert.Equal(TagKey.FileSize, back.SortKey);
+		Assert.True(back.SortDescending);
+		Assert.Equal(":Y-:N", back.RenamePattern);
+		Assert.Equal((ushort)77, back.JpegQuality);
+		Assert.Equal(CaseChange.ToLower, back.CaseChange);
+		Assert.Equal(UpdatePeriod.Never, back.UpdatePeriod);
+		Assert.Equal(new DateTime(2021, 2, 3), back.LastUpdate);
+	}
+}
