@@ -25,7 +25,7 @@ namespace ViewerControls
 			{"S", "Run slideshow"},
 			{"I", "Image information"},
 			{"Enter", "Switch Fullscreen"},
-			{"Esc", "Leave full screen or close the viewer"},
+			{"Esc", "Leave full screen or close"},
 			{"F1", "Help"}
 			};
 
@@ -38,21 +38,21 @@ namespace ViewerControls
 			MinimizeBox = false;
 			ShowInTaskbar = false;
 			StartPosition = FormStartPosition.CenterParent;
-			ClientSize = new Size(432, 328);
+			ClientSize = new Size(520, 328);
 
 			ListView lvKeys = new ListView();
 			lvKeys.View = View.Details;
 			lvKeys.FullRowSelect = true;
 			lvKeys.HeaderStyle = ColumnHeaderStyle.Nonclickable;
-			lvKeys.Columns.Add("Key", 240, HorizontalAlignment.Left);
-			lvKeys.Columns.Add("Action", 168, HorizontalAlignment.Left);
-			lvKeys.Bounds = new Rectangle(8, 8, 416, 280);
+			lvKeys.Columns.Add("Key", 300, HorizontalAlignment.Left);
+			lvKeys.Columns.Add("Action", 196, HorizontalAlignment.Left);
+			lvKeys.Bounds = new Rectangle(8, 8, 504, 280);
 			lvKeys.Parent = this;
 
 			Button bOK = new Button();
 			bOK.Text = "OK";
 			bOK.DialogResult = DialogResult.OK;
-			bOK.Bounds = new Rectangle(348, 296, 76, 24);
+			bOK.Bounds = new Rectangle(436, 296, 76, 24);
 			bOK.Parent = this;
 			AcceptButton = bOK;
 			CancelButton = bOK;

@@ -36,6 +36,7 @@ namespace ViewerControls
 		private VScrollBar vScroll;
 
 		private bool dragging;
+		private bool updatingBars;
 		private Point dragStart;
 		private Point dragOffset;
 		private Aim aim;
@@ -422,6 +423,8 @@ namespace ViewerControls
 			offset.X = Math.Max(0, Math.Min(offset.X, scaled.Width - viewSize.Width));
 			offset.Y = Math.Max(0, Math.Min(offset.Y, scaled.Height - viewSize.Height));
 
+			// Setting the bars must not scroll back to their old values.
+			updatingBars = true;
 			hScroll.Bounds = new Rectangle(0, ClientSize.Height - hScroll.Height, viewSize.Width, hScroll.Height);
 			vScroll.Bounds = new Rectangle(ClientSize.Width - vScroll.Width, 0, vScroll.Width, viewSize.Height);
 			if (hBar)
@@ -442,6 +445,7 @@ namespace ViewerControls
 				}
 			hScroll.Visible = hBar;
 			vScroll.Visible = vBar;
+			updatingBars = false;
 		}
 
 		private void ScrollTo(int x, int y)
@@ -487,6 +491,8 @@ namespace ViewerControls
 		#region Handlers
 		private void ScrollBarOnScroll(object obj, ScrollEventArgs sea)
 		{
+			if (updatingBars)
+				return;
 			if (obj == hScroll)
 				ScrollTo(sea.NewValue, offset.Y);
 			else

@@ -213,6 +213,21 @@ public class CommandsTests
 		Assert.Equal(Color.FromArgb(255, 175, 205, 255), b.GetPixel(1, 1));
 	}
 
+	[Fact]
+	public void PreviewDialogShowsTheCommandsResult()
+	{
+		AdjustGammaImageCommand cmd = new AdjustGammaImageCommand();
+		cmd.Gamma = 2;
+		Pictures.Picture picture = new Pictures.Picture();
+		picture.Bitmap = Make(4, 4, (x, y) => Color.FromArgb(255, 64, 64, 64));
+		ImagingShop.Dialogs.PreviewDialog dlg = new ImagingShop.Dialogs.PreviewDialog(new Pictures.Picture[] {picture}, new string[] {"x"}, new AdjustGammaImageCommandControl(cmd));
+		dlg.Show();
+		for (DateTime end = DateTime.Now.AddSeconds(10); DateTime.Now < end && dlg.PictureOutput.Bitmap == null; System.Threading.Thread.Sleep(50))
+			System.Windows.Forms.Application.DoEvents();
+		Assert.Equal(128, dlg.PictureOutput.Bitmap.GetPixel(3, 3).R);
+		dlg.Close();
+	}
+
 	sealed class CounterPerformer : ICommandPerformer
 	{
 		public int Value;

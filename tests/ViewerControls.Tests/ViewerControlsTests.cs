@@ -103,29 +103,82 @@ public class ViewerControlsTests
         Assert.EndsWith("b.png ( 2 / 2 )", form.Text);
 
         // At the last file the viewer asks; "No" keeps it, "Yes" wraps to the first.
-        int asked = 0;
         string answer = "No";
-        Timer timer = new Timer { Interval = 200 };
+        Timer timer = Answer(() => answer);
+        press(Keys.Right);
+        Assert.Equal(1, (int)timer.Tag);
+        Assert.EndsWith("b.png ( 2 / 2 )", form.Text);
+        answer = "Yes";
+        press(Keys.Right);
+        timer.Stop();
+        Assert.Equal(2, (int)timer.Tag);
+        Assert.EndsWith("a.png ( 1 / 2 )", form.Text);
+        form.Dispose();
+    }
+
+    // Clicks the button named answer() of the next message box; Tag counts the boxes answered.
+    static Timer Answer(Func<string> answer)
+    {
+        Timer timer = new Timer { Interval = 200, Tag = 0 };
         timer.Tick += (s, e) =>
         {
             foreach (Form f in Application.OpenForms)
                 foreach (Control c in f.Controls)
-                    if (f != form && c is Button && c.Text.Replace("&", "") == answer)
+                    if (c is Button && c.Text.Replace("&", "") == answer() && f.Modal)
                     {
-                        asked++;
+                        timer.Tag = (int)timer.Tag + 1;
                         ((Button)c).PerformClick();
                         return;
                     }
         };
         timer.Start();
-        press(Keys.Right);
-        Assert.Equal(1, asked);
-        Assert.EndsWith("b.png ( 2 / 2 )", form.Text);
-        answer = "Yes";
-        press(Keys.Right);
-        timer.Stop();
-        Assert.Equal(2, asked);
-        Assert.EndsWith("a.png ( 1 / 2 )", form.Text);
-        form.Dispose();
+        return timer;
+    }
+
+    [Fact]
+    public void ImageBoxZoomsInStepsAndShowsOriginalSizeAtStepZero()
+    {
+        ImageBox box = new ImageBox { Size = new Size(100, 100), Stretched = true };
+        box.Bitmap = new Bitmap(400, 200);
+        Assert.Equal(0.25, box.Zoom, 3);
+        StretchChangeReason reason = StretchChangeReason.Default;
+        box.StretchChanged += (o, r) => reason = r;
+
+        box.ZoomIn();
+        Assert.False(box.Stretched);
+        Assert.Equal(StretchChangeReason.Zoom, reason);
+        Assert.True(box.Zoom > 0.25 && box.Zoom < 1);
+        box.ChangeZoom(0);
+        Assert.Equal(1.0, box.Zoom);
+        box.ZoomOut();
+        Assert.True(box.Zoom < 1.0);
+    }
+
+    [Fact]
+    public void ShellFileDeleteMovesToTrashAfterAsking()
+    {
+        string dir = NewDir();
+        string file = Path.Combine(dir, "d.png");
+        File.WriteAllText(file, "x");
+        string old = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", dir);
+        Directory.CreateDirectory(Path.Combine(dir, "Trash"));
+        try
+        {
+            Timer timer = Answer(() => "No");
+            new ShellFileDelete(IntPtr.Zero, new[] { file }).DoOperation();
+            Assert.True(File.Exists(file));
+            timer.Stop();
+            timer = Answer(() => "Yes");
+            new ShellFileDelete(IntPtr.Zero, new[] { file }).DoOperation();
+            timer.Stop();
+            Assert.False(File.Exists(file));
+            Assert.True(File.Exists(Path.Combine(dir, "Trash/files/d.png")));
+            Assert.Contains("Path=" + file, File.ReadAllText(Path.Combine(dir, "Trash/info/d.png.trashinfo")));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", old);
+        }
     }
 }

@@ -16,6 +16,7 @@ namespace ImagingShop.Commands
 		private FileCommandType type;
 		private string oldPath = "";
 		private string newPath = "";
+		private string currentDirectory = "";
 		private FileItem[] source;
 		private string destination = "";
 		private bool move;
@@ -49,7 +50,7 @@ namespace ImagingShop.Commands
 		}
 
 		/// <summary>
-		/// The directory before the change; for a copy or move, the directory it was started in.
+		/// The directory before the change.
 		/// </summary>
 		public string OldPath
 		{
@@ -59,6 +60,14 @@ namespace ImagingShop.Commands
 		public string NewPath
 		{
 			get { return newPath; }
+		}
+
+		/// <summary>
+		/// For a copy or move, the directory it was started in; it may be empty.
+		/// </summary>
+		public string CurrentDirectory
+		{
+			get { return currentDirectory; }
 		}
 
 		public FileItem[] Source
@@ -96,7 +105,7 @@ namespace ImagingShop.Commands
 		{
 			this.commandPerformer = commandPerformer;
 			this.type = type;
-			this.oldPath = currentDirectory;
+			this.currentDirectory = currentDirectory;
 			this.source = source;
 			this.destination = destination;
 			this.move = move;

@@ -32,15 +32,15 @@ namespace ImagingShop.Commands
 		}
 
 		/// <summary>
-		/// Attaches the job and starts it on its own thread with the given input. While another
-		/// attached job still runs, the new one is not started.
+		/// Attaches the job and starts it on its own thread with the given input. A job still
+		/// running is asked to stop and let go (e.g. the metadata loader of the folder left).
 		/// </summary>
 		public void DoJob(Job job, object inputData)
 		{
 			if (job == null)
 				return;
-			if (currentJob != null && currentJob.IsRunning)
-				return;
+			if (currentJob != null && currentJob != job && currentJob.IsRunning)
+				currentJob.Stop();
 
 			AttachJob(job);
 			job.StartAsync(inputData);

@@ -65,7 +65,9 @@ namespace ImagingShop.Services
 			{
 				input = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
 				// Image data is not validated, so only the metadata is read here.
-				Image img = Image.FromStream(input, false, false);
+				// libgdiplus reads the EXIF of a JPEG only when it opens the file by name (with this
+				// system's separators).
+				Image img = (Path.DirectorySeparatorChar == '\\') ? Image.FromStream(input, false, false) : Image.FromFile(path.Replace('\\', Path.DirectorySeparatorChar));
 
 				if (img.PropertyIdList == null)
 					return;

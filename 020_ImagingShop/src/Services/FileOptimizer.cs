@@ -258,6 +258,9 @@ namespace ImagingShop.Services {
 									((IDisposable)memory).Dispose();
 							}
 						}
+						// The last trial may have been over the budget; the file is saved with the
+						// largest quality found within it.
+						encoderParams.Param[0] = new EncoderParameter(encoder, low);
 					// Compresión la calidad solicitada.
 					} else {
 						encoder         = Encoder.Quality;

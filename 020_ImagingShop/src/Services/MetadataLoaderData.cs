@@ -361,9 +361,9 @@ namespace ImagingShop.Services
 		    {
 		    	GetVolumeInformation( disk, volLabel, (uint)volLabel.Capacity, ref serialNo , ref maxCompLen , ref volFlags , sysType , (uint)sysType.Capacity );
 		    }
-		    catch( DllNotFoundException )
+		    catch( TypeLoadException )
 		    {
-		    	// A system without kernel32 counts as a failed call.
+		    	// A system without kernel32's GetVolumeInformation counts as a failed call.
 		    }
 
 			// Ergebnisse.

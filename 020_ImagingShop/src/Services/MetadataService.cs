@@ -61,7 +61,9 @@ namespace ImagingShop.Services
 				fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
 				// Loading without validation avoids decoding the full image just to read its
 				// property items.
-				Image image = Image.FromStream(fileStream, false, false);
+				// libgdiplus reads the EXIF of a JPEG only when it opens the file by name (with this
+				// system's separators).
+				Image image = (Path.DirectorySeparatorChar == '\\') ? Image.FromStream(fileStream, false, false) : Image.FromFile(path.Replace('\\', Path.DirectorySeparatorChar));
 				try
 				{
 					// Copied before the image is disposed below so the items stay usable.

@@ -39,8 +39,8 @@ namespace ImagingShop.Services
 		/// <param name="input"></param>
 		public void SaveThumbnailInExif(PropertyItem[] propertyItems, SizeF resolution, Image input)
 		{
-			// A GDI+ that keeps no property items on a new bitmap (libgdiplus) saves the picture
-			// without them.
+			// A GDI+ without the decoy's thumbnail items or without property items on a new bitmap
+			// (libgdiplus) saves the picture without them.
 			try {
 			// Save the original EXIF
 			if(propertyItems != null && propertyItems.Length != 0)
@@ -100,7 +100,7 @@ namespace ImagingShop.Services
 
 			img.Dispose();
 			tn.Dispose();
-			} catch(NotSupportedException) {
+			} catch(Exception) {
 			}
 		}
 
