@@ -169,7 +169,10 @@ namespace ViewerControls
         private bool SetNotes(string pathInput, string title, string subject, string author, string keywords, string comment, ref string message)
         {
             // Format of the file cannot be identify by image object properly, make shure the extension is changed too
-            pathInput = pathInput.Replace("\\\\", "\\").ToLower();
+            // (lowercased only where names ignore case: on Unix "A.JPG" is another file than "a.jpg")
+            pathInput = pathInput.Replace("\\\\", "\\");
+            if (Path.DirectorySeparatorChar == '\\')
+                pathInput = pathInput.ToLower();
             // For example "a.jpg" gives "a.jpg.temp". A file of that name is overwritten and then
             // deleted in finally.
             string pathTemp = pathInput + EXTENSION_TEMP;

@@ -8,6 +8,7 @@ public class AppInfoTests
     private static void KeepingFile(string path, Action action)
     {
         byte[] old = File.Exists(path) ? File.ReadAllBytes(path) : null;
+        if (old != null) File.Delete(path);
         try { action(); }
         finally
         {

@@ -56,7 +56,8 @@ public class CommandInterfaceTests
     [Fact]
     public void PresetsSavedInOneCultureLoadBackInAnother()
     {
-        File.Delete(Path.Combine(Application.StartupPath, "Presets.xml"));
+        string presets = Path.Combine(Application.StartupPath, "Presets.xml");
+        File.Delete(presets);
         CultureInfo before = Thread.CurrentThread.CurrentCulture;
         try
         {
@@ -72,6 +73,7 @@ public class CommandInterfaceTests
         finally
         {
             Thread.CurrentThread.CurrentCulture = before;
+            File.Delete(presets);
         }
     }
 
@@ -79,9 +81,8 @@ public class CommandInterfaceTests
     public void SelectionToolSettingsSavedAndLoadedBack()
     {
         string path = Path.GetTempFileName();
-        var tool = new RectangleSelectionTool(Lang, new Settings()) { Opacity = 40, Blur = 3, Inverse = true };
         var settings = new Settings();
-        typeof(SelectionTool).GetField("settings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(tool, settings);
+        var tool = new RectangleSelectionTool(Lang, settings) { Opacity = 40, Blur = 3, Inverse = true };
         tool.SaveSettings();
         settings.Save(path);
         var read = new Settings();
@@ -90,23 +91,32 @@ public class CommandInterfaceTests
         Assert.Equal(40, restored.Opacity);
         Assert.Equal(3, restored.Blur);
         Assert.True(restored.Inverse);
+        File.Delete(path);
     }
 
     [Fact]
     public void YesNoQuestionOffersYes()
     {
-        // Clicks the Yes button of the box once it is shown.
+        // Clicks the box's Yes button once it is shown (its first button when it has no Yes).
         var timer = new System.Windows.Forms.Timer { Interval = 200 };
         timer.Tick += delegate
         {
             foreach (Form form in Application.OpenForms)
+            {
+                Button first = null, yes = null;
                 foreach (Control c in form.Controls)
-                    if (c is Button && ((Button)c).DialogResult == DialogResult.Yes)
+                    if (c is Button)
                     {
-                        timer.Stop();
-                        ((Button)c).PerformClick();
-                        return;
+                        first = first ?? (Button)c;
+                        if (c.Text.Replace("&", "") == "Yes") yes = (Button)c;
                     }
+                if (first != null)
+                {
+                    timer.Stop();
+                    (yes ?? first).PerformClick();
+                    return;
+                }
+            }
         };
         timer.Start();
         Assert.Equal(DialogResult.Yes, new Msg(Lang).Show(this, "Continue?", MsgType.YesNo));

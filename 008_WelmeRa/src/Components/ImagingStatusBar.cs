@@ -87,6 +87,10 @@ namespace WelmeRa.Components
 
         private bool suspended; // False por defecto
 
+        // Mono's StatusBar also draws owner-draw panels itself, with other bounds: only the
+        // calls from OnPaint place the TrackBox, or its bounds swing and the bar repaints forever.
+        private bool painting;
+
         #endregion
 
         //------------------------------------------------------------
@@ -456,7 +460,7 @@ namespace WelmeRa.Components
         protected override void OnDrawItem(StatusBarDrawItemEventArgs sbdiea)
         {
             // While suspended, no panel is drawn and the TrackBox is not moved.
-            if (suspended) { return; }
+            if (suspended || !painting) { return; }
 
             // Si el panel en el que se pinta es el "Message", hemos de redimensionar
             // el "trackBox" de modo conveniente antes de pintar
@@ -545,6 +549,7 @@ namespace WelmeRa.Components
             // Panels start 2 pixels in from the left; each next panel starts after the previous
             // panel's full Width.
             int offsetX = 2;
+            painting = true;
 
             // Dibuja el primer panel - Mensaje
             this.OnDrawItem(
@@ -579,6 +584,7 @@ namespace WelmeRa.Components
                     1, DrawItemState.Default, posPanel
                 )
             );
+            painting = false;
 
             // Dibujamos manualmente el "SizingGrip", así podemos controlar
             // el tamaño del rectángulo empleado por la imagen del sizing

@@ -388,6 +388,8 @@ namespace WelmeRa.Controls
         protected override void OnResize (EventArgs ea)
         {
             base.OnResize (ea);
+            // Mono loses the first paint of a bar that is sized after it is shown; repaint it whole.
+            this.Invalidate (true);
 
             if (this.buttons == null) return;
 

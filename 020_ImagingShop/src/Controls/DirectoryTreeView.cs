@@ -11,7 +11,8 @@ namespace ImagingShop.Controls {
 	 * different directories. */
 	public sealed class DirectoryTreeView: System.Windows.Forms.TreeView {
 		#region CONSTANTS
-		public const string DEFAULT_DRIVE_PATH					= @"C:\";
+		// Without drive letters (Mono on Unix) the one root "/" is the default drive.
+		public static readonly string DEFAULT_DRIVE_PATH		= Path.DirectorySeparatorChar == '\\' ? @"C:\" : "/";
 		private const string CLASS_NAME							= "DirectoryTreeView";
 		private const string PATH_DIRTREESTRIPE					= "ImagingShop.Resources.DirTreeStripe.png";
 		private const int ICON_DIRECTORY_CLOSED					= 0;
@@ -411,6 +412,9 @@ namespace ImagingShop.Controls {
 				foreach (string frag in frags) {
 					if (frag != "") ar.Add(frag);
 				}
+				// A Unix path begins with its root "/", which the split drops.
+				if (path.StartsWith("/"))
+					ar.Insert(0, "/");
 				frags = (string[])ar.ToArray(typeof(string));
 				RecreateRootNodes(false); 
 				TreeNodeCollection tnc = Nodes;
@@ -499,8 +503,10 @@ namespace ImagingShop.Controls {
 			Nodes.Clear(); 
 			SortableTreeNode desktopNode = new SortableTreeNode(Environment.SpecialFolder.DesktopDirectory,
 																ICON_DESKTOP);
-			desktopNode.Nodes.Add(new SortableTreeNode(Environment.SpecialFolder.Favorites,
-													   ICON_FAVORITES));
+			// A special folder the system lacks (Favorites on Unix) has an empty path and gets no node.
+			if (Environment.GetFolderPath(Environment.SpecialFolder.Favorites) != "")
+				desktopNode.Nodes.Add(new SortableTreeNode(Environment.SpecialFolder.Favorites,
+														   ICON_FAVORITES));
 			desktopNode.Nodes.Add(new SortableTreeNode(Environment.SpecialFolder.MyMusic,
 													   ICON_MYMUSIC));
 			desktopNode.Nodes.Add(new SortableTreeNode(Environment.SpecialFolder.MyPictures,

@@ -264,9 +264,9 @@ namespace ImagingShop.Controls
 			splitter.Dock = DockStyle.Left;
 			splitter.Parent = this;
 
-			// Missing settings fall back to defaults. The start directory defaults to C:\, and it
-			// is not checked here to see whether it exists.
-			currentDirectory = (string)MainClass.Settings.GetItemValue(Name, "CurrentDirectory", typeof(string), "C:\\");
+			// Missing settings fall back to defaults. The start directory defaults to C:\ (the home
+			// folder where there are no drive letters), and it is not checked here to see whether it exists.
+			currentDirectory = (string)MainClass.Settings.GetItemValue(Name, "CurrentDirectory", typeof(string), Path.DirectorySeparatorChar == '\\' ? "C:\\" : Environment.GetFolderPath(Environment.SpecialFolder.Personal));
 			showDirectories = (bool)MainClass.Settings.GetItemValue(Name, "ShowDirectories", typeof(bool), DEFAULT_SHOW_DIRECTORIES);
 			showCaptions = (bool)MainClass.Settings.GetItemValue(Name, "ShowCaptions", typeof(bool), DEFAULT_SHOW_CAPTIONS);
 			showAllFiles   = (bool)MainClass.Settings.GetItemValue(Name, "ShowAllFiles", typeof(bool), DEFAULT_SHOW_ALL_FILES);

@@ -130,7 +130,6 @@ namespace ImagingShop.Controls
 			toolBar = new ToolBarControl(false, imageList, (PushButton[])buttons.ToArray(typeof(PushButton)));
 			toolBar.DrawLines = false;
 			toolBar.Dock = DockStyle.Top;
-			toolBar.Height = toolBar.FullHeight;
 			toolBar.Parent = this;
 
 			Translate();
@@ -396,7 +395,9 @@ namespace ImagingShop.Controls
 			try
 			{
 				PictureIOService pictureIOService = new PictureIOService();
-				if(!pictureIOService.SavePicture(picture, file, false, null, prompt))
+				// without the colour depth prompt the picture keeps full colour (a GIF is indexed)
+				ConversionInfo info = prompt ? null : new ConversionInfo(ImageFormat.Png, MainClass.CommonSettings.JpegQuality, false);
+				if(!pictureIOService.SavePicture(picture, file, false, info, prompt))
 					return false;
 			}
 			catch(Exception ex)
@@ -1058,6 +1059,16 @@ namespace ImagingShop.Controls
 		private void UpdateText()
 		{
 			Text = caption + (modified ? " *" : "");
+		}
+
+		/// <summary>
+		/// The tool bar wraps its buttons into as many rows as the width of the tab needs.
+		/// </summary>
+		protected override void OnResize(EventArgs ea)
+		{
+			base.OnResize(ea);
+			if(toolBar != null && Width > 0)
+				toolBar.Height = toolBar.FullHeight;
 		}
 
 		protected override void Dispose(bool disposing)

@@ -239,9 +239,10 @@ namespace ImagingShop.Controls
 						foreach(Thumbnail thumbnail in thumbnails)
 						{
 								// Any selected item that is not an image thumbnail, or whose image
-								// format tag is not TIFF, disables the whole panel; notes are
-								// edited only when every selection is a TIFF image.
-								if(!(thumbnail is ImageThumbnail) || (thumbnail is ImageThumbnail && !((SupportedImageFormat)Convert.ToInt32(((ImageThumbnail)thumbnail).Metadata.GetTag(TagKey.ImageFormat).Data)).Equals(SupportedImageFormat.TIFF)))
+								// format tag is not JPEG, disables the whole panel; notes are
+								// edited only when every selection is a JPEG image, the one format
+								// the LosslessRewriter writes notes into.
+								if(!(thumbnail is ImageThumbnail) || (thumbnail is ImageThumbnail && !((SupportedImageFormat)Convert.ToInt32(((ImageThumbnail)thumbnail).Metadata.GetTag(TagKey.ImageFormat).Data)).Equals(SupportedImageFormat.JPEG)))
 								{
 										DisableControls();
 										return;

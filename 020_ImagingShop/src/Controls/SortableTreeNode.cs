@@ -19,11 +19,10 @@ namespace ImagingShop.Controls {
 				if (isSpecialNode) {
 					return Environment.GetFolderPath(specialFolder);
 				} else {
-					// Assumes the parent's path ends without a separator or that doubled
-					// separators are tolerated; drive roots like "C:\" give "C:\\x", which the
-					// virtual drill collapses.
+					// Joined with the system's separator; a root that ends in one ("C:\", "/")
+					// gets no second separator.
 					if (Parent == null) return Text;
-					else return ((SortableTreeNode)Parent).FullPath + @"\" + Text;
+					else return Path.Combine(((SortableTreeNode)Parent).FullPath, Text);
 				}
 			}
 		}

@@ -162,15 +162,15 @@ namespace ImagingShop.Dialogs {
 			top = this.GetCurrentValue(this.tbTop);
 			bottom = this.GetCurrentValue(this.tbBottom);
 
-			// Index 0 scales by 2.54 and index 1 by 100. Index 2 reads the value as a percent of
+			// Index 0 (millimetres) divides by 0.254 and index 1 (inches) scales by 100. Index 2 reads the value as a percent of
 			// the page side, so 10 on a width of 827 gives 82.7. Any other index leaves the values
 			// unscaled.
 			switch (units) {
 				case 0:
-					left *= 2.54;
-					right *= 2.54;
-					top *= 2.54;
-					bottom *= 2.54;
+					left /= 0.254;
+					right /= 0.254;
+					top /= 0.254;
+					bottom /= 0.254;
 					break;
 				case 1:
 					left *= 100;
@@ -344,10 +344,10 @@ namespace ImagingShop.Dialogs {
 		private void SetMargins(double left, double right, double top, double bottom) {
 			switch (this.marginsUnits.SelectedIndex) {
 				case 0:
-					left /= 2.54;
-					right /= 2.54;
-					top /= 2.54;
-					bottom /= 2.54;
+					left *= 0.254;
+					right *= 0.254;
+					top *= 0.254;
+					bottom *= 0.254;
 					break;
 				case 1:
 					left /= 100;

@@ -69,7 +69,7 @@ namespace ImagingShop.Dialogs {
 
     private void ButtonDefaultsOnClick(object obj, System.EventArgs ea) {
       for (int i = 0; i < lbItems.Items.Count; i++) {
-        // Defaults select the UniqueFileName entry. Setting SelectedIndex raises
+        // Defaults select the FileName entry. Setting SelectedIndex raises
         // SelectedIndexChanged, which refreshes the numeric box. If the entry is absent, the
         // selection stays as it was.
         if ((TagKey)((ListBoxItem)lbItems.Items[i]).Tag == (TagKey)TagKey.FileName) {

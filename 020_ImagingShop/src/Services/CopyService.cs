@@ -34,23 +34,32 @@ namespace ImagingShop.Services
 		public bool CanCopyMove(string srcDir, string destDir, ref string message)
 		{
 			// normalizace na malá písmena atd.
-			srcDir = srcDir.Replace("\\\\", "\\").ToLower();
-			// Folders are compared case-insensitively, as on Windows.
-			if(srcDir[srcDir.Length - 1] == '\\')
-				srcDir.Remove(srcDir.Length - 1, 1);
+			srcDir = FoldCase(srcDir.Replace("\\\\", "\\"));
+			// Folders are compared case-insensitively where the file system is (Windows).
+			if(srcDir[srcDir.Length - 1] == Path.DirectorySeparatorChar)
+				srcDir = srcDir.Remove(srcDir.Length - 1, 1);
 
-			destDir = destDir.Replace("\\\\", "\\").ToLower();
-			if(destDir[destDir.Length - 1] == '\\')
-				destDir.Remove(destDir.Length - 1, 1);
+			destDir = FoldCase(destDir.Replace("\\\\", "\\"));
+			if(destDir[destDir.Length - 1] == Path.DirectorySeparatorChar)
+				destDir = destDir.Remove(destDir.Length - 1, 1);
 
-			// cíl je nadřazený adresář zdroje nebo leží uvnitř zdroje
-			if(destDir == Path.GetDirectoryName(srcDir) || destDir.IndexOf(srcDir) == 0)
+			// cíl je nadřazený adresář zdroje nebo leží uvnitř zdroje (a whole folder name: "a" holds "a\b", not "ab")
+			if(destDir == Path.GetDirectoryName(srcDir) || (destDir + Path.DirectorySeparatorChar).IndexOf(srcDir + Path.DirectorySeparatorChar) == 0)
 			{
 				message = MainClass.Language.Translate("Cannot copy file(s) over itself.", CLASS_NAME);
 				return false;
 			}
 
 			return true;
+		}
+
+		/// <summary>
+		/// A name as the file system compares it: lowercase where names ignore case (Windows),
+		/// unchanged where "a.jpg" and "A.jpg" are two files (Unix).
+		/// </summary>
+		private static string FoldCase(string name)
+		{
+			return Path.DirectorySeparatorChar == '\\' ? name.ToLower() : name;
 		}
 
 		/// <summary>
@@ -139,13 +148,13 @@ namespace ImagingShop.Services
 				return;
 
 			// zprostředkování poslední nastavení hodnoty <dest>
-			if(dest[dest.Length - 1] == '\\')
-				dest.Remove(dest.Length - 1, 1);
+			if(dest[dest.Length - 1] == Path.DirectorySeparatorChar)
+				dest = dest.Remove(dest.Length - 1, 1);
 
 			// naplnění <dest1[]> nalezenými soubory v adresáři
 			string[] sub1File = Directory.GetFiles(dest);
-			// Names in the target are lowercased and sorted so BinarySearch can find collisions
-			// case-insensitively.
+			// Names in the target are case-folded (FoldCase) and sorted so BinarySearch can find
+			// collisions as the file system sees them.
 			string[] sub1Dir  = Directory.GetDirectories(dest);
 
 			// naplnění <sub1[]> všemi restřelenci v <dest1[]>
@@ -162,9 +171,9 @@ namespace ImagingShop.Services
 
 			// převod všech položek na lowercase
 			for(i=0; i<sub1Dir.Length; i++)
-				sub1Dir[i] = Path.GetFileName(sub1Dir[i]).ToLower();
+				sub1Dir[i] = FoldCase(Path.GetFileName(sub1Dir[i]));
 			for(i=0; i<sub1.Length; i++)
-				sub1[i] = Path.GetFileName(sub1[i]).ToLower();
+				sub1[i] = FoldCase(Path.GetFileName(sub1[i]));
 
 			// setřídění pro binární vyhledávání
 			Array.Sort(sub1Dir);
@@ -194,10 +203,10 @@ namespace ImagingShop.Services
 				string currF = src[j].Path;
 				// samotný název zdroje
 				string currA = Path.GetFileName(src[j].Path);
-				string dir   = dest + "\\" + currA;
+				string dir   = Path.Combine(dest, currA);
 
 				// provést binární vyhledávání
-				int res = Array.BinarySearch(sub1, currA.ToLower());
+				int res = Array.BinarySearch(sub1, FoldCase(currA));
 
 				// znamená to, že byl nalezen stejný název na stejné destinaci
 				if(res >= 0 && res < sub1.Length)
@@ -210,7 +219,7 @@ namespace ImagingShop.Services
 					int rez = Array.BinarySearch(sub1Dir, sub1[res]);
 					bool dir1 = (rez >= 0 && rez < sub1Dir.Length);
 
-					ImagingShop.Controls.FileInfo ovr = new ImagingShop.Controls.FileInfo(dest + "\\" + sub1[res], dir1);
+					ImagingShop.Controls.FileInfo ovr = new ImagingShop.Controls.FileInfo(Path.Combine(dest, sub1[res]), dir1);
 
 					// The dialog is shown only for modes that apply to one item; the "All" modes
 					// reuse the earlier answer without asking.
@@ -277,7 +286,7 @@ namespace ImagingShop.Services
 					// The new name comes from the dialog, which is always shown when the mode is
 					// Rename.
 					if(ovrMode == OverwriteMode.Rename)
-						dir = dest + "\\" + newFile;
+						dir = Path.Combine(dest, newFile);
 				}
 
 				if(move)

@@ -4,6 +4,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Data;
 using System.IO;
+using System.Runtime.CompilerServices;
 
 using CommandInterface;
 
@@ -51,8 +52,9 @@ namespace ImagingShop.Services
 				string filename = FILE_DB_NAME + "." +
 				                                        "1.32".Replace(".","") + FILE_DB_EXTENSION;
 				// Example: with the name and extension above, the file is
-				// <LocalApplicationData>\ImagingShop\ImagingShop.Images.132.db, a folder the user can write.
-				return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\ImagingShop\\" + filename; 
+				// <LocalApplicationData>\ImagingShop\ImagingShop.Images.132.db, a folder the user can write,
+				// joined with the system's separator for Path.GetDirectoryName and SQLite.
+				return Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ImagingShop"), filename); 
 			}
 		}
 		private bool NewDB
@@ -156,6 +158,9 @@ namespace ImagingShop.Services
 		/// <param name="columns">Collum keys list. Send null or empty to fetch all columns.</param>
 		/// <param name="condition">Filter</param>
 		/// <returns>List of metadata collections for each image</returns>
+		// The one connection serves the loader thread and the UI thread (a control without a
+		// handle invokes nothing), so its users take turns.
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public ArrayList GetMetadata(AppInfo.TagKey[] columns, string condition) 
 		{
 			// All database access runs on the thread that owns this control, so the one connection
@@ -247,6 +252,7 @@ namespace ImagingShop.Services
 			return metadata;
 		}
 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public void UpdateMetadata(MetadataCollection tags) 
 		{
 			if(InvokeRequired) 
@@ -330,6 +336,7 @@ namespace ImagingShop.Services
 		/// <summary>
 		/// Close DB connection.
 		/// </summary>
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public void FinalizeService() 
 		{
 			if(InvokeRequired) 

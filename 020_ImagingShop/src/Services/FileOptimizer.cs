@@ -304,7 +304,7 @@ namespace ImagingShop.Services {
 				for (int i = 0; i < fod.InputFiles.Length; i++) {
 					// Skips the case where the input is the output itself. Paths are compared
 					// case-insensitively, with doubled backslashes collapsed first.
-					if (File.Exists(fod.InputFiles[i]) && fod.InputFiles[i].Replace("\\\\", "\\").ToLower() != fod.OutputFiles[i].Replace("\\\\", "\\").ToLower()) {
+					if (File.Exists(fod.InputFiles[i]) && !RenamingService.SamePath(fod.InputFiles[i], fod.OutputFiles[i])) {
 						try {
 							// Delete errors are ignored, and the remaining files are still
 							// processed.

@@ -154,10 +154,10 @@ namespace ImagingShop.Services {
 								string text=MainClass.Language.Translate("Renaming files...",CLASS_NAME);
 								for(int i=0;i<data.InputFiles.Length;i++) {
 									PerformShowProgress(i,data.InputFiles.Length,text+" ( "+i.ToString()+" / "+data.InputFiles.Length.ToString()+" )");
-									// Paths are compared after collapsing doubled backslashes and
-									// ignoring case. Without this, moving a file onto itself would
-									// first delete it below.
-									if(data.InputFiles[i].Replace("\\\\","\\").ToLower()!=data.OutputFiles[i].Replace("\\\\","\\").ToLower()) {
+									// Paths are compared as the file system tells files apart
+									// (RenamingService.SamePath). Without this, moving a file onto
+									// itself would first delete it below.
+									if(!RenamingService.SamePath(data.InputFiles[i],data.OutputFiles[i])) {
 										try {
 											if(data.Delete) {
 												// File.Move throws if the target exists, so an
@@ -280,7 +280,7 @@ namespace ImagingShop.Services {
 							// output are kept, and delete failures are ignored.
 							if(data.Delete) {
 								for(int i=0;i<data.InputFiles.Length;i++) {
-									if(File.Exists(data.InputFiles[i]) && data.InputFiles[i].Replace("\\\\","\\").ToLower()!=data.OutputFiles[i].Replace("\\\\","\\").ToLower()) {
+									if(File.Exists(data.InputFiles[i]) && !RenamingService.SamePath(data.InputFiles[i],data.OutputFiles[i])) {
 										try {
 											File.Delete(data.InputFiles[i]);
 										} catch {}

@@ -47,10 +47,9 @@ namespace ImagingShop.Services
 			if(!Directory.Exists(data.HtmlDir))
 				Directory.CreateDirectory(data.HtmlDir);
 
-			// Both paths end with a separator, so file names are appended directly. It is the
-			// system's own, because the page links are made with Path.GetFileName.
-			string imageOutputDir = data.HtmlDir + Path.DirectorySeparatorChar + data.ImagesSubdir + Path.DirectorySeparatorChar;
-			string thumbnailsOutputDir = data.HtmlDir + Path.DirectorySeparatorChar + data.ThumbnailsSubdir + Path.DirectorySeparatorChar;
+			// Both paths end with a backslash, so file names are appended directly.
+			string imageOutputDir = data.HtmlDir + "\\" + data.ImagesSubdir + "\\";
+			string thumbnailsOutputDir = data.HtmlDir + "\\" + data.ThumbnailsSubdir + "\\";
 
 			// pokud se jedná o hypertextový odkaz, nevytvářejí se podadersáře, pokud jsou soubory zkopírovány,
 			// tak se podadresáře obrázků a miniatur vytvořit musejí

@@ -80,7 +80,8 @@ namespace ImagingShop.Services
 										if( oldMetadata.ContainsKey( check ) )
 										{
 											// Metadaten entnehmen.
-											metadataCollection=( MetadataCollection ) oldMetadata[ check ];
+											MetadataCollection oldCollection=( MetadataCollection ) oldMetadata[ check ];
+											metadataCollection= oldCollection;
 											// Prüfung - hat sich die Datei verändert?
 											long fileAlter= Convert.ToInt64( metadataCollection.GetTag( AppInfo.TagKey.FileWriteTime ).Data );
 											// The stored write time in ticks decides reuse. Any
@@ -92,13 +93,15 @@ namespace ImagingShop.Services
 											}
 											else
 											{
-												// Veränderung.
+												// Veränderung: the stored row goes, the reloaded one takes its place.
+												oldCollection.Action= MetadataCollectionAction.Delete;
+												MainClass.DBService.UpdateMetadata( oldCollection );
 												metadataCollection= MetadataService.LoadMetadata( data.AFileInfo[ data.Covered ].FullName );
 												metadataCollection.Action = MetadataCollectionAction.Update;
 												this.SetImportantTags( metadataCollection , data.AHash[ data.Covered ] , data.AVolumeName[ data.Covered ] , data.AVolumeSN[ data.Covered ] , data.AFileInfo[ data.Covered ] );
 											}
-											// Eintrag aus der alten Sammlung löschen.
-											data.OldMetadata.Remove( metadataCollection );
+											// Eintrag aus der alten Sammlung löschen (the stored one, not a reloaded one).
+											data.OldMetadata.Remove( oldCollection );
 										}
 										else
 										{
@@ -107,6 +110,8 @@ namespace ImagingShop.Services
 											metadataCollection.Action = MetadataCollectionAction.Add;
 											this.SetImportantTags( metadataCollection , data.AHash[ data.Covered ] , data.AVolumeName[ data.Covered ] , data.AVolumeSN[ data.Covered ] , data.AFileInfo[ data.Covered ] );
 										}
+										// New and changed rows go into the catalogue.
+										MainClass.DBService.UpdateMetadata( metadataCollection );
 
 										// Prüfung auf Suchkriterium.
 										if( data.Corresponds( metadataCollection , data.AFileInfo[ data.Covered ] ) )
@@ -218,11 +223,11 @@ namespace ImagingShop.Services
 		{
 			// Das Verzeichnis.
 			string pathDir= Path.GetDirectoryName( fi.FullName );
-			// Stored with doubled backslashes collapsed and always a trailing backslash.
+			// Stored with doubled backslashes collapsed and always a trailing separator.
 			pathDir= pathDir.Replace( @"\\" , @"\" );
-			if( pathDir[ pathDir.Length - 1 ] != '\\' )
+			if( pathDir[ pathDir.Length - 1 ] != Path.DirectorySeparatorChar )
 			{
-				pathDir= pathDir + @"\";
+				pathDir= pathDir + Path.DirectorySeparatorChar;
 			}
 			
 			// Die Metadata-Befehle.

@@ -354,7 +354,8 @@ namespace ImagingShop.Services
 		    StringBuilder sysType = new StringBuilder( 256 ); // File System Name 
 
 			// Platte ermitteln.
-			string disk= pathDir[0].ToString().ToUpper() + ":\\";
+			// Without drive letters (Mono on Unix) the folder itself names the volume.
+			string disk= ( Path.DirectorySeparatorChar == '\\' ) ? pathDir[0].ToString().ToUpper() + ":\\" : pathDir.Replace( '\\' , Path.DirectorySeparatorChar );
 		    // The return value is ignored. On failure the serial stays 0 and the label stays
 		    // empty.
 		    try

@@ -392,6 +392,9 @@ namespace ImagingShop.Services
 				resolution = new SizeF(fDPIX, fDPIY);
 			else
 				resolution = new SizeF(image.HorizontalResolution, image.VerticalResolution);
+			// libgdiplus reports 0 DPI for a JPEG without density units, where GDI+ reports 96.
+			if (resolution.Width <= 0 || resolution.Height <= 0)
+				resolution = new SizeF(96, 96);
 
 			// Draw the image onto a 32-bpp bitmap with a white background
 			Graphics gfx = null;

@@ -76,7 +76,7 @@ namespace ImagingShop.Services
 
 			string					target						= NativePath(basePath).TrimEnd(Path.DirectorySeparatorChar);
 			string					current						= (currentDirectory == null) ? string.Empty : NativePath(currentDirectory).TrimEnd(Path.DirectorySeparatorChar);
-			if(current.Length != 0 && directory.Length > current.Length && directory.ToLower().StartsWith(current.ToLower() + Path.DirectorySeparatorChar))
+			if(current.Length != 0 && directory.Length > current.Length && directory.StartsWith(current + Path.DirectorySeparatorChar, PathComparison))
 				target											= Path.Combine(target, directory.Substring(current.Length + 1));
 			return target;
 		}
@@ -164,6 +164,21 @@ namespace ImagingShop.Services
 			if(format.Equals(ImageFormat.Png))	return ".png";
 			if(format.Equals(ImageFormat.Tiff))	return ".tif";
 			return extension;
+		}
+
+		/// <summary>
+		///		Whether two paths name the same file. Letter case counts where the file system tells
+		///		it apart (all but Windows); Windows separators and doubled ones are folded.
+		/// </summary>
+		public static bool SamePath(string path1, string path2)
+		{
+			string					doubled						= new string(Path.DirectorySeparatorChar, 2);
+			return string.Equals(NativePath(path1).Replace(doubled, doubled.Substring(1)), NativePath(path2).Replace(doubled, doubled.Substring(1)), PathComparison);
+		}
+
+		private static StringComparison PathComparison
+		{
+			get { return (Path.DirectorySeparatorChar == '\\') ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal; }
 		}
 
 		/// <summary>

@@ -27,10 +27,24 @@ namespace ImagingShop.Services
 		private const string		PATH_UPDATE_PAGE_PREFIX				= "http://updates.example/update/update_";		// Path to the update pages on the web
 		private const string		PATH_UPDATE_INFO_SUFFIX				= ".txt";								// Extenstion for update version info
 		private const string		PATH_UPDATE_PAGE_SUFFIX				= ".htm";								// Extenstion for update html update pages
+		private const string		VARIABLE_UPDATE_URL					= "IMAGINGSHOP_UPDATE_URL";				// Setting: the folder of the update files on another host (e.g. a local server)
 
 		#endregion
 
 		#region Properties
+
+		/// <summary>
+		///		The update files' address up to the language: the fixed host, or the folder that the
+		///		environment variable IMAGINGSHOP_UPDATE_URL names (e.g. http://127.0.0.1:8080/update/).
+		/// </summary>
+		private static string UpdatePagePrefix
+		{
+			get
+			{
+				string url = Environment.GetEnvironmentVariable(VARIABLE_UPDATE_URL);
+				return (url == null || url.Length == 0) ? PATH_UPDATE_PAGE_PREFIX : url.TrimEnd('/') + "/update_";
+			}
+		}
 
 		/// <summary>
 		///		Gets the update page with the information about ImageShop updates.
@@ -39,7 +53,7 @@ namespace ImagingShop.Services
 		{
 			get
 			{
-				return  PATH_UPDATE_PAGE_PREFIX + MainClass.RegSettings.appLanguage + PATH_UPDATE_PAGE_SUFFIX;
+				return  UpdatePagePrefix + MainClass.RegSettings.appLanguage + PATH_UPDATE_PAGE_SUFFIX;
 			}
 		}
 
@@ -79,7 +93,7 @@ namespace ImagingShop.Services
 				{
 					// Lower-cases the language to match the info file name; UpdatePage does not,
 					// so the two paths can differ in case.
-					string				strPath						= PATH_UPDATE_PAGE_PREFIX + MainClass.RegSettings.appLanguage.ToLower() + PATH_UPDATE_PAGE_SUFFIX;
+					string				strPath						= UpdatePagePrefix + MainClass.RegSettings.appLanguage.ToLower() + PATH_UPDATE_PAGE_SUFFIX;
 					
 					try
 					{
@@ -109,7 +123,7 @@ namespace ImagingShop.Services
 			string					strYear						= null;
 			// The info file name is the language in lower case plus ".txt"; its lines are the
 			// version, then year, month and day of the release, then free news text to the end.
-			string					strPath						= PATH_UPDATE_PAGE_PREFIX + MainClass.RegSettings.appLanguage.ToLower() + PATH_UPDATE_INFO_SUFFIX;
+			string					strPath						= UpdatePagePrefix + MainClass.RegSettings.appLanguage.ToLower() + PATH_UPDATE_INFO_SUFFIX;
 
 			try
 			{

@@ -84,7 +84,9 @@ namespace ImagingShop.Services
 			dir += filename + ".bmp";
 			if (File.Exists(dir))
 				File.Delete(dir);
-			wallpaper.Save(dir, ImageFormat.Bmp);
+			// Saved through a FileStream, which maps the backslash path on every system.
+			using (FileStream stream = new FileStream(dir, FileMode.Create))
+				wallpaper.Save(stream, ImageFormat.Bmp);
 			// The composed bitmap is already screen-sized, so Windows is told neither to tile nor
 			// to rescale beyond a plain stretch.
 			SetDesktopRegistryKey("TileWallpaper", "0");
@@ -156,7 +158,8 @@ namespace ImagingShop.Services
 		}
 		private void SetDesktopRegistryKey(string keyName, string val)
 		{
-			Microsoft.Win32.RegistryKey rKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Control Panel\Desktop", true);
+			// Created when missing, as in a registry that is not Windows' own (Mono's).
+			Microsoft.Win32.RegistryKey rKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Control Panel\Desktop");
 			rKey.SetValue(keyName, val);
 			rKey = null;
 		}
