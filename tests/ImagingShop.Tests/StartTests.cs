@@ -1,0 +1,83 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using ImagingShop;
+using ImagingShop.Dialogs;
+using ImagingShop.Wizards;
+using ImagingShop.Wizards.Settings;
+using Xunit;
+
+public class StartTests
+{
+	private static Control Find(Control parent, Predicate<Control> match)
+	{
+		foreach (Control c in parent.Controls)
+		{
+			if (match(c)) return c;
+			Control found = Find(c, match);
+			if (found != null) return found;
+		}
+		return null;
+	}
+
+	private static void Click(Form form, string text)
+	{
+		((IButtonControl)Find(form, c => c is IButtonControl && c.Text == text)).PerformClick();
+		Application.DoEvents();
+	}
+
+	[Fact]
+	public void SettingsWizardWalkedToFinishStoresTrayIconAndSplashChoice()
+	{
+		// The pages draw the program's Data pictures from beside the running executable (here the test host).
+		string data = System.IO.Path.Combine(Application.StartupPath, "Data");
+		System.IO.Directory.CreateDirectory(data);
+		foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../bin/Data")))
+			System.IO.File.Copy(file, System.IO.Path.Combine(data, System.IO.Path.GetFileName(file)), true);
+		MainClass.CommonSettings.ShowSplash = true;
+		MainClass.RegSettings.trayIcon = 0;
+
+		using (WizardSheet sheet = new WizardSheet("Settings Wizard", new SettingsPage1_Welcome()))
+		{
+			sheet.Show();
+			((CheckBox)Find(sheet, c => c.Name == "chbDisableSplash")).Checked = true;
+			Click(sheet, "Next >");
+			((RadioButton)Find(sheet, c => c.Name == "radioButton3")).Checked = true;
+			Click(sheet, "Next >");
+			Click(sheet, "Next >");
+			Click(sheet, "Finish");
+
+			Assert.Equal(DialogResult.OK, sheet.DialogResult);
+		}
+		Assert.False(MainClass.CommonSettings.ShowSplash);
+		Assert.Equal(2, MainClass.RegSettings.trayIcon);
+	}
+
+	[Fact]
+	public void StartOpensNoWindowWhenTheValidationIsCancelled()
+	{
+		// The validation dialog comes up modal; it is cancelled as a user would, from its own loop.
+		Timer timer = new Timer();
+		timer.Interval = 200;
+		timer.Tick += delegate
+		{
+			foreach (Form form in Application.OpenForms)
+			{
+				if (form is ValidationDialog)
+				{
+					timer.Stop();
+					Click(form, "Cancel");
+					return;
+				}
+			}
+		};
+		timer.Start();
+
+		MethodInfo main = typeof(MainClass).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+		main.Invoke(null, new object[] { new string[0] });
+		timer.Dispose();
+
+		Assert.Null(typeof(MainClass).GetField("mainForm", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
+		Assert.Null(MainClass.DBService);
+	}
+}
