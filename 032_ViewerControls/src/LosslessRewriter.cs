@@ -173,6 +173,21 @@ namespace ViewerControls
             pathInput = pathInput.Replace("\\\\", "\\");
             if (Path.DirectorySeparatorChar == '\\')
                 pathInput = pathInput.ToLower();
+            // GDI+ of Mono (libgdiplus) saves no property items into JPEG files: there the notes go
+            // straight into the file's Exif block.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                try
+                {
+                    ExifNotesWriter.Write(pathInput, new int[] { 40091, 40095, 40093, 40094, 40092 }, new string[] { title, subject, author, keywords, comment });
+                }
+                catch (Exception exc)
+                {
+                    message = exc.Message;
+                    return false;
+                }
+                return true;
+            }
             // For example "a.jpg" gives "a.jpg.temp". A file of that name is overwritten and then
             // deleted in finally.
             string pathTemp = pathInput + EXTENSION_TEMP;

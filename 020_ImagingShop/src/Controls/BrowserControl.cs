@@ -404,6 +404,8 @@ namespace ImagingShop.Controls
 							// is unchanged and its thumbnail is kept.
 							if(!Convert.ToInt64(oldITh.Metadata.GetTag(TagKey.FileWriteTime).Data).Equals(Convert.ToInt64(newITh.Metadata.GetTag(TagKey.FileWriteTime).Data)))
 							{
+								// the changed file's tags (its notes) come with it
+								oldITh.Metadata = newITh.Metadata;
 								oldITh.RefreshThumbnail();
 								needRefresh = true;
 							}
@@ -723,6 +725,8 @@ namespace ImagingShop.Controls
 			// Add Other files
 			thumbnails.AddRange(mlData.FileThumbnails);
 		}
+		// In the order UpdateThumbnails gives (a folder lists its files unsorted on Unix).
+		thumbnails.Sort(MainClass.CommonSettings.SortKey, MainClass.CommonSettings.SortDescending, MainClass.CommonSettings.SortNumeric);
 		return thumbnails;
 	
     }

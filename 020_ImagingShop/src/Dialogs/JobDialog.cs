@@ -62,7 +62,10 @@ namespace ImagingShop.Dialogs
 		public DialogResult StartShow(object inputData)
 		{
 			// The job starts before ShowDialog blocks. ShowDialog returns once JobOnFinished or
-			// the abort button sets DialogResult.
+			// the abort button sets DialogResult. The handle is made first, so a job that ends
+			// before the dialog shows posts its end to the dialog instead of setting DialogResult
+			// early (ShowDialog would reset it).
+			CreateHandle();
 			job.StartAsync(inputData);
 			return ShowDialog();
 		}

@@ -322,7 +322,7 @@ namespace ImagingShop.Services
 				{
 					if(MainClass.Msg.Show(this,
 					                      MSG_DELETE_DB,
-					                      MsgType.Warning,
+					                      MsgType.ExclamationYesNo,
 					                      CLASS_NAME).Equals(DialogResult.Yes))
 					{
 						File.Delete(pathDB);							// delete file

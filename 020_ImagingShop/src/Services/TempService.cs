@@ -49,7 +49,7 @@ namespace ImagingShop.Services {
                 if (File.Exists(path)) {
                     // Answering No keeps the file; any I/O error during the check or delete is
                     // swallowed and the file is left as is.
-                    if (MainClass.Msg.Show(this, MSG_TEMP_NOT_EMPTY, MsgType.Warning, CLASS_NAME) == DialogResult.No) return;
+                    if (MainClass.Msg.Show(this, MSG_TEMP_NOT_EMPTY, MsgType.ExclamationYesNo, CLASS_NAME) == DialogResult.No) return;
                     File.Delete(path);
                 }
             }
@@ -76,7 +76,7 @@ namespace ImagingShop.Services {
                 string[] files = Directory.GetFiles(MainClass.TempDirectory);
                 // An empty directory needs no prompt and is reported as cleared.
                 if (files.Length == 0) return true;
-                if (MainClass.Msg.Show(this, MSG_TEMP_NOT_EMPTY, MsgType.Warning, CLASS_NAME) == DialogResult.Yes) {
+                if (MainClass.Msg.Show(this, MSG_TEMP_NOT_EMPTY, MsgType.ExclamationYesNo, CLASS_NAME) == DialogResult.Yes) {
                     try {
                         // Stops at the first file that cannot be deleted, leaving the files
                         // already deleted gone and the rest in place.

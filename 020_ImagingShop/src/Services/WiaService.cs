@@ -67,12 +67,12 @@ namespace ImagingShop.Services {
 				if(!Directory.Exists(MainClass.TempDirectory)) Directory.CreateDirectory(MainClass.TempDirectory);
 				string inname=MainClass.Language.Translate("image",CLASS_NAME);
 				int cnt=0;
-				// Picks the first unused name, e.g. image1, then image2. Only the bare name is
-				// tested, because the extension is added once the format is known.
+				// Picks the first unused name, e.g. image1, then image2. The extension is added once
+				// the format is known, so a name taken with any extension counts as used.
 				do {
 					cnt++;
 					tmpwiapath=MainClass.TempDirectory+inname+cnt.ToString();
-				} while(File.Exists(tmpwiapath));
+				} while(File.Exists(tmpwiapath) || Directory.GetFiles(MainClass.TempDirectory,inname+cnt.ToString()+".*").Length!=0);
 				if(parentCtrl!=null) {
 					parentCtrl.Cursor=Cursors.WaitCursor;
 					parentCtrl.FindForm().Refresh();
