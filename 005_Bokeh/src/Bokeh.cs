@@ -418,7 +418,7 @@ namespace Bokeh
                 return (new Preset(
 
                     new string[] { "points", "radius", "angle", "aberration", "gamma" },
-                    new string[] { "5", "16", "0", "-50", (1.5).ToString() }));
+                    new string[] { "5", "16", "0", "-50", (1.5).ToString(System.Globalization.CultureInfo.InvariantCulture) }));
             }
         }
 
@@ -429,7 +429,7 @@ namespace Bokeh
                 return (new Preset(
 
                     new string[] { "points", "radius", "angle", "aberration", "gamma" },
-                    new string[] { points.ToString(), radius.ToString(), angle.ToString(), aberration.ToString(), gamma.ToString() }));
+                    new string[] { points.ToString(), radius.ToString(), angle.ToString(), aberration.ToString(), gamma.ToString(System.Globalization.CultureInfo.InvariantCulture) }));
 
             }
         }
@@ -563,7 +563,7 @@ namespace Bokeh
                     break;
 
                 case "gamma":
-                    Gamma = Double.Parse(val);
+                    Gamma = Double.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
                     break;
             }
         }

@@ -25,10 +25,10 @@ namespace EdgePreservingBlur
 		/// </summary>
 		public override Preset DefaultPreset { get { return new Preset(new string[] { "radius", "treshold" }, new string[] { "4", "18" }); } }
 		/// <summary>
-		/// Values are written with the current culture, so a fractional radius stored as "4,5" is
-		/// read back by float.Parse under the same culture only.
+		/// Values are written with the invariant culture, as float.Parse in SetValue reads them,
+		/// so a fractional radius reads back under any culture.
 		/// </summary>
-		public override Preset CurrentPreset { get { return new Preset(new string[] { "radius", "treshold" }, new string[] { radius.ToString(), treshold.ToString() }); } }
+		public override Preset CurrentPreset { get { return new Preset(new string[] { "radius", "treshold" }, new string[] { radius.ToString(System.Globalization.CultureInfo.InvariantCulture), treshold.ToString() }); } }
 		protected override bool RememberLastUsedPreset { get { return true; } }
 
 		public float Radius
@@ -82,7 +82,7 @@ namespace EdgePreservingBlur
 				case "radius":
 					// Parsing writes the fields directly, so stored presets are not clamped, and a
 					// malformed value throws FormatException.
-					radius = float.Parse(val);
+					radius = float.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 					break;
 				case "treshold":
 					treshold = ushort.Parse(val);

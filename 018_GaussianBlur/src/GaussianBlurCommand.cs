@@ -58,9 +58,9 @@ namespace GaussianBlur
 		{
 			get
 			{
-				// The radius is written with the current culture, matching double.Parse in
-				// SetValue on the same machine.
-				return new Preset(new string[]{"radius"}, new string[]{radius.ToString()});
+				// The radius is written with the invariant culture, matching double.Parse in
+				// SetValue under any culture.
+				return new Preset(new string[]{"radius"}, new string[]{radius.ToString(System.Globalization.CultureInfo.InvariantCulture)});
 			}
 		}
 
@@ -114,7 +114,7 @@ namespace GaussianBlur
 			// Other names are ignored; a non-numeric value makes double.Parse throw a
 			// FormatException.
 			if (name.Equals("radius"))
-				Radius = double.Parse(val);
+				Radius = double.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}
 }

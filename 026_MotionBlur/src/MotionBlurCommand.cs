@@ -40,7 +40,7 @@ namespace MotionBlur
 			{
 				// Angle is in radians, since the job feeds it to Cos and Sin, so the default is
 				// pi/2. The keys must match the case labels in SetValue.
-				return new Preset(new string[]{"oneWay", "type",  "angle", "radius", "minRadius", "maxRadius"}, new string[]{false.ToString(), 0.ToString(), Convert.ToString(Math.PI/2.0), 5.ToString(), 5.ToString(), 10.ToString()});
+				return new Preset(new string[]{"oneWay", "type",  "angle", "radius", "minRadius", "maxRadius"}, new string[]{false.ToString(), 0.ToString(), Convert.ToString(Math.PI/2.0, System.Globalization.CultureInfo.InvariantCulture), 5.ToString(), 5.ToString(), 10.ToString()});
 			}
 		}
 
@@ -49,7 +49,7 @@ namespace MotionBlur
 			get
 			{
 				return new Preset(new string[]{"oneWay",		"type",		 "angle", "radius", "minRadius", "maxRadius"},
-								  new string[]{oneWay.ToString(), type.ToString(), angle.ToString(), radius.ToString(), minRadius.ToString(), maxRadius.ToString()});
+								  new string[]{oneWay.ToString(), type.ToString(), angle.ToString(System.Globalization.CultureInfo.InvariantCulture), radius.ToString(), minRadius.ToString(), maxRadius.ToString()});
 			}
 		}
 
@@ -181,7 +181,7 @@ namespace MotionBlur
 					type		= ushort.Parse(val);
 					break;
 				case "angle":
-					angle		= double.Parse(val);
+					angle		= double.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 					break;
 				case "radius":
 					radius		= uint.Parse(val);

@@ -55,7 +55,7 @@ namespace UnsharpMask {
         public override Preset CurrentPreset {
             get { return new Preset(
 					new String[] {"amount", "radius", "treshold"},
-					new String[] {amount.ToString(), radius.ToString(), treshold.ToString()}
+					new String[] {amount.ToString(), radius.ToString(System.Globalization.CultureInfo.InvariantCulture), treshold.ToString()}
 				);
  			}
         }
@@ -139,13 +139,12 @@ namespace UnsharpMask {
 
         /// <summary>
         /// Unknown names are ignored. Parse throws on malformed text. Float parsing and
-        /// radius.ToString both use the current culture, so a round trip holds only within one
-        /// culture.
+        /// radius.ToString both use the invariant culture, so a round trip holds across cultures.
         /// </summary>
         public override void SetValue(string name, string val) {
             switch (name) {
                 case "amount": this.Amount = ushort.Parse(val); break;
-                case "radius": this.Radius = float.Parse(val); break; 
+                case "radius": this.Radius = float.Parse(val, System.Globalization.CultureInfo.InvariantCulture); break; 
                 case "treshold": this.Treshold = ushort.Parse(val); break;
                 case "grays": this.Grays = bool.Parse(val); break;
             }

@@ -87,8 +87,8 @@ namespace Watermark
         }
 
         /// <summary>
-        /// Values are parsed with the current culture, so a font size saved as "24,5" reads back
-        /// only under a comma-decimal culture. A malformed value throws, and an unknown name is
+        /// The font size is parsed with the invariant culture, as CurrentPreset writes it, so it
+        /// reads back under any culture. A malformed value throws, and an unknown name is
         /// ignored.
         /// </summary>
         public override void SetValue(String name, String val)
@@ -99,7 +99,7 @@ namespace Watermark
                     this.fontFamily = val;
                     break;
                 case "fontSize":
-                    this.fontSize = Single.Parse(val);
+                    this.fontSize = Single.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "fontStyle":
                     // The style is stored as the integer value of the FontStyle flags, so Bold
@@ -168,7 +168,7 @@ namespace Watermark
                 // SetValue under the same key.
                 return new Preset(new String[] { "fontFamily", "fontSize", "fontStyle", "fontColor", "alpha",
 					"antiAlias", "alignment", "hOffset", "vOffset", "text" },
-                    new String[] { this.fontFamily, this.fontSize.ToString(),
+                    new String[] { this.fontFamily, this.fontSize.ToString(System.Globalization.CultureInfo.InvariantCulture),
 						Convert.ToString((Int32)this.fontStyle), (new ColorSpaceConverter()).ColorToHex(this.fontColor),
 						this.alpha.ToString(), this.antiAlias.ToString(), this.alignment.ToString(), this.hOffset.ToString(),
 						this.vOffset.ToString(), this.strText });

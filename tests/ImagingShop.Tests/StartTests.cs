@@ -73,11 +73,19 @@ public class StartTests
 		};
 		timer.Start();
 
+		// Other tests may have opened the catalogue; the start is judged by what it opens itself.
+		FieldInfo mainForm = typeof(MainClass).GetField("mainForm", BindingFlags.NonPublic | BindingFlags.Static);
+		FieldInfo dbService = typeof(MainClass).GetField("dbService", BindingFlags.NonPublic | BindingFlags.Static);
+		object catalogue = dbService.GetValue(null);
+		mainForm.SetValue(null, null);
+		dbService.SetValue(null, null);
+
 		MethodInfo main = typeof(MainClass).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
 		main.Invoke(null, new object[] { new string[0] });
 		timer.Dispose();
 
-		Assert.Null(typeof(MainClass).GetField("mainForm", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
-		Assert.Null(MainClass.DBService);
+		Assert.Null(mainForm.GetValue(null));
+		Assert.Null(dbService.GetValue(null));
+		dbService.SetValue(null, catalogue);
 	}
 }

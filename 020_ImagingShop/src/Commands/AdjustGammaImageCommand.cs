@@ -49,9 +49,9 @@ namespace ImagingShop.Commands
 
 		public override Preset CurrentPreset
 		{
-			// Formatted with the current culture; SetValue parses with it too, so presets saved
-			// under one culture may not parse under another.
-			get{ return new Preset(new string[]{"gamma"},new string[]{gamma.ToString()});}
+			// Formatted with the invariant culture; SetValue parses with it too, so presets saved
+			// under one culture parse under another.
+			get{ return new Preset(new string[]{"gamma"},new string[]{gamma.ToString(System.Globalization.CultureInfo.InvariantCulture)});}
 		}
 
 		/// <summary>
@@ -112,7 +112,7 @@ namespace ImagingShop.Commands
 			switch(name)
 			{
 				case "gamma":
-					gamma = double.Parse(val);
+					gamma = double.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 					break;
 			};
 		}

@@ -48,9 +48,9 @@ namespace ImagingShop.Commands
 
 		public override CommandInterface.Preset CurrentPreset
 		{
-			// Values are written with the current culture, as double.Parse in SetValue reads them;
-			// switching culture between saving and loading can break parsing.
-			get { return new Preset(new string[] { "h", "s", "l" }, new string[] { this.h.ToString(), this.s.ToString(), this.l.ToString() }); }
+			// Values are written with the invariant culture, as double.Parse in SetValue reads them,
+			// so presets survive a switch of culture between saving and loading.
+			get { return new Preset(new string[] { "h", "s", "l" }, new string[] { this.h.ToString(System.Globalization.CultureInfo.InvariantCulture), this.s.ToString(System.Globalization.CultureInfo.InvariantCulture), this.l.ToString(System.Globalization.CultureInfo.InvariantCulture) }); }
 		}
 
 		protected override bool RememberLastUsedPreset
@@ -114,9 +114,9 @@ namespace ImagingShop.Commands
 		{
 			switch (name)
 			{
-				case "h": this.H = double.Parse(val); break;
-				case "s": this.S = double.Parse(val); break;
-				case "l": this.L = double.Parse(val); break;
+				case "h": this.H = double.Parse(val, System.Globalization.CultureInfo.InvariantCulture); break;
+				case "s": this.S = double.Parse(val, System.Globalization.CultureInfo.InvariantCulture); break;
+				case "l": this.L = double.Parse(val, System.Globalization.CultureInfo.InvariantCulture); break;
 			}
 		}
 

@@ -27,8 +27,8 @@ namespace ImagingShop.Commands
 																				new string[] {addRemoveBorders.ToString(),
 																					top.ToString(), bottom.ToString(), left.ToString(), right.ToString(),
 																					percentage.ToString(),
-																					width.ToString(), height.ToString(),
-																					resolutionH.ToString(), resolutionV.ToString(),
+																					width.ToString(System.Globalization.CultureInfo.InvariantCulture), height.ToString(System.Globalization.CultureInfo.InvariantCulture),
+																					resolutionH.ToString(System.Globalization.CultureInfo.InvariantCulture), resolutionV.ToString(System.Globalization.CultureInfo.InvariantCulture),
 																					canvas.ToString(), new ColorSpaceConverter().ColorToHex(canvasColor),
 																					Convert.ToString((int) filter)
 																				});
@@ -185,19 +185,19 @@ namespace ImagingShop.Commands
 					break;
 
 				case "width":
-					width = double.Parse(val);
+					width = double.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 					break;
 				case "height":
-					height = double.Parse(val);
+					height = double.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 					break;
 
 				case "resolutionH":
-					resolutionH = float.Parse(val);
+					resolutionH = float.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 					break;
 				case "resolutionV":
 					// Goes through the property, unlike the other cases; the setter does no extra
 					// work here.
-					ResolutionV = float.Parse(val);
+					ResolutionV = float.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 					break;
 
 				case "canvas":
