@@ -125,7 +125,12 @@ namespace ImagingShop.Forms
 				_psi.UseShellExecute = true;
 				Process.Start( _psi );
 			}
-			catch { } // do nothing!
+			catch
+			{
+				// Mono's shell execute hands no URL or document to the desktop; xdg-open does.
+				try { Process.Start( "xdg-open", "\"" + path + "\"" ); }
+				catch { } // do nothing!
+			}
 		}
 
 		#endregion

@@ -104,7 +104,15 @@ namespace ImagingShop.Services
 					}
 					catch(Exception ex)
 					{
-						MainClass.Msg.Show(this, ex);
+						// Mono's shell execute hands no URL to the desktop; xdg-open does.
+						try
+						{
+							System.Diagnostics.Process.Start("xdg-open", "\"" + strPath + "\"");
+						}
+						catch
+						{
+							MainClass.Msg.Show(this, ex);
+						}
 					}
 				}
 				// Disposed whatever the dialog result, after the page has been opened or failed to
