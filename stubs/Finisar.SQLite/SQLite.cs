@@ -159,9 +159,18 @@ namespace Finisar.SQLite
 			this.reader = reader;
 		}
 
+		/// <summary>
+		/// The value of the column; a REAL column comes as a double (Mono.Data.Sqlite gives a
+		/// float for the declared type REAL, read again here at full precision).
+		/// </summary>
 		public object this[string name]
 		{
-			get { return this.reader[name]; }
+			get
+			{
+				int ordinal = this.reader.GetOrdinal(name);
+				object value = this.reader.GetValue(ordinal);
+				return (value is float) ? (object)this.reader.GetDouble(ordinal) : value;
+			}
 		}
 
 		public bool Read()

@@ -4,6 +4,7 @@ using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using System.IO;
 using System.Text;
+using AppInfo;
 using CommandInterface;
 using ImagingShop;
 using ImagingShop.Commands;
@@ -121,6 +122,36 @@ public class BatchTests
 		}
 	}
 
+	[Fact]
+	public void OptimizeResizesByPercentAndKeepsTheExif()
+	{
+		string dir = Folder("optimize"), input = Image(dir, "a.jpg", 64, 48, ImageFormat.Jpeg), output = Path.Combine(dir, "out.jpg");
+		// an EXIF DateTime put in by hand (GDI+ here writes no EXIF)
+		byte[] jpeg = File.ReadAllBytes(input), date = Encoding.ASCII.GetBytes("2005:06:07 08:09:10\0");
+		MemoryStream app1 = new MemoryStream();
+		BinaryWriter w = new BinaryWriter(app1);
+		w.Write(Encoding.ASCII.GetBytes("Exif\0\0II*\0")); w.Write(8); w.Write((short)1);
+		w.Write((short)0x132); w.Write((short)2); w.Write(date.Length); w.Write(26); w.Write(0); w.Write(date);
+		using (FileStream f = File.Create(input))
+		{
+			f.Write(jpeg, 0, 2);
+			f.Write(new byte[] { 0xFF, 0xE1, (byte)((app1.Length + 2) >> 8), (byte)(app1.Length + 2) }, 0, 4);
+			f.Write(app1.ToArray(), 0, (int)app1.Length);
+			f.Write(jpeg, 2, jpeg.Length - 2);
+		}
+		FileOptimizerData data = new FileOptimizerData(new[] { input }, new[] { output }, false);
+		data.Resize = true;
+		data.AspectRatioMode = AspectRatioMode.Width;
+		data.Width = 50;
+
+		new FileOptimizer().Start(data);
+
+		using (Bitmap b = new Bitmap(output))
+			Assert.Equal(new Size(32, 24), b.Size);
+		MetadataTag tag = MetadataService.LoadMetadata(output).GetTag(TagKey.DateTime);
+		Assert.Equal(new DateTime(2005, 6, 7, 8, 9, 10), new DateTime(Convert.ToInt64(tag.Data)));
+	}
+
 	/// <summary>A 32x24 DNG of 16-bit RGGB samples, which dcraw reads.</summary>
 	static string Dng(string dir)
 	{
@@ -170,15 +201,14 @@ public class BatchTests
 		PrintThumbnail thumb = new PrintThumbnail(Image(dir, "a.png", 60, 40, ImageFormat.Png), false);
 		thumb.Copies = 4;
 		PrintDocument document = new PrintDocument();
-		document.PrinterSettings.PrintToFile = true;
-		document.PrinterSettings.PrintFileName = Path.Combine(dir, "out.ps");
+		PreviewPrintController pages = new PreviewPrintController();
+		document.PrintController = pages;
 		document.DefaultPageSettings.Margins = new Margins(50, 50, 50, 50);
 
 		// 127 x 89 mm is 500 x 350 hundredths of an inch: one a row, two or three rows a page
 		new PrintService().Print(document, new ThumbnailCollection(new[] { thumb }), new Size(127, 89));
 
-		string output = File.ReadAllText(document.PrinterSettings.PrintFileName);
-		Assert.Equal(2, output.Split(new[] { "%%Page:" }, StringSplitOptions.None).Length - 1);
+		Assert.Equal(2, pages.GetPreviewPageInfo().Length);
 	}
 
 	[Fact]

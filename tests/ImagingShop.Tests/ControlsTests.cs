@@ -185,5 +185,8 @@ public class ControlsTests
 		Assert.Equal(CaseChange.ToLower, back.CaseChange);
 		Assert.Equal(UpdatePeriod.Never, back.UpdatePeriod);
 		Assert.Equal(new DateTime(2021, 2, 3), back.LastUpdate);
+
+		// The program's shared settings get their defaults back for the tests that follow.
+		new CommonSettings().Save();
 	}
 }

@@ -108,8 +108,8 @@ namespace CommandInterface.Commands
 			get
 			{
 				return new Preset(
-					new string[] {"angle", "color", "keepOriginalSize", "crop", "interpolation"},
-					new string[] {this.angle.ToString(System.Globalization.CultureInfo.InvariantCulture), new ColorSpaceConverter().ColorToHex(colBackground), this.keepOriginalSize.ToString(), this.crop.ToString(), Convert.ToString((int) interpolation)});
+					new string[] {"angle", "color", "keepOriginalSize", "crop", "interpolation", "freeRotate", "rotateFlipType"},
+					new string[] {this.angle.ToString(System.Globalization.CultureInfo.InvariantCulture), new ColorSpaceConverter().ColorToHex(colBackground), this.keepOriginalSize.ToString(), this.crop.ToString(), Convert.ToString((int) interpolation), this.freeRotate.ToString(), ((int) rotateFlipType).ToString(System.Globalization.CultureInfo.InvariantCulture)});
 			}
 		}
 		protected override bool RememberLastUsedPreset
@@ -198,13 +198,17 @@ namespace CommandInterface.Commands
 
 		public override object Clone()
 		{
-			// The two-argument constructor sets freeRotate to true, so the real mode and rotate
-			// type are copied back in below. Preset values are reset to the defaults and not
-			// copied.
+			// The two-argument constructor sets freeRotate to true and the default preset, so the
+			// real mode, rotate type and preset values are copied back in below.
 			RotateFlipImageCommand clonedCommand = new RotateFlipImageCommand(language, loadLastPreset);
 			clonedCommand.SelectionInfo	= (SelectionInfo) SelectionInfo.Clone();
 			clonedCommand.freeRotate		= freeRotate;
 			clonedCommand.rotateFlipType	= rotateFlipType;
+			clonedCommand.angle				= angle;
+			clonedCommand.colBackground		= colBackground;
+			clonedCommand.keepOriginalSize	= keepOriginalSize;
+			clonedCommand.crop				= crop;
+			clonedCommand.interpolation		= interpolation;
 
 			return clonedCommand;
 		}
@@ -241,6 +245,10 @@ namespace CommandInterface.Commands
 					// The mode is stored as its integer value, matching how CurrentPreset writes
 					// it.
 					interpolation	= (InterpolationMode) int.Parse(val); break;
+				case "freeRotate":
+					freeRotate		= bool.Parse(val); break;
+				case "rotateFlipType":
+					rotateFlipType	= (RotateFlipType) int.Parse(val, System.Globalization.CultureInfo.InvariantCulture); break;
 			}
 		}
 

@@ -847,6 +847,8 @@ namespace CommandInterface.Tools
 
 		protected void RepaintSelection()
 		{
+			// A selection made without a click (SelectAll) is painted too.
+			if (brush == null) { CreateBrushPens(); }
 			if (mRepaint != null) { mRepaint(this, EventArgs.Empty); }
 		}
 

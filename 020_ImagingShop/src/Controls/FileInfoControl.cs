@@ -114,7 +114,8 @@ namespace ImagingShop.Controls
 			{
 				// The extension is always kept and only the base name is replaced, e.g. C:\a\b.jpg
 				// with the name "c" gives C:\a\c.jpg.
-				return Path.GetDirectoryName(fileInfo[0].Path) + "\\" + tbName.Text + Path.GetExtension(fileInfo[0].Path);
+				// (joined with the system's separator, so an unchanged name gives the same path)
+				return Path.Combine(Path.GetDirectoryName(fileInfo[0].Path), tbName.Text + Path.GetExtension(fileInfo[0].Path));
 			}
 		}
 		#endregion

@@ -1576,7 +1576,9 @@ namespace ImagingShop.Controls
 			if(fileItems == null || fileItems.Length == 0)
 				return;
 
-			PathValidator  validator = new PathValidator(MainClass.Language.Translate("Insert a valid path.", Name), MainClass.Language.Translate("Invalid path text.", Name), true, true);
+			// The destination is a whole path: only characters no path may hold are refused (a file
+			// name's set refuses the separators themselves).
+			PathValidator  validator = new PathValidator(MainClass.Language.Translate("Insert a valid path.", Name), MainClass.Language.Translate("Invalid path text.", Name), true, false);
 			string title = move? MainClass.Language.Translate("Move", Name) : MainClass.Language.Translate("Copy", Name);
 
 			// take last value or current directory

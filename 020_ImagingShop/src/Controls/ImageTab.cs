@@ -137,6 +137,7 @@ namespace ImagingShop.Controls
 			// events
 			toolBar.ButtonClick += new ToolBarControl.ButtonClickDelegate(ToolBarOnButtonClick);
 			imageBox.ToolChanged += new EventHandler(ImageBoxOnToolChanged);
+			imageBox.DoubleClick += new EventHandler(ImageBoxOnDoubleClick);
 			toolZoom.ZoomSelected += new ZoomTool.ZoomSelectedDelegate(ZoomToolOnZoomSelected);
 			toolDropper.ColorPicked += new DropperTool.ColorPickedDelegate(DropperToolOnColorPicked);
 			toolText.Apply += new EventHandler(ToolOnApply);
@@ -334,8 +335,10 @@ namespace ImagingShop.Controls
 			ClearHistory();
 			if(old != null && old != picture)
 				old.Dispose();
+			// the zoom tool keeps no selection: cancelling it zooms out
 			foreach(SelectionTool tool in SelectionTools)
-				tool.CancelSelection();
+				if(tool != toolZoom)
+					tool.CancelSelection();
 			Modified = false;
 		}
 
@@ -505,7 +508,26 @@ namespace ImagingShop.Controls
 			if(box.IsEmpty)
 				box = image;
 			Bitmap bmp = picture.Bitmap.Clone(box, PixelFormat.Format32bppArgb);
-			Clipboard.SetDataObject(bmp, true);
+			// Mono's X11 clipboard drops the Bitmap format; under its type name the bitmap stays
+			DataObject data = new DataObject(bmp);
+			data.SetData(typeof(Bitmap).FullName, false, bmp);
+			Clipboard.SetDataObject(data, true);
+		}
+
+		/// <summary>
+		/// Selects the whole picture with the current selection tool, else with the rectangle.
+		/// </summary>
+		public void SelectAll()
+		{
+			if(picture == null)
+				return;
+			SelectionTool tool = imageBox.CurrentTool as SelectionTool;
+			if(tool == null || tool == toolZoom || tool == toolText || tool == toolPerspective)
+			{
+				SelectTool(ToolboxItems.RectangleSelection);
+				tool = toolRectangle;
+			}
+			tool.SelectAll(picture.Bitmap.Width, picture.Bitmap.Height);
 		}
 
 		public void DoBatch(IFilterScriptProvider filterScriptProvider, BatchType batchType)
@@ -877,6 +899,15 @@ namespace ImagingShop.Controls
 			UpdateToolButtons();
 			if(toolChanged != null)
 				toolChanged(this, EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// A double click applies the text and perspective tools (as Enter does).
+		/// </summary>
+		private void ImageBoxOnDoubleClick(object obj, EventArgs ea)
+		{
+			if(imageBox.CurrentTool is IToolApply)
+				((IToolApply)imageBox.CurrentTool).PerformApply();
 		}
 
 		private void ZoomToolOnZoomSelected(bool zoomOut, Rectangle zoomRect)

@@ -516,6 +516,10 @@ namespace ImagingShop.Controls {
 		}
 
 		public void SelectAll() {
+			if(this.SelectedControl is ImageTab) {
+				((ImageTab) this.SelectedControl).SelectAll();
+				return;
+			}
 			this.filesTab.SelectAll();
 		}
 
@@ -611,6 +615,10 @@ namespace ImagingShop.Controls {
 		public void OpenFile(string path) {
 			try {
 				ProcessStartInfo info = new ProcessStartInfo(path);
+				// A Unix desktop hands a document to its program through xdg-open (Mono's shell
+				// execute only runs executables there).
+				if(Path.DirectorySeparatorChar == '/')
+					info = new ProcessStartInfo("xdg-open", "\"" + path + "\"");
 				info.ErrorDialog = true;
 				info.ErrorDialogParentHandle = this.FindForm().Handle;
 				info.UseShellExecute = true;

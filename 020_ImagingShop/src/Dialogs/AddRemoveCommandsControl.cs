@@ -166,8 +166,15 @@ namespace ImagingShop.Dialogs
 			CommandTreeControl tree = new CommandTreeControl(filterScriptProvider, Icon, type);
 			ControlDialog dlg = new ControlDialog(tree);
 			ICommand cmd = null;
-			if(dlg.ShowDialog() == DialogResult.OK)
-				cmd = tree.Command;
+			// The choice is read while the dialog closes: under Mono the tree has lost its selected
+			// node once ShowDialog returns.
+			dlg.Closing += delegate(object obj, System.ComponentModel.CancelEventArgs cea)
+			{
+				if(!cea.Cancel && dlg.DialogResult == DialogResult.OK)
+					cmd = tree.Command;
+			};
+			if(dlg.ShowDialog() != DialogResult.OK)
+				cmd = null;
 			dlg.Dispose();
 			return cmd;
 		}

@@ -294,6 +294,10 @@ namespace ImagingShop.Dialogs
 			if (this.DialogResult == DialogResult.OK)
 			{
 				MainClass.Settings.SetItemValue(this.Name, "Rename", this.chbRename.Checked);
+				if (this.allowConversion)
+				{
+					MainClass.Settings.SetItemValue(this.Name, "Convert", this.chbConvert.Checked);
+				}
 				if (!this.moveDeleteDefault)
 				{
 					MainClass.Settings.SetItemValue(this.Name, "MoveDelete", this.chbMoveDelete.Checked);

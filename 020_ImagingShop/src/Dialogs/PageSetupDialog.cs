@@ -247,13 +247,13 @@ namespace ImagingShop.Dialogs {
 			if (document.DefaultPageSettings.PrinterSettings.PaperSources.Count != 0) {
 				this.newPageSettings.PaperSource = document.DefaultPageSettings.PrinterSettings.PaperSources[this.comboBox2.SelectedIndex];
 			}
-			// Landscape is set before Bounds is read because Bounds swaps width and height for
-			// landscape.
 			this.newPageSettings.Landscape = this.radioButton2.Checked;
 
-			// Bounds is in hundredths of an inch. The label below converts with 0.254 and rounds
-			// up, so 827 gives 211 mm.
-			this.paperSize = this.newPageSettings.Bounds.Size;
+			// The paper size is in hundredths of an inch, width and height swapped for landscape
+			// (Mono's Bounds leaves the margins out). The label below converts with 0.254 and
+			// rounds up, so 827 gives 211 mm.
+			System.Drawing.Printing.PaperSize selectedSize = this.newPageSettings.PaperSize;
+			this.paperSize = this.newPageSettings.Landscape ? new Size(selectedSize.Height, selectedSize.Width) : new Size(selectedSize.Width, selectedSize.Height);
 
 			// En mm
 			this.label9.Text = System.Convert.ToString(Math.Ceiling((double)this.paperSize.Width * 0.254)) + " mm x " + System.Convert.ToString(Math.Ceiling((double)this.paperSize.Height * 0.254)) + " mm";

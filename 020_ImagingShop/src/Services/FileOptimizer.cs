@@ -274,8 +274,10 @@ namespace ImagingShop.Services {
 						ts.SaveThumbnailInExif(original.PropertyItems, SizeF.Empty, image);
 					}
 					Bitmap clon = (Bitmap)image.Clone();
-					// Keeps the original DPI on the output.
-					clon.SetResolution(original.HorizontalResolution, original.VerticalResolution);
+					// Keeps the original DPI on the output. A picture that stores none reads as 0 DPI
+					// under libgdiplus (96 under Windows): the copy then keeps the new bitmap's 96.
+					if (original.HorizontalResolution > 0 && original.VerticalResolution > 0)
+						clon.SetResolution(original.HorizontalResolution, original.VerticalResolution);
 					// Guardamos la imagen JPEG comprimida en disco.
 					image.Dispose();
 					original.Dispose();
@@ -287,6 +289,8 @@ namespace ImagingShop.Services {
 					using (FileStream output = new FileStream(path + "\\" + name + ".jpg", FileMode.Create))
 						clon.Save(output, imageCodecInfo, encoderParams);
 					clon.Dispose();
+					if (fod.KeepExif)
+						CopyExif(fod.InputFiles[i], path + "\\" + name + ".jpg");
 				// catch.
 				} catch (Exception e) {
 					MainClass.Msg.Show(this, e);
@@ -302,8 +306,8 @@ namespace ImagingShop.Services {
 			// Eliminamos los ficheros originales.
 			if (!failed && !CheckStop() && fod.Delete) {
 				for (int i = 0; i < fod.InputFiles.Length; i++) {
-					// Skips the case where the input is the output itself. Paths are compared
-					// case-insensitively, with doubled backslashes collapsed first.
+					// Skips the case where the input is the output itself, as the file system
+					// tells paths apart (RenamingService.SamePath).
 					if (File.Exists(fod.InputFiles[i]) && !RenamingService.SamePath(fod.InputFiles[i], fod.OutputFiles[i])) {
 						try {
 							// Delete errors are ignored, and the remaining files are still
@@ -316,6 +320,36 @@ namespace ImagingShop.Services {
 			}
 			// Muestra la forma como ha finalizado la tarea.
 			PerformFinish(!CheckStop());
+		}
+
+		/// <summary>
+		/// Copies the EXIF block (the APP1 "Exif" segment) of a JPEG file into a saved JPEG that
+		/// has none, right after its start marker: libgdiplus writes no property items, so the
+		/// kept tags come from the original file itself.
+		/// </summary>
+		private static void CopyExif(string from, string to) {
+			byte[] source = File.ReadAllBytes(from);
+			byte[] target = File.ReadAllBytes(to);
+			int exif = FindExif(source);
+			if (exif < 0 || FindExif(target) >= 0)
+				return;
+			using (FileStream output = new FileStream(to, FileMode.Create)) {
+				output.Write(target, 0, 2);
+				output.Write(source, exif, ((source[exif + 2] << 8) | source[exif + 3]) + 2);
+				output.Write(target, 2, target.Length - 2);
+			}
+		}
+
+		/// <summary>
+		/// Offset of the EXIF segment among the segments before the image data, or -1.
+		/// </summary>
+		private static int FindExif(byte[] jpeg) {
+			if (jpeg.Length < 4 || jpeg[0] != 0xFF || jpeg[1] != 0xD8)
+				return -1;
+			for (int i = 2; i + 8 < jpeg.Length && jpeg[i] == 0xFF && jpeg[i + 1] != 0xDA; i += 2 + ((jpeg[i + 2] << 8) | jpeg[i + 3]))
+				if (jpeg[i + 1] == 0xE1 && System.Text.Encoding.ASCII.GetString(jpeg, i + 4, 4) == "Exif")
+					return i;
+			return -1;
 		}
 	}
 }
