@@ -229,7 +229,15 @@ namespace Agent
 			}
 			catch(Exception ex)
 			{
-				MessageBox.Show(ex.Message,"Error: Agent",MessageBoxButtons.OK,MessageBoxIcon.Error);
+				// Mono's shell execute hands no URL to the desktop; xdg-open does.
+				try
+				{
+					Process.Start("xdg-open","http://www.vendor-site.example");
+				}
+				catch
+				{
+					MessageBox.Show(ex.Message,"Error: Agent",MessageBoxButtons.OK,MessageBoxIcon.Error);
+				}
 			}
 		}
 		
