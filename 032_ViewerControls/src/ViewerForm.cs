@@ -772,6 +772,14 @@ namespace ViewerControls
 				}
 			catch
 				{
+				// Mono's shell execute hands no URL to the desktop; xdg-open does.
+				try
+					{
+					Process.Start("xdg-open", PATH_WEB);
+					}
+				catch
+					{
+					}
 				return;
 				}
 
