@@ -475,7 +475,7 @@ namespace ImagingShop
                 // save registration settings
                 MainClass.appInfo.SetApplicationLanguage(Application.StartupPath + PATH_LANGUAGES, MainClass.regSettings.appLanguage, MainClass.globalSettings);
                 MainClass.appInfo.SetTrayIcon(MainClass.regSettings.trayIcon, MainClass.globalSettings);
-                MainClass.appInfo.SetApplicationPath(Application.StartupPath + "\\" + Path.GetFileName(Application.ExecutablePath), MainClass.globalSettings);
+                MainClass.appInfo.SetApplicationPath(Path.Combine(Application.StartupPath, Path.GetFileName(Application.ExecutablePath)), MainClass.globalSettings);
 
                 // The serial number is stored back even when validation failed, so a key that is
                 // present but invalid is written again.
@@ -504,7 +504,7 @@ namespace ImagingShop
                         break;
 
                     MainClass.appInfo.AddExtension(Application.StartupPath + PATH_LANGUAGES, args[1], 0,
-                        Application.StartupPath + "\\" + Path.GetFileName(Application.ExecutablePath), args[2].Replace("_", " "),
+                        Path.Combine(Application.StartupPath, Path.GetFileName(Application.ExecutablePath)), args[2].Replace("_", " "),
                         Application.ExecutablePath, Application.StartupPath + "\\Data\\" + ImagingShop.MainClass.FILE_ICON, MainClass.globalSettings);
 
                     exit = true;

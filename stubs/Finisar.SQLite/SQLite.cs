@@ -79,7 +79,6 @@ namespace Finisar.SQLite
 
 		public string CommandText
 		{
-			get { return this.command.CommandText; }
 			set { this.command.CommandText = value; }
 		}
 
@@ -140,7 +139,6 @@ namespace Finisar.SQLite
 
 		public object Value
 		{
-			get { return this.parameter.Value; }
 			set { this.parameter.Value = value; }
 		}
 

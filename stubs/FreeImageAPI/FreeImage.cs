@@ -23,7 +23,6 @@ namespace FreeImageAPI
 		FIF_JNG = 3,
 		FIF_KOALA = 4,
 		FIF_LBM = 5,
-		FIF_IFF = FIF_LBM,
 		FIF_MNG = 6,
 		FIF_PBM = 7,
 		FIF_PBMRAW = 8,
@@ -54,13 +53,7 @@ namespace FreeImageAPI
 	/// </summary>
 	public enum FREE_IMAGE_JPEG_OPERATION
 	{
-		FIJPEG_OP_NONE = 0,
-		FIJPEG_OP_FLIP_H = 1,
-		FIJPEG_OP_FLIP_V = 2,
-		FIJPEG_OP_TRANSPOSE = 3,
-		FIJPEG_OP_TRANSVERSE = 4,
 		FIJPEG_OP_ROTATE_90 = 5,
-		FIJPEG_OP_ROTATE_180 = 6,
 		FIJPEG_OP_ROTATE_270 = 7
 	}
 

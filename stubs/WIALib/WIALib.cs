@@ -11,13 +11,11 @@ namespace WIALib
 {
 	public enum WiaFlag
 	{
-		None = 0,
 		SingleImage = 2
 	}
 
 	public enum WiaIntent
 	{
-		None = 0,
 		ImageTypeColor = 1
 	}
 

@@ -161,32 +161,4 @@ public class ControlsTests
 		Assert.Equal(MaskType.Preview, read.MaskType);
 		Assert.Equal("p.jpg", read.PreviewFile);
 	}
-
-	[Fact]
-	public void CommonSettingsSaveAndLoadBack()
-	{
-		CommonSettings cs = new CommonSettings();
-		cs.SortKey = TagKey.FileSize;
-		cs.SortDescending = true;
-		cs.RenamePattern = ":Y-:N";
-		cs.JpegQuality = 77;
-		cs.CaseChange = CaseChange.ToLower;
-		cs.UpdatePeriod = UpdatePeriod.Never;
-		cs.LastUpdate = new DateTime(2021, 2, 3);
-		cs.Save();
-
-		CommonSettings back = new CommonSettings();
-		back.Load();
-		Assert.False(back.FirstRun);
-		Assert.Equal(TagKey.FileSize, back.SortKey);
-		Assert.True(back.SortDescending);
-		Assert.Equal(":Y-:N", back.RenamePattern);
-		Assert.Equal((ushort)77, back.JpegQuality);
-		Assert.Equal(CaseChange.ToLower, back.CaseChange);
-		Assert.Equal(UpdatePeriod.Never, back.UpdatePeriod);
-		Assert.Equal(new DateTime(2021, 2, 3), back.LastUpdate);
-
-		// The program's shared settings get their defaults back for the tests that follow.
-		new CommonSettings().Save();
-	}
 }

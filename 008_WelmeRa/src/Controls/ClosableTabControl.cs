@@ -14,13 +14,10 @@ namespace WelmeRa.Controls {
 		private const int CLOSE_SIZE = 9;
 		private const int CLOSE_GAP = 6;
 
-		private Form mainForm;
 		private ArrayList controls = new ArrayList();
 		private ArrayList closable = new ArrayList();
 		private int selectedIndex = -1;
 		private EventHandler ehTextChanged;
-
-		public event EventHandler SelectedIndexChanged;
 
 		/// <summary>
 		/// A copy of the tab controls in tab order, so callers may close tabs while walking it.
@@ -47,7 +44,6 @@ namespace WelmeRa.Controls {
 		}
 
 		public ClosableTabControl(Form mainForm) {
-			this.mainForm = mainForm;
 			SetStyle(ControlStyles.DoubleBuffer, true);
 			SetStyle(ControlStyles.AllPaintingInWmPaint, true);
 			SetStyle(ControlStyles.UserPaint, true);
@@ -131,9 +127,6 @@ namespace WelmeRa.Controls {
 		}
 
 		protected virtual void OnSelectedIndexChanged(EventArgs ea) {
-			if(SelectedIndexChanged != null) {
-				SelectedIndexChanged(this, ea);
-			}
 		}
 
 		private Rectangle ContentRect {

@@ -15,7 +15,6 @@ namespace ImagingShop.Commands
 		private ICommand cmd;
 		private Bitmap[] bitmaps;
 		private PropertyItem[] propertyItems;
-		private object tag;
 		private SizeF resolution = SizeF.Empty;
 		private string path = "";
 
@@ -33,11 +32,6 @@ namespace ImagingShop.Commands
 		public PropertyItem[] PropertyItems
 		{
 			get { return propertyItems; }
-		}
-
-		public object Tag
-		{
-			get { return tag; }
 		}
 
 		public SizeF Resolution
@@ -64,7 +58,6 @@ namespace ImagingShop.Commands
 			: this(cmd, bitmaps)
 		{
 			this.propertyItems = propertyItems;
-			this.tag = tag;
 			this.resolution = resolution;
 		}
 	}

@@ -87,7 +87,7 @@ namespace ImagingShop.Dialogs
 			// discards a Defaults reset.
 			if(DialogResult==DialogResult.OK)
 			{
-				// Upper is tested first, then Lower; anything else saves None.
+				// Upper is tested first, then Lower; anything else saves NoChange.
 				if(rbToUpper.Checked)
 				{
 					MainClass.CommonSettings.CaseChange=CaseChange.ToUpper;

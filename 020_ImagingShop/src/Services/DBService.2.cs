@@ -163,8 +163,8 @@ namespace ImagingShop.Services
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		public ArrayList GetMetadata(AppInfo.TagKey[] columns, string condition) 
 		{
-			// All database access runs on the thread that owns this control, so the one connection
-			// is only used from that thread.
+			// Calls from another thread run on the thread that owns this control, once it has a
+			// handle.
 			if(InvokeRequired)
 			{
 				GetMetadataDelegate delegat = new GetMetadataDelegate(this.GetMetadata);

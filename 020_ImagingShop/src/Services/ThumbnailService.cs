@@ -41,7 +41,8 @@ namespace ImagingShop.Services
 		{
 			// A GDI+ without the decoy's thumbnail items or without property items on a new bitmap
 			// (libgdiplus) saves the picture without them.
-			try {
+			try
+			{
 			// Save the original EXIF
 			if(propertyItems != null && propertyItems.Length != 0)
 				foreach(PropertyItem fileProperty in propertyItems)
@@ -100,7 +101,9 @@ namespace ImagingShop.Services
 
 			img.Dispose();
 			tn.Dispose();
-			} catch(Exception) {
+			}
+			catch(Exception)
+			{
 			}
 		}
 
