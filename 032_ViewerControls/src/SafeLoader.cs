@@ -30,8 +30,10 @@ namespace ViewerControls
 				try
 					{
 					// The stream must live as long as the image, so it is handed over and not closed.
-					MemoryStream ms = new MemoryStream(File.ReadAllBytes(path));
-					Image image = Image.FromStream(ms, false, true);
+					// libgdiplus keeps the property items of a small JPEG only when it opens the file
+					// by name (with this system's separators).
+					byte[] bytes = File.ReadAllBytes(path);
+					Image image = (Path.DirectorySeparatorChar == '\\') ? Image.FromStream(new MemoryStream(bytes), false, true) : Image.FromFile(FullPath(path));
 					if (image is Metafile)
 						{
 						Bitmap bmp = new Bitmap(image.Width, image.Height);
@@ -43,6 +45,7 @@ namespace ViewerControls
 						image.Dispose();
 						return bmp;
 						}
+					ToLittleEndian(image, bytes);
 					return image;
 					}
 				catch
@@ -56,6 +59,25 @@ namespace ViewerControls
 				return null;
 
 			return LoadFreeImage(path);
+		}
+
+		/// <summary>
+		/// libgdiplus hands the Exif values of a Motorola-order (MM) JPEG over in that byte order;
+		/// they are put little-endian, as GDI+ gives them.
+		/// </summary>
+		private static void ToLittleEndian(Image image, byte[] bytes)
+		{
+			string head = System.Text.Encoding.ASCII.GetString(bytes, 0, Math.Min(bytes.Length, 0x10000));
+			if (Path.DirectorySeparatorChar == '\\' || head.IndexOf("Exif\0\0MM", StringComparison.Ordinal) < 0)
+				return;
+			foreach (PropertyItem item in image.PropertyItems)
+				{
+				// SHORT 2 bytes; LONG, SLONG and each half of a (S)RATIONAL 4; bytes and text stay.
+				int size = item.Type == 3 ? 2 : (item.Type == 4 || item.Type == 5 || item.Type == 9 || item.Type == 10) ? 4 : 1;
+				for (int i = 0; i + size <= item.Value.Length; i += size)
+					Array.Reverse(item.Value, i, size);
+				image.SetPropertyItem(item);
+				}
 		}
 
 		/// <summary>

@@ -25,5 +25,14 @@ namespace WelmeRa.Forms
             this.Opacity = opacity / 255.0;
             this.Invalidate();
         }
+
+        ///<summary>
+        ///Paints at once: a splash is shown while its thread is busy and pumps no messages
+        ///</summary>
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            Application.DoEvents();
+        }
     }
 }

@@ -142,11 +142,13 @@ namespace ImagingShop.Controls
 			foreach (AlbumInfo album in albumInfo)
 				stk.Push(album.SpecificPreview);
 			// Mixed values put the three-state box into Indeterminate, which ApplyChanges treats
-			// as "keep each album's own value".
+			// as "keep each album's own value". Only then is the box three-state: Mono's box goes
+			// from unchecked to indeterminate on a click.
 			if (checker.Check(stk))
 				chbSpecific.Checked = albumInfo[0].SpecificPreview;
 			else
 				chbSpecific.CheckState = CheckState.Indeterminate;
+			chbSpecific.ThreeState = chbSpecific.CheckState == CheckState.Indeterminate;
 
 			foreach (AlbumInfo album in albumInfo)
 				stk.Push(album.MaskFile);

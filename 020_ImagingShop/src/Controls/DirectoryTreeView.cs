@@ -424,8 +424,9 @@ namespace ImagingShop.Controls {
 						for (int j = 0; j < tnc.Count; j++) { 
 							// Root nodes are matched on the first letter only; the desktop node
 							// may match too, but a later drive with that letter overrides it
-							// because the last match wins.
-							if (tnc[j].Text[0].ToString().ToLower() == frags[i][0].ToString().ToLower()) { 
+							// because the last match wins. The Unix root "/" matches only its own
+							// node, as every mount point begins with "/".
+							if (tnc[j].Text[0].ToString().ToLower() == frags[i][0].ToString().ToLower() && (frags[i] != "/" || tnc[j].Text == "/")) { 
 								selectedIndex = j; 
 							}
 						}
@@ -690,8 +691,9 @@ namespace ImagingShop.Controls {
 			if (updating) return;
 			BeginUpdate();
 			bool success = false; 
-			// Throws if the folder cannot be read.
-			if (tvea.Node.Nodes.Count != Directory.GetDirectories(((SortableTreeNode)tvea.Node).FullPath).Length) {
+			// A folder that does not exist (a special folder the system lacks) is reloaded without
+			// reading it; throws if the folder cannot be read.
+			if (!Directory.Exists(((SortableTreeNode)tvea.Node).FullPath) || tvea.Node.Nodes.Count != Directory.GetDirectories(((SortableTreeNode)tvea.Node).FullPath).Length) {
 				UpdateNode(tvea.Node);
 				AddDirectories(tvea.Node);
 				success = true; 
@@ -744,8 +746,10 @@ namespace ImagingShop.Controls {
 		protected override void OnMouseDown(MouseEventArgs mea) {
 			if (SelectedNode == null)
 				SelectDefaultDrive(); 
-			base.OnMouseDown(mea);
+			// Focused first: a click on the selected node opens the label's edit box (Mono),
+			// which the tree must not take the focus from.
 			Focus();
+			base.OnMouseDown(mea);
 		}
 
 		protected override void OnKeyDown(KeyEventArgs kea) {

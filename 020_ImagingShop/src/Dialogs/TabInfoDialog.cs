@@ -151,6 +151,8 @@ namespace ImagingShop.Dialogs
 					else
 					{
 						ctrl.Dock = DockStyle.None;
+						// Mono keeps the size the fill gave it in the new tab page.
+						ctrl.Size = new Size(infoCtrl.DefaultWidth, infoCtrl.DefaultHeight);
 						// Centres the panel in the largest panel's area. The slack is never
 						// negative here because width and height are maxima, e.g. (500-400)>>1 =
 						// 50.

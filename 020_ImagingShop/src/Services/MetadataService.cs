@@ -49,7 +49,6 @@ namespace ImagingShop.Services
 		/// </summary>
 		public static void LoadMetadata(string path, ref MetadataCollection tags)
 		{
-			FileStream fileStream = null;
 			PropertyItem[] pis = null;
 
 			SupportedImageFormat format = SafeLoader.GetImageFormat(path);
@@ -58,12 +57,8 @@ namespace ImagingShop.Services
 
 			try
 			{
-				fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
-				// Loading without validation avoids decoding the full image just to read its
-				// property items.
-				// libgdiplus reads the EXIF of a JPEG only when it opens the file by name (with this
-				// system's separators).
-				Image image = (Path.DirectorySeparatorChar == '\\') ? Image.FromStream(fileStream, false, false) : Image.FromFile(path.Replace('\\', Path.DirectorySeparatorChar));
+				// Through the loader, which gives the property items as GDI+ does.
+				Image image = SafeLoader.LoadImage(path, false);
 				try
 				{
 					// Copied before the image is disposed below so the items stay usable.
@@ -79,11 +74,6 @@ namespace ImagingShop.Services
 			catch
 			{
 				tags.Clear();
-			}
-			finally
-			{
-				if (fileStream != null)
-					fileStream.Close();
 			}
 		}
 
