@@ -132,9 +132,11 @@ namespace CommandInterface
 				{
 					Execute(data);
 				}
-				catch (Exception)
+				catch (Exception e)
 				{
-					// An error in the job's own thread ends the run as failed.
+					// An error in the job's own thread ends the run as failed; the finish message
+					// tells why.
+					spea.Message = e.Message;
 					PerformFinish(false);
 				}
 			});
@@ -208,11 +210,16 @@ namespace CommandInterface
 		}
 
 		/// <summary>
-		/// Reports the end of the job; spea.OK tells whether it succeeded.
+		/// Reports the end of the job; spea.OK tells whether it succeeded. A stopped run ends with
+		/// no message (its last progress text tells nothing about the end).
 		/// </summary>
 		protected void PerformFinish(bool ok)
 		{
 			spea.OK = ok;
+			if (stop)
+			{
+				spea.Message = "";
+			}
 			ShowProgressEventHandler handler = finished;
 			if (handler != null)
 			{

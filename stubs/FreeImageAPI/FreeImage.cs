@@ -78,6 +78,10 @@ namespace FreeImageAPI
 		private static extern void NativeUnload(IntPtr dib);
 		[DllImport(LIB, EntryPoint = "FreeImage_Rotate")]
 		private static extern IntPtr NativeRotate(IntPtr dib, double angle, IntPtr bkcolor);
+		[DllImport(LIB, EntryPoint = "FreeImage_GetBPP")]
+		private static extern uint NativeGetBPP(IntPtr dib);
+		[DllImport(LIB, EntryPoint = "FreeImage_GetPalette")]
+		private static extern IntPtr NativeGetPalette(IntPtr dib);
 		[DllImport(LIB, EntryPoint = "FreeImage_ConvertTo32Bits")]
 		private static extern IntPtr NativeConvertTo32Bits(IntPtr dib);
 		[DllImport(LIB, EntryPoint = "FreeImage_GetWidth")]
@@ -170,13 +174,21 @@ namespace FreeImageAPI
 
 		/// <summary>
 		/// Rotates by angle degrees, counter-clockwise for positive angles; returns a new bitmap.
+		/// A 1-bit bitmap keeps its palette (FreeImage_Rotate gives it a black and white one).
 		/// </summary>
 		public static uint RotateClassic(uint dib, double angle)
 		{
 			IntPtr p = GetPointer(dib);
 			if (p == IntPtr.Zero)
 				return 0;
-			return AddHandle(NativeRotate(p, angle, IntPtr.Zero));
+			IntPtr rotated = NativeRotate(p, angle, IntPtr.Zero);
+			if (rotated != IntPtr.Zero && NativeGetBPP(p) == 1)
+			{
+				byte[] palette = new byte[2 * 4];
+				Marshal.Copy(NativeGetPalette(p), palette, 0, palette.Length);
+				Marshal.Copy(palette, 0, NativeGetPalette(rotated), palette.Length);
+			}
+			return AddHandle(rotated);
 		}
 
 		public static uint ConvertTo32Bits(uint dib)

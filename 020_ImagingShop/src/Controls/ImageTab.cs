@@ -998,6 +998,9 @@ namespace ImagingShop.Controls
 			}
 
 			PerformShowProgress(new ShowProgressEventArgs());
+			// A failure with a message (an error in the job) is told.
+			if(!spea.OK && spea.Message != "")
+				MainClass.Msg.Show(this, spea.Message, MsgType.Error);
 			ImageProcessorData data = spea.Data as ImageProcessorData;
 			if(data == null || !spea.OK || data.Bitmaps == null || data.Bitmaps.Length == 0 || data.Bitmaps[0] == null)
 				return;

@@ -167,7 +167,8 @@ namespace ImagingShop.Dialogs
 						previewCtrl.ImageBoxOutput.Picture = null;
 					}
 
-					previewCtrl.TrackBoxText = "";
+					// A failed run leaves its message (an error's reason) in the track box.
+					previewCtrl.TrackBoxText = spea.OK ? "" : spea.Message;
 					previewCtrl.TrackBoxPercentage = 0;
 					previewCtrl.WorkState = PreviewWorkState.Pending;
 				}

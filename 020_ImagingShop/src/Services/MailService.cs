@@ -80,7 +80,7 @@ namespace ImagingShop.Services
 		public string Login { get { return login; } }
 		public string Password { get { return password; } }
 		/// <summary>
-		/// True: subject and body go out in UTF-8; false: in the system's default encoding.
+		/// True: subject and body go out in UTF-8; false: in US-ASCII.
 		/// </summary>
 		public bool Unicode { get { return unicode; } }
 
@@ -181,15 +181,17 @@ namespace ImagingShop.Services
 
 		private void SendSmtp(MailServiceData data, string[] attachments)
 		{
-			Encoding encoding = data.Unicode ? Encoding.UTF8 : Encoding.Default;
+			// UTF-8 without a byte-order mark; ASCII as such (Encoding.Default is UTF-8 under Mono).
+			Encoding encoding = data.Unicode ? new UTF8Encoding(false) : Encoding.ASCII;
 			MailMessage message = new MailMessage();
 			message.From = new MailAddress(data.From);
 			AddAddresses(message.To, data.To);
 			AddAddresses(message.CC, data.CC);
 			AddAddresses(message.Bcc, data.BCC);
-			message.Subject = data.Subject;
+			// Mono sends characters the encoding lacks as UTF-8: ASCII gets its "?" for them here.
+			message.Subject = encoding.GetString(encoding.GetBytes(data.Subject));
 			message.SubjectEncoding = encoding;
-			message.Body = data.Body;
+			message.Body = encoding.GetString(encoding.GetBytes(data.Body));
 			message.BodyEncoding = encoding;
 			foreach (string file in attachments)
 			{

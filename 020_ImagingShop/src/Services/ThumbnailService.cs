@@ -39,8 +39,8 @@ namespace ImagingShop.Services
 		/// <param name="input"></param>
 		public void SaveThumbnailInExif(PropertyItem[] propertyItems, SizeF resolution, Image input)
 		{
-			// A GDI+ without the decoy's thumbnail items or without property items on a new bitmap
-			// (libgdiplus) saves the picture without them.
+			// A GDI+ that keeps no property items on a new bitmap (libgdiplus) saves the picture
+			// without them.
 			try
 			{
 			// Save the original EXIF
@@ -62,6 +62,13 @@ namespace ImagingShop.Services
 			// replaced.
 			Stream					st							= Assembly.GetAssembly(typeof(LosslessRewriter)).GetManifestResourceStream("ViewerControls.Resources.Decoy.jpg");
 			Image					img							= Image.FromStream(st);
+			// libgdiplus reads no property items from a stream: without the decoy's, no thumbnail.
+			if(img.PropertyIdList.Length == 0)
+			{
+				img.Dispose();
+				tn.Dispose();
+				return;
+			}
 
 			PropertyItem			item						= img.GetPropertyItem(TAG_THUMBNAIL_COMPRESSION);
 			input.SetPropertyItem(item);
@@ -102,7 +109,7 @@ namespace ImagingShop.Services
 			img.Dispose();
 			tn.Dispose();
 			}
-			catch(Exception)
+			catch(NotSupportedException)
 			{
 			}
 		}
