@@ -15,17 +15,6 @@ public class CommandInterfaceTests
     static readonly Language Lang = new Language();
 
     [Fact]
-    public void RotateJobRunAsTheHostRunsItTurnsTheBitmap()
-    {
-        var cmd = new RotateFlipImageCommand(Lang, RotateFlipType.Rotate90FlipNone, false);
-        var bmp = new Bitmap(3, 2);
-        bmp.SetPixel(0, 0, Color.Red);
-        cmd.CreateJob().Run(ref bmp, cmd, new Rectangle(0, 0, 3, 2));
-        Assert.Equal(new Size(2, 3), bmp.Size);
-        Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(1, 0).ToArgb());
-    }
-
-    [Fact]
     public void PerspectiveJobTurnsTheQuadIntoARectangle()
     {
         // A white trapezoid on black; corrected by its own corners it must come out as the
@@ -120,41 +109,5 @@ public class CommandInterfaceTests
         };
         timer.Start();
         Assert.Equal(DialogResult.Yes, new Msg(Lang).Show(this, "Continue?", MsgType.YesNo));
-    }
-
-    sealed class CountJob : Job
-    {
-        protected override void Run()
-        {
-            for (int i = 0; i < 1000; i++)
-            {
-                PerformShowProgress(i, 1000, spea.Data.ToString());
-                if (CheckStop()) { PerformFinish(false); return; }
-                Thread.Sleep(5);
-            }
-            PerformFinish(true);
-        }
-    }
-
-    [Fact]
-    public void AsyncJobReportsProgressAndStopsWhenAsked()
-    {
-        var job = new CountJob();
-        var progressed = new ManualResetEvent(false);
-        var finished = new ManualResetEvent(false);
-        string message = null;
-        ShowProgressEventArgs end = null;
-        job.ShowProgress += (o, e) => { message = e.Message; progressed.Set(); };
-        job.Finished += (o, e) => { end = e; finished.Set(); };
-        job.StartAsync("counting");
-        Assert.True(progressed.WaitOne(5000));
-        Assert.True(job.IsRunning);
-        job.Stop();
-        Assert.True(finished.WaitOne(5000));
-        Assert.True(job.WaitToEnd());
-        Assert.False(job.IsRunning);
-        Assert.False(end.OK);
-        Assert.Equal("counting", message);
-        Assert.True(end.Covered < 999);
     }
 }

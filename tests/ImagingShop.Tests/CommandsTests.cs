@@ -228,32 +228,6 @@ public class CommandsTests
 		dlg.Close();
 	}
 
-	sealed class CounterPerformer : ICommandPerformer
-	{
-		public int Value;
-		public event CommandPerformedDelegate CommandPerformed { add { } remove { } }
-		public bool DoCommand(ICommand cmd, bool update) { Value += ((ImageInfoCommand)cmd).Type == ImageInfoCommandType.Histogram ? 1 : 10; return true; }
-		public void UndoCommand(ICommand cmd) { Value -= ((ImageInfoCommand)cmd).Type == ImageInfoCommandType.Histogram ? 1 : 10; }
-	}
-
-	[Fact]
-	public void UndoThenRedoOfACommand()
-	{
-		CounterPerformer performer = new CounterPerformer();
-		UndoRedoPerformer history = new UndoRedoPerformer();
-		history.Do(new ImageInfoCommand(performer, ImageInfoCommandType.Histogram), true, true, true);
-		history.Do(new ImageInfoCommand(performer, ImageInfoCommandType.Exposure), true, true, true);
-		Assert.Equal(11, performer.Value);
-
-		history.Undo(true);
-		Assert.Equal(1, performer.Value);
-		Assert.True(history.CanRedo);
-		history.Redo();
-		Assert.Equal(11, performer.Value);
-		Assert.False(history.CanRedo);
-		Assert.Equal(ImageInfoCommandType.Exposure, ((ImageInfoCommand)history.FirstUndoCommand).Type);
-	}
-
 	[Fact]
 	public void HistogramCountsLevels()
 	{

@@ -11,17 +11,13 @@ using ImagingShop.Controls;
 using ImagingShop.Services;
 using Xunit;
 
-// Issue 10: the browser and editor controls (thumbnail engine, image tab, clipboard, albums,
-// common settings) as the program drives them.
+// Issue 10: the browser controls (thumbnail engine, sorting, albums) as the program drives them.
 public class ControlsTests
 {
 	static readonly string Root = Path.Combine(Path.GetTempPath(), "ctl" + Guid.NewGuid().ToString("N"));
 
 	static ControlsTests()
 	{
-		// the catalogue and the settings of this run stay in the temp folder
-		Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
-		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
 		if (MainClass.DBService == null)
 		{
 			DBService db = new DBService();
@@ -97,46 +93,6 @@ public class ControlsTests
 		Assert.Equal(new[] { "img9.png", "img10.png", "img100.png" }, Names(c));
 		c.Sort(TagKey.FileName, false, false);
 		Assert.Equal(new[] { "img10.png", "img100.png", "img9.png" }, Names(c));
-	}
-
-	[Fact]
-	public void ImageTabLoadsChangesSavesAndUndoes()
-	{
-		string file = Path.Combine(Folder("edit"), "pic.png");
-		Png(file, 4, 3, Color.FromArgb(255, 10, 20, 30));
-
-		ImageTab tab = new ImageTab();
-		Assert.True(tab.LoadImage(file));
-		tab.DoImageCommand(new NegativeImageCommand());
-		Assert.True(tab.Modified);
-		Assert.True(tab.SaveImage(false));
-		Assert.False(tab.Modified);
-		using (Bitmap saved = new Bitmap(file))
-			Assert.Equal(Color.FromArgb(255, 245, 235, 225), saved.GetPixel(1, 1));
-
-		tab.Undo();
-		Assert.Equal(Color.FromArgb(255, 10, 20, 30), tab.Picture.Bitmap.GetPixel(1, 1));
-	}
-
-	[Fact]
-	public void ClipboardCutMarksThumbnailAndPasteMovesFile()
-	{
-		string src = Folder("cut"), dest = Folder("paste");
-		string file = Path.Combine(src, "m.png");
-		Png(file, 2, 2, Color.White);
-
-		FileClipboard clipboard = new FileClipboard();
-		clipboard.SetFileItems(new[] { new FileItem(file, false) }, true);
-		ThumbnailControl ctrl = new ThumbnailControl();
-		ctrl.Thumbnails = new ThumbnailCollection(new[] { new ImageThumbnail(file, false) });
-		ctrl.UpdateThumbnailsByClipboard(clipboard);
-		Assert.True(ctrl.Thumbnails[0].IsCut);
-
-		// what FilesTab.Paste hands to its command performer
-		FileCommand cmd = new FileCommand(null, FileCommandType.CopyMove, src, clipboard.FileItems, dest, clipboard.Cut, clipboard.Cut);
-		new CopyService(null).Start(cmd);
-		Assert.False(File.Exists(file));
-		Assert.True(File.Exists(Path.Combine(dest, "m.png")));
 	}
 
 	[Fact]

@@ -203,6 +203,7 @@ public class EditorTests
 		Assert.Equal(c, tab.Path);
 		Assert.Equal(new Size(3, 3), tab.Picture.Bitmap.Size);
 		tab.ViewPrevious();
+		Assert.EndsWith("nav/b.png", tab.Path);
 		tab.ViewFirst();
 		Assert.Equal(a, tab.Path);
 	}

@@ -19,11 +19,6 @@ public class FilesTabTests
 
 	static FilesTabTests()
 	{
-		Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
-		// the folder tree asks the program's kernel32 stand-in (bin/libkernel32.so) about drives
-		string here = Path.GetDirectoryName(typeof(MainClass).Assembly.Location);
-		if (!File.Exists(Path.Combine(here, "libkernel32.so")))
-			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../bin/libkernel32.so"), Path.Combine(here, "libkernel32.so"));
 		if (MainClass.DBService == null)
 		{
 			DBService db = new DBService();

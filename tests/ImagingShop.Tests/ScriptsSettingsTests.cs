@@ -20,20 +20,6 @@ public class ScriptsSettingsTests
 {
 	static readonly string Root = Path.Combine(Path.GetTempPath(), "iss16" + Guid.NewGuid().ToString("N"));
 
-	/// <summary>Runs the body with the per-user settings and data of MainClass in this test's folders.</summary>
-	static void InHome(Action body)
-	{
-		string data = Environment.GetEnvironmentVariable("XDG_DATA_HOME"), config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-		Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
-		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
-		try { body(); }
-		finally
-		{
-			Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
-			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-		}
-	}
-
 	static object Field(string name, object value)
 	{
 		FieldInfo f = typeof(MainClass).GetField(name, BindingFlags.NonPublic | BindingFlags.Static);
@@ -101,27 +87,24 @@ public class ScriptsSettingsTests
 	[Fact]
 	public void RecordedScriptIsSavedAndLoadsBackIntoTheRunScriptMenu()
 	{
-		InHome(() =>
-		{
-			ScriptLogForm log = new ScriptLogForm(new MenuItem("Script Log"), new Provider(), new ImageList());
-			log.AddCommand(new NegativeImageCommand());
-			log.AddCommand(new GreyscaleImageCommand());
-			ScriptCommand script = log.Script;
-			script.Name = "Neg";
-			script.Category = "Tests";
-			string file = MainClass.ApplicationInfo.GetApplicationDataPath(false) + MainClass.PATH_SCRIPTS + "Neg.xml";
-			Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file.Replace('\\', '/')));
-			script.Save(file);
+		ScriptLogForm log = new ScriptLogForm(new MenuItem("Script Log"), new Provider(), new ImageList());
+		log.AddCommand(new NegativeImageCommand());
+		log.AddCommand(new GreyscaleImageCommand());
+		ScriptCommand script = log.Script;
+		script.Name = "Neg";
+		script.Category = "Tests";
+		string file = MainClass.ApplicationInfo.GetApplicationDataPath(false) + MainClass.PATH_SCRIPTS + "Neg.xml";
+		Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file.Replace('\\', '/')));
+		script.Save(file);
 
-			MenuScript menu = new MenuScript(new bool[100], null);
-			Assert.True(File.Exists(file.Replace('\\', '/')));
-			Assert.Equal("Tests", menu.ScriptMenuItems[0].Text);
-			ScriptCommand loaded = (ScriptCommand)((WelmeRa.Components.IconMenuItem)menu.ScriptMenuItems[0].MenuItems[0]).Tag;
-			Assert.Equal("Neg", loaded.Name);
-			Assert.Equal(2, loaded.Commands.Length);
-			Assert.IsType<NegativeImageCommand>(loaded.Commands[0]);
-			Assert.IsType<GreyscaleImageCommand>(loaded.Commands[1]);
-		});
+		MenuScript menu = new MenuScript(new bool[100], null);
+		Assert.True(File.Exists(file.Replace('\\', '/')));
+		Assert.Equal("Tests", menu.ScriptMenuItems[0].Text);
+		ScriptCommand loaded = (ScriptCommand)((WelmeRa.Components.IconMenuItem)menu.ScriptMenuItems[0].MenuItems[0]).Tag;
+		Assert.Equal("Neg", loaded.Name);
+		Assert.Equal(2, loaded.Commands.Length);
+		Assert.IsType<NegativeImageCommand>(loaded.Commands[0]);
+		Assert.IsType<GreyscaleImageCommand>(loaded.Commands[1]);
 	}
 
 	[Fact]
@@ -195,50 +178,47 @@ public class ScriptsSettingsTests
 	[Fact]
 	public void CommandLineSwitchesDoTheirWork()
 	{
-		InHome(() =>
+		// /addextension <lang> <text>: the language, the AutoPlay handler and the file types
+		Assert.True(Run("/addextension", "en-US", "Show_pictures"));
+		string dir = "", lang = "";
+		MainClass.ApplicationInfo.GetApplicationLanguage(ref dir, ref lang, false);
+		Assert.Equal("en-US", lang);
+		using (RegistryKey k = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\AutoplayHandlers\Handlers\ImagingShopPicturesOnArrival"))
+			Assert.Equal("Show pictures", k.GetValue("Action"));
+		using (RegistryKey k = Registry.ClassesRoot.OpenSubKey(@"ImagingShop.AutoPlay\shell\Show\Command"))
+			Assert.Contains("\"-show\" \"%1\"", (string)k.GetValue(""));
+
+		// /removeextension: the associations and the temp folder go
+		string temp = System.IO.Path.Combine(Root, "temp") + "/";
+		Directory.CreateDirectory(temp);
+		File.WriteAllText(temp + "x.png", "x");
+		object oldTemp = Field("tempDirectory", temp);
+		try { Assert.True(Run("/removeextension")); }
+		finally { Field("tempDirectory", oldTemp); }
+		Assert.Null(Registry.ClassesRoot.OpenSubKey(@"ImagingShop.AutoPlay"));
+		Assert.Null(Registry.ClassesRoot.OpenSubKey("ImagingShop.jpg"));
+		Assert.False(Directory.Exists(temp));
+
+		// /maketrial [days]: a trial of that length
+		Assert.True(Run("/maketrial", "10"));
+		int left = 0;
+		Assert.True(new TrialInfo().CheckExpiration(30, ref left));
+		Assert.Equal(10, left);
+
+		// /safe does not exit; the program starts without plug-ins
+		try
 		{
-			// /addextension <lang> <text>: the language, the AutoPlay handler and the file types
-			Assert.True(Run("/addextension", "en-US", "Show_pictures"));
-			string dir = "", lang = "";
-			MainClass.ApplicationInfo.GetApplicationLanguage(ref dir, ref lang, false);
-			Assert.Equal("en-US", lang);
-			using (RegistryKey k = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\AutoplayHandlers\Handlers\ImagingShopPicturesOnArrival"))
-				Assert.Equal("Show pictures", k.GetValue("Action"));
-			using (RegistryKey k = Registry.ClassesRoot.OpenSubKey(@"ImagingShop.AutoPlay\shell\Show\Command"))
-				Assert.Contains("\"-show\" \"%1\"", (string)k.GetValue(""));
+			Assert.False(Run("/safe", "a.jpg"));
+			Assert.True(MainClass.SafeMode);
+		}
+		finally { Field("safeMode", false); }
 
-			// /removeextension: the associations and the temp folder go
-			string temp = System.IO.Path.Combine(Root, "temp") + "/";
-			Directory.CreateDirectory(temp);
-			File.WriteAllText(temp + "x.png", "x");
-			object oldTemp = Field("tempDirectory", temp);
-			try { Assert.True(Run("/removeextension")); }
-			finally { Field("tempDirectory", oldTemp); }
-			Assert.Null(Registry.ClassesRoot.OpenSubKey(@"ImagingShop.AutoPlay"));
-			Assert.Null(Registry.ClassesRoot.OpenSubKey("ImagingShop.jpg"));
-			Assert.False(Directory.Exists(temp));
-
-			// /maketrial [days]: a trial of that length
-			Assert.True(Run("/maketrial", "10"));
-			int left = 0;
-			Assert.True(new TrialInfo().CheckExpiration(30, ref left));
-			Assert.Equal(10, left);
-
-			// /safe does not exit; the program starts without plug-ins
-			try
-			{
-				Assert.False(Run("/safe", "a.jpg"));
-				Assert.True(MainClass.SafeMode);
-			}
-			finally { Field("safeMode", false); }
-
-			// /globalsettings true|false: the flag is stored for every user
-			Assert.True(Run("/globalsettings", "true"));
-			Assert.True(MainClass.ApplicationInfo.GetGlobalSettings());
-			Assert.True(Run("/globalsettings", "false"));
-			Assert.False(MainClass.GlobalSettings);
-			Assert.False(MainClass.ApplicationInfo.GetGlobalSettings());
-		});
+		// /globalsettings true|false: the flag is stored for every user
+		Assert.True(Run("/globalsettings", "true"));
+		Assert.True(MainClass.ApplicationInfo.GetGlobalSettings());
+		Assert.True(Run("/globalsettings", "false"));
+		Assert.False(MainClass.GlobalSettings);
+		Assert.False(MainClass.ApplicationInfo.GetGlobalSettings());
 	}
 
 	[Fact]

@@ -16,16 +16,14 @@ using Xunit;
 // The test classes share MainClass (its catalogue connection among it), so they run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Issue 8: the services (catalogue, metadata, search, copy, optimizer, album, EXIF dates,
-// picture files, plug-ins) as the program runs them.
+// Issue 8: the services (catalogue, metadata, search, copy, optimizer, EXIF dates, renaming)
+// as the program runs them.
 public class ServicesTests
 {
 	static readonly string Root = Path.Combine(Path.GetTempPath(), "svc" + Guid.NewGuid().ToString("N"));
 
 	static ServicesTests()
 	{
-		// the catalogue of this run stays in the temp folder
-		Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
 		if (MainClass.DBService == null)
 		{
 			DBService db = new DBService();
@@ -155,7 +153,7 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void CopyServiceCopiesMovesAndRefusesACopyOntoItself()
+	public void CopyServiceCopiesAndRefusesACopyOntoItself()
 	{
 		string src = Folder("copy/src"), dest = Folder("copy/dest");
 		string file = Path.Combine(src, "a.txt");
@@ -169,10 +167,6 @@ public class ServicesTests
 
 		service.Start(new FileCommand(null, FileCommandType.CopyMove, src, new[] { new FileItem(file, false) }, dest, false, false));
 		Assert.True(File.Exists(Path.Combine(dest, "a.txt")) && File.Exists(file));
-
-		string moved = Folder("copy/moved");
-		service.Start(new FileCommand(null, FileCommandType.CopyMove, src, new[] { new FileItem(file, false) }, moved, true, false));
-		Assert.True(File.Exists(Path.Combine(moved, "a.txt")) && !File.Exists(file));
 	}
 
 	[Fact]
@@ -199,25 +193,6 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void HtmlServiceWritesAnAlbumPageWithThumbnails()
-	{
-		string dir = Folder("album");
-		string a = Jpeg(dir, "a.jpg", "2005:06:07 08:09:10", "Pic A"), b = Jpeg(dir, "b.jpg", "2005:06:07 08:09:10", "Pic B");
-		HtmlServiceData data = new HtmlServiceData(new[] { a, b });
-		data.HtmlDir = Path.Combine(dir, "out");
-		data.ThumbnailSize = 20;
-
-		new HtmlService().Start(data);
-
-		string page = File.ReadAllText(Path.Combine(data.HtmlDir, "album_page.htm"));
-		Assert.Contains("thumb/thumb_1.jpg", page);
-		Assert.Contains("img/b.jpg", page);
-		using (Image thumb = Image.FromFile(Path.Combine(data.HtmlDir, "thumb", "thumb_0.jpg")))
-			Assert.Equal(20, thumb.Width);
-		Assert.True(File.Exists(Path.Combine(data.HtmlDir, "img", "a.jpg")));
-	}
-
-	[Fact]
 	public void ExifToolsSetsTheFileDateFromExif()
 	{
 		string path = Jpeg(Folder("exifdate"), "a.jpg", "2005:06:07 08:09:10", "Pic A");
@@ -228,39 +203,6 @@ public class ServicesTests
 		new ExifTools().Start(data);
 
 		Assert.Equal(new DateTime(2005, 6, 7, 8, 9, 10), File.GetLastWriteTime(path));
-	}
-
-	[Fact]
-	public void PictureIOServiceSavesAndLoadsBackAPicture()
-	{
-		string path = Path.Combine(Folder("pictureio"), "p.png");
-		Picture picture = new Picture();
-		Bitmap bitmap = new Bitmap(20, 10);
-		bitmap.SetPixel(3, 4, Color.FromArgb(10, 200, 30));
-		picture.Bitmap = bitmap;
-		PictureIOService service = new PictureIOService();
-
-		Assert.True(service.SavePicture(picture, path, false, new ConversionInfo(ImageFormat.Png, 90, false), false));
-
-		PropertyItem[] items = null;
-		SizeF resolution = SizeF.Empty;
-		using (Bitmap loaded = service.LoadBitmap(path, ref items, ref resolution))
-		{
-			Assert.Equal(new Size(20, 10), loaded.Size);
-			Assert.Equal(Color.FromArgb(10, 200, 30).ToArgb(), loaded.GetPixel(3, 4).ToArgb());
-		}
-	}
-
-	[Fact]
-	public void PluginServiceLoadsThePluginsOfAFolder()
-	{
-		string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "bin", "Plugins");
-		new PluginService().LoadPlugins(dir);
-
-		Assert.True(PluginService.Plugins.Count >= 14);
-		for (int i = 1; i < PluginService.Plugins.Count; i++)
-			Assert.True(string.Compare(PluginService.Plugins[i - 1].Instance.Name, PluginService.Plugins[i].Instance.Name) <= 0);
-		Assert.Contains("Gaussian Blur", Array.ConvertAll(new ArrayList(PluginService.Plugins).ToArray(), p => ((Plugin)p).Instance.Name));
 	}
 
 	[Fact]

@@ -18,7 +18,7 @@ using ImagingShop.Wizards.Import;
 using Xunit;
 
 // Issue 15: the import and export wizards, walked page by page through the WizardSheet as a user
-// would, then the job that ImagingTabControl starts with the package.
+// would, then the job that the program starts with the package.
 public class WizardTests
 {
 	static readonly string Root = Path.Combine(Path.GetTempPath(), "wiz" + Guid.NewGuid().ToString("N"));
@@ -81,9 +81,10 @@ public class WizardTests
 		{
 			foreach (Form form in Application.OpenForms)
 			{
-				// only the boxes shown modally (forms that other tests left open are not asked)
-				Control yes = form.Modal ? Find(form, c => c is IButtonControl && c.Text.Replace("&", "") == "Yes") : null;
-				Control button = form.Modal ? yes ?? Find(form, c => c is IButtonControl) : null;
+				// only the boxes shown modally (not forms that other tests left open, the wizard, or the file dialog)
+				bool box = form.Modal && !(form is WizardSheet) && Find(form, c => c is ComboBox) == null;
+				Control yes = box ? Find(form, c => c is IButtonControl && c.Text.Replace("&", "") == "Yes") : null;
+				Control button = box ? yes ?? Find(form, c => c is IButtonControl) : null;
 				if (button == null) continue;
 				boxes++;
 				((IButtonControl)button).PerformClick();
@@ -115,26 +116,81 @@ public class WizardTests
 		});
 	}
 
-	/// <summary>What ImagingTabControl.DoImport does with the finished package.</summary>
-	static void Import(ImportPackage package, string dest)
+	/// <summary>The program's import (ImagingTabControl.DoImport) in a main window browsing dest: its modal
+	/// wizard is walked as Walk does, then the copy job it starts runs to its end; returns the boxes that came up.</summary>
+	static int Import(ImportType type, string dest, params Action<Form>[] pages)
 	{
-		ArrayList list = new ArrayList();
-		foreach (string file in package.Files)
-			list.Add(new FileItem(file, false));
-		Answering(() => new CopyService(null).Start(new FileCommand(null, FileCommandType.CopyMove, dest, (FileItem[])list.ToArray(typeof(FileItem)), dest, package.Move, false)));
+		MainClass.Settings.SetItemValue("FilesTab", "CurrentDirectory", dest);
+		using (ProgressProvider window = new ProgressProvider())
+		{
+			ImagingTabControl tabs = new ImagingTabControl(window, window);
+			tabs.Dock = DockStyle.Fill;
+			tabs.Parent = window;
+			window.Show();
+			tabs.Initialize();
+			int page = 0;
+			System.Windows.Forms.Timer walker = new System.Windows.Forms.Timer();
+			walker.Interval = 200;
+			walker.Tick += delegate
+			{
+				foreach (Form sheet in Application.OpenForms)
+					if (sheet is WizardSheet && sheet.Modal && page < pages.Length)
+					{
+						walker.Stop();
+						pages[page](sheet);
+						Application.DoEvents();
+						Click(sheet, ++page < pages.Length ? "Next >" : "Finish");
+						walker.Start();
+						return;
+					}
+			};
+			walker.Start();
+			try
+			{
+				return Answering(delegate
+				{
+					tabs.DoImport(type);
+					for (DateTime end = DateTime.Now.AddSeconds(10); window.CurrentJob is CopyService && window.CurrentJob.IsRunning && DateTime.Now < end; Thread.Sleep(50))
+						Application.DoEvents();
+				});
+			}
+			finally { walker.Dispose(); }
+		}
+	}
+
+	/// <summary>Chooses the files in the open dialog of the page's "Add Files..." button.</summary>
+	static void AddFiles(Form sheet, params string[] files)
+	{
+		System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+		timer.Interval = 200;
+		timer.Tick += delegate
+		{
+			foreach (Form dialog in Application.OpenForms)
+				if (dialog.Modal && !(dialog is WizardSheet))
+				{
+					timer.Stop();
+					Find(dialog, c => c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown).Text = "\"" + string.Join("\" \"", files) + "\"";
+					((IButtonControl)Find(dialog, c => c is IButtonControl && c.Text.Replace("&", "") == "Open")).PerformClick();
+					return;
+				}
+		};
+		timer.Start();
+		try { Click(sheet, "Add Files..."); }
+		finally { timer.Dispose(); }
 	}
 
 	[Fact]
 	public void ImportWizardMovesTheChosenFilesIntoTheFolder()
 	{
 		string src = Folder("import/src"), dest = Folder("import/dest");
-		ImportPackage package = new ImportPackage();
-		package.Files = new[] { Jpeg(src, "a.jpg", 8, 8), Jpeg(src, "b.jpg", 8, 8) };
+		string[] files = { Jpeg(src, "a.jpg", 8, 8), Jpeg(src, "b.jpg", 8, 8) };
 
-		Walk(new ImportPage1_Files(package), sheet => ((RadioButton)Named(sheet, "rbMove")).Checked = true);
-		Import(package, dest);
+		Import(ImportType.Files, dest, sheet =>
+		{
+			AddFiles(sheet, files);
+			((RadioButton)Named(sheet, "rbMove")).Checked = true;
+		});
 
-		Assert.True(package.Move);
 		Assert.True(File.Exists(Path.Combine(dest, "a.jpg")) && File.Exists(Path.Combine(dest, "b.jpg")));
 		Assert.Empty(Directory.GetFiles(src));
 	}
@@ -143,14 +199,12 @@ public class WizardTests
 	public void ScannerImportAcquiresTwoPicturesAndMovesThemIn()
 	{
 		string dest = Folder("scan");
-		ImportPackage package = new ImportPackage();
 
-		int boxes = Walk(new ImportPage1_Wia(package), sheet => { Click(sheet, "Acquire"); Click(sheet, "Acquire"); });
-		Import(package, dest);
+		int boxes = Import(ImportType.Wia, dest, sheet => { Click(sheet, "Acquire"); Click(sheet, "Acquire"); });
 
 		Assert.Equal(0, boxes);
 		Assert.Equal(2, Directory.GetFiles(dest).Length);
-		Assert.True(package.Move);
+		Assert.Empty(Directory.GetFiles(MainClass.TempDirectory));
 	}
 
 	/// <summary>A one-message SMTP server on 127.0.0.1; the message (envelope and data) lands in the returned builder.</summary>

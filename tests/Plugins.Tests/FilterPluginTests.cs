@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using System.Reflection;
 using CommandInterface;
+using ImagingShop.Services;
 using Languages;
 using Xunit;
 
@@ -202,22 +202,21 @@ public class FilterPluginTests
 	}
 
 	[Fact]
-	public void EveryInstalledPluginLoadsWithInterfaceVersion110AndItsIcon()
+	public void EveryInstalledPluginLoadsThroughThePluginServiceWithItsIcon()
 	{
-		string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "bin", "Plugins");
+		new PluginService().LoadPlugins(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "bin", "Plugins"));
 		List<string> names = new List<string>();
-		foreach (string file in Directory.GetFiles(dir, "*.dll"))
-			foreach (Type t in Assembly.LoadFrom(file).GetTypes())
-				if (t.IsSubclassOf(typeof(PluginBase)) && !t.IsAbstract)
-				{
-					PluginBase plugin = (PluginBase)Activator.CreateInstance(t);
-					Assert.Equal("1.10", plugin.InterfaceVersion);
-					Assert.NotNull(plugin.Icon);
-					Assert.NotNull(plugin.CreateCommand(new Language()));
-					names.Add(plugin.Name);
-				}
+		foreach (Plugin plugin in PluginService.Plugins)
+		{
+			Assert.NotNull(plugin.Instance.Icon);
+			Assert.NotNull(plugin.Instance.CreateCommand(new Language()));
+			names.Add(plugin.Instance.Name);
+		}
 		foreach (string name in new[] { "Bokeh", "Erode", "Dilate", "Gaussian Blur", "Grain", "Sharpen" })
 			Assert.Contains(name, names);
 		Assert.True(names.Count >= 14);
+		// the Filter menu lists them by name
+		for (int i = 1; i < names.Count; i++)
+			Assert.True(string.Compare(names[i - 1], names[i]) <= 0);
 	}
 }

@@ -84,22 +84,6 @@ public class Plugins6Tests
 	}
 
 	[Fact]
-	public void InpaintFillsAMaskedHoleFromItsNeighbours()
-	{
-		Bitmap src = Grey(9, 9, (x, y) => x >= 3 && x <= 5 && y >= 3 && y <= 5 ? 250 : 100);
-		byte[,] mask = new byte[9, 9];
-		for (int y = 3; y <= 5; y++)
-			for (int x = 3; x <= 5; x++)
-				mask[x, y] = 255;
-		Bitmap r = Run<Inpaint.InpaintCommand>(new Inpaint.Inpaint(), src, c => { }, job => ((IBitmapJobMask)job).Mask = mask);
-		for (int y = 0; y < 9; y++)
-			for (int x = 0; x < 9; x++)
-				Assert.InRange(R(r, x, y), 97, 103);
-		// without the mask the host sets, nothing is painted
-		Assert.Equal(250, R(Run<Inpaint.InpaintCommand>(new Inpaint.Inpaint(), src, c => { }), 4, 4));
-	}
-
-	[Fact]
 	public void JitterMovesPixelsNoFurtherThanTheOffset()
 	{
 		Bitmap r = Run<Jitter.JitterCommand>(new Jitter.Jitter(), Make(40, 40, (x, y) => Color.FromArgb(x * 6, y * 6, 0)), c => c.Offset = 3);

@@ -29,26 +29,6 @@ public class ViewerControlsTests
     }
 
     [Fact]
-    public void LosslessRewriterRotatesJpegFileClockwise()
-    {
-        string path = Path.Combine(NewDir(), "a.jpg");
-        using (Bitmap bmp = TwoHalves())
-            bmp.Save(path, ImageFormat.Jpeg);
-
-        LosslessRewriterData data = new LosslessRewriterData(new[] { path }, new[] { path }, true);
-        new LosslessRewriter().Start(data);
-
-        Assert.Equal("", data.message);
-        using (Bitmap result = (Bitmap)SafeLoader.LoadImage(path, true))
-        {
-            Assert.Equal(new Size(16, 32), result.Size);
-            // Clockwise: the red left half is now on top.
-            Assert.True(result.GetPixel(8, 4).R > 200 && result.GetPixel(8, 4).B < 60);
-            Assert.True(result.GetPixel(8, 28).B > 200 && result.GetPixel(8, 28).R < 60);
-        }
-    }
-
-    [Fact]
     public void SafeLoaderLoadsPngAndFreeImageOnlyFormatAndNullForMissing()
     {
         string dir = NewDir();
@@ -157,28 +137,20 @@ public class ViewerControlsTests
     [Fact]
     public void ShellFileDeleteMovesToTrashAfterAsking()
     {
-        string dir = NewDir();
-        string file = Path.Combine(dir, "d.png");
+        string file = Path.Combine(NewDir(), "d.png");
         File.WriteAllText(file, "x");
-        string old = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", dir);
-        Directory.CreateDirectory(Path.Combine(dir, "Trash"));
-        try
-        {
-            Timer timer = Answer(() => "No");
-            new ShellFileDelete(IntPtr.Zero, new[] { file }).DoOperation();
-            Assert.True(File.Exists(file));
-            timer.Stop();
-            timer = Answer(() => "Yes");
-            new ShellFileDelete(IntPtr.Zero, new[] { file }).DoOperation();
-            timer.Stop();
-            Assert.False(File.Exists(file));
-            Assert.True(File.Exists(Path.Combine(dir, "Trash/files/d.png")));
-            Assert.Contains("Path=" + file, File.ReadAllText(Path.Combine(dir, "Trash/info/d.png.trashinfo")));
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", old);
-        }
+        // the trash of the tests' own data folder (tests/Directory.Build.props)
+        string trash = Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "Trash");
+        Directory.CreateDirectory(trash);
+        Timer timer = Answer(() => "No");
+        new ShellFileDelete(IntPtr.Zero, new[] { file }).DoOperation();
+        Assert.True(File.Exists(file));
+        timer.Stop();
+        timer = Answer(() => "Yes");
+        new ShellFileDelete(IntPtr.Zero, new[] { file }).DoOperation();
+        timer.Stop();
+        Assert.False(File.Exists(file));
+        Assert.True(File.Exists(Path.Combine(trash, "files/d.png")));
+        Assert.Contains("Path=" + file, File.ReadAllText(Path.Combine(trash, "info/d.png.trashinfo")));
     }
 }

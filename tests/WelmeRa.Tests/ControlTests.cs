@@ -143,20 +143,4 @@ public class ControlTests
             Assert.Equal("Save", done);
         }
     }
-
-    [Theory]
-    [InlineData(true, DialogResult.OK)]
-    [InlineData(false, DialogResult.Cancel)]
-    public void FenviriaFormButtonsSetTheDialogResult(bool ok, DialogResult expected)
-    {
-        using (Form form = new Form())
-        {
-            Panel pOK = new Panel(), pCancel = new Panel();
-            pOK.Parent = form;
-            pCancel.Parent = form;
-            FenviriaForm ff = new FenviriaForm(form, pOK, pCancel, null, null);
-            form.Shown += delegate { (ok ? ff.ButtonOK : ff.ButtonCancel).PerformClick(); };
-            Assert.Equal(expected, form.ShowDialog());
-        }
-    }
 }

@@ -343,16 +343,20 @@ namespace ImagingShop.Controls {
 
 				CopyService s = new CopyService(this.FindForm());
 				s.Finished += new ShowProgressEventHandler(this.filesTab.JobOnFinished);
+				// The temp folder (the scanned pictures) is cleared when the copy job has ended.
+				s.Finished += new ShowProgressEventHandler(this.ImportOnFinished);
 				this.progressProvider.DoJob(s, cmd);
-
-				// The temp folder is cleared right after the copy job is handed to the progress
-				// provider, not when it finishes.
-				TempService t = new TempService();
-				t.ClearTemp(false);
-				t = null;
 			}
 
 			sheet.Dispose();
+		}
+
+		private void ImportOnFinished(object obj, ShowProgressEventArgs spea) {
+			if(this.InvokeRequired) {
+				this.Invoke(new ShowProgressEventHandler(this.ImportOnFinished), new object[] {obj, spea});
+				return;
+			}
+			new TempService().ClearTemp(false);
 		}
 
 		/// <summary>
