@@ -193,8 +193,21 @@ public class ScriptsSettingsTests
 		Directory.CreateDirectory(temp);
 		File.WriteAllText(temp + "x.png", "x");
 		object oldTemp = Field("tempDirectory", temp);
+		// the catalogue that the other tests of this run use is kept: "Delete photo database?" No
+		System.Windows.Forms.Timer no = new System.Windows.Forms.Timer { Interval = 200 };
+		no.Tick += delegate
+		{
+			foreach (Form form in Application.OpenForms)
+				foreach (Control c in form.Controls)
+					if (form.Modal && c is Button && c.Text.Replace("&", "") == "No")
+					{
+						((Button)c).PerformClick();
+						return;
+					}
+		};
+		no.Start();
 		try { Assert.True(Run("/removeextension")); }
-		finally { Field("tempDirectory", oldTemp); }
+		finally { Field("tempDirectory", oldTemp); no.Dispose(); }
 		Assert.Null(Registry.ClassesRoot.OpenSubKey(@"ImagingShop.AutoPlay"));
 		Assert.Null(Registry.ClassesRoot.OpenSubKey("ImagingShop.jpg"));
 		Assert.False(Directory.Exists(temp));
