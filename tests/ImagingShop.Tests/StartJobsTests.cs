@@ -109,22 +109,29 @@ public class StartJobsTests
 		public override object InitializeLifetimeService() { return null; }
 	}
 
-	static readonly string Bin = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../bin"));
-
-	/// <summary>Starts ImagingShop.exe with args in a domain of its own (based in bin/), on a thread of its own.</summary>
+	/// <summary>Starts ImagingShop.exe with args in a domain of its own, on a thread of its own.</summary>
 	static Start Launch(out Thread thread, params string[] args)
 	{
-		// Mono gives the new domain this domain's copy of the program: the folder tree's kernel32 stand-in goes beside it.
-		string here = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
-		if (!File.Exists(Path.Combine(here, "libkernel32.so")))
-			File.Copy(Path.Combine(Bin, "libkernel32.so"), Path.Combine(here, "libkernel32.so"));
-		AppDomain domain = AppDomain.CreateDomain("ImagingShop " + Guid.NewGuid().ToString("N"), null, new AppDomainSetup { ApplicationBase = Bin });
+		// Mono lets domains share the assemblies loaded by name: this domain loads all of the program's first, so that
+		// the new one takes the same copies. The folder tree's kernel32 stand-in goes beside the program.
+		LoadReferences(typeof(MainForm).Assembly, new HashSet<string>());
+		string exe = typeof(MainForm).Assembly.Location;
+		if (!File.Exists(Path.Combine(Path.GetDirectoryName(exe), "libkernel32.so")))
+			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../bin/libkernel32.so"), Path.Combine(Path.GetDirectoryName(exe), "libkernel32.so"));
+		AppDomain domain = AppDomain.CreateDomain("ImagingShop " + Guid.NewGuid().ToString("N"), null, AppDomain.CurrentDomain.SetupInformation);
 		Start start = (Start)domain.CreateInstanceFromAndUnwrap(typeof(Start).Assembly.Location, typeof(Start).FullName);
-		thread = new Thread(() => start.Run(Path.Combine(Bin, "ImagingShop.exe"), args));
+		thread = new Thread(() => start.Run(exe, args));
 		thread.SetApartmentState(ApartmentState.STA);
 		thread.IsBackground = true;
 		thread.Start();
 		return start;
+	}
+
+	static void LoadReferences(Assembly assembly, HashSet<string> loaded)
+	{
+		foreach (AssemblyName name in assembly.GetReferencedAssemblies())
+			if (loaded.Add(name.FullName))
+				LoadReferences(Assembly.Load(name), loaded);
 	}
 
 	static bool Until(Func<bool> done)
