@@ -112,9 +112,8 @@ public class StartJobsTests
 	/// <summary>Starts ImagingShop.exe with args in a domain of its own, on a thread of its own.</summary>
 	static Start Launch(out Thread thread, params string[] args)
 	{
-		// Mono lets domains share the assemblies loaded by name: this domain loads all of the program's first, so that
-		// the new one takes the same copies. The folder tree's kernel32 stand-in goes beside the program.
-		LoadReferences(typeof(MainForm).Assembly, new HashSet<string>());
+		// The new domain loads the very files this one does (unshadowed: see xunit.runner.json), as Mono's domains
+		// share assemblies by name. The folder tree's kernel32 stand-in goes beside the program.
 		string exe = typeof(MainForm).Assembly.Location;
 		if (!File.Exists(Path.Combine(Path.GetDirectoryName(exe), "libkernel32.so")))
 			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../bin/libkernel32.so"), Path.Combine(Path.GetDirectoryName(exe), "libkernel32.so"));
@@ -125,13 +124,6 @@ public class StartJobsTests
 		thread.IsBackground = true;
 		thread.Start();
 		return start;
-	}
-
-	static void LoadReferences(Assembly assembly, HashSet<string> loaded)
-	{
-		foreach (AssemblyName name in assembly.GetReferencedAssemblies())
-			if (loaded.Add(name.FullName))
-				LoadReferences(Assembly.Load(name), loaded);
 	}
 
 	static bool Until(Func<bool> done)
