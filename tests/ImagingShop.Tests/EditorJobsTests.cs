@@ -85,11 +85,15 @@ public class EditorJobsTests
 		return null;
 	}
 
-	/// <summary>Runs the job; each modal window it opens in turn goes to the next step, run from that window's own loop.</summary>
+	/// <summary>
+	/// Runs the job; each modal window it opens in turn goes to the next step, run from that
+	/// window's own loop. A window still open half a minute after its step is cancelled.
+	/// </summary>
 	static void Dialogs(MethodInvoker job, params Action<Form>[] steps)
 	{
-		ArrayList seen = new ArrayList();
+		Hashtable seen = new Hashtable();
 		int next = 0;
+		Exception failed = null;
 		Timer timer = new Timer();
 		timer.Interval = 100;
 		timer.Tick += delegate
@@ -98,16 +102,27 @@ public class EditorJobsTests
 			foreach (Form f in new ArrayList(Application.OpenForms))
 				if (f.Modal && f.Visible && !seen.Contains(f))
 					form = f;
+				else if (f.Modal && f.Visible && DateTime.Now - (DateTime)seen[f] > TimeSpan.FromSeconds(30))
+				{
+					failed = failed ?? new TimeoutException(f.Text + " stayed open.");
+					f.DialogResult = DialogResult.Cancel;
+				}
 			if (form == null)
 				return;
-			seen.Add(form);
+			seen[form] = DateTime.Now;
 			Action<Form> step = next < steps.Length ? steps[next] : (f => f.DialogResult = DialogResult.Cancel);
 			next++;
-			form.BeginInvoke((MethodInvoker)(() => step(form)));
+			form.BeginInvoke((MethodInvoker)delegate
+			{
+				try { step(form); }
+				catch (Exception e) { failed = failed ?? e; form.DialogResult = DialogResult.Cancel; }
+			});
 		};
 		timer.Start();
 		try { job(); }
 		finally { timer.Dispose(); }
+		if (failed != null)
+			throw new InvalidOperationException("A step in a dialog failed.", failed);
 		Assert.Equal(steps.Length, next);
 	}
 

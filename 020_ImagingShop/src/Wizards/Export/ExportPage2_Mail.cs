@@ -253,6 +253,7 @@ namespace ImagingShop.Wizards.Export
 			tbHost.TextChanged += eventHandlerUpdate;
 			tbPort.TextChanged += eventHandlerUpdate;
 			chbAuthorization.Click += eventHandlerUpdate;
+			chbOptimize.CheckedChanged += eventHandlerUpdate;
 			tbLogin.TextChanged += eventHandlerUpdate;
 			tbPassword.TextChanged += eventHandlerUpdate;
 
