@@ -226,18 +226,12 @@ public class FilesOptionsJobsTests
 	}
 
 	/// <summary>
-	/// Where the "PDF" printer (cups-pdf) puts its files: ~/PDF of the printing user, the home that
-	/// the system's user list gives (cups-pdf expands its ${HOME} so, not from the environment).
+	/// Where the "PDF" printer (cups-pdf) puts its files: its output folder, set up as the README says,
+	/// outside the printing user's home.
 	/// </summary>
 	static string PdfFolder()
 	{
-		foreach (string line in File.ReadAllLines("/etc/passwd"))
-		{
-			string[] fields = line.Split(':');
-			if (fields[0] == Environment.UserName)
-				return Path.Combine(fields[5], "PDF");
-		}
-		return null;
+		return Path.Combine("/var/spool/cups-pdf", Environment.UserName);
 	}
 
 	[Fact]
