@@ -323,7 +323,7 @@ namespace ViewerControls
 		#endregion
 
 		#region Helpers
-		private int StepAtOrBelow(double factor)
+		public int StepAtOrBelow(double factor)
 		{
 			int step = MaxZoom;
 			while (step > MinZoom && GetFactor(step) > factor + EPSILON)

@@ -162,7 +162,6 @@ namespace ImagingShop.Commands
 				int[] houghIndex = new int[4], houghValue = new int[4];
 				int sum, maxSum = 0;
 				Point[] points = new Point[4];
-				int maxIndex = 0;
 				for (int c = 0; c < points.Length; c++)
 					points[c] = new Point(0, 0);
 
@@ -187,14 +186,11 @@ namespace ImagingShop.Commands
 					sum = houghValue[0] + houghValue[1] + houghValue[2] + houghValue[3];
 
 					// Only a strictly larger sum replaces the best set, so on ties the smallest
-					// angle wins; maxIndex marks the single strongest of the four lines.
+					// angle wins.
 					if (sum > maxSum) {
-						int max = Math.Max(Math.Max(Math.Max(houghValue[0], houghValue[1]), houghValue[2]), houghValue[3]);
 						for (int c = 0; c < 4; c++) {
 							points[c].X = c * 90 + y;
 							points[c].Y = houghIndex[c];
-							if (max == houghValue[c])
-								maxIndex = c;
 						}
 						maxSum = sum;
 					}
@@ -207,9 +203,9 @@ namespace ImagingShop.Commands
 
 				// rotate by most occured angle and crop
 				RotateFlipImageCommand cmdRot = new RotateFlipImageCommand(MainClass.Language, true);
-				// The strongest line's angle X in degrees is turned into the rotation; e.g. X = 93
-				// gives -3.
-				cmdRot.Angle = 90 - points[maxIndex].X;
+				// The sides' common tilt is read from the side whose angle X lies in 45..134 degrees,
+				// so the turn stays within 45 degrees; e.g. X = 93 gives -3, X = 87 gives 3.
+				cmdRot.Angle = 90 - points[points[0].X < 45 ? 1 : 0].X;
 				cmdRot.ColBackground = Color.White;
 				cmdRot.Crop = false;
 				cmdRot.Interpolation = InterpolationMode.HighQualityBicubic;

@@ -91,12 +91,14 @@ namespace ImagingShop.Commands
 		}
 
 		/// <summary>
-		/// A job still running when the window closes is asked to stop.
+		/// A job still running when the window closes is asked to stop, and its events are let
+		/// go, so that its late Finished does not reach the closed window.
 		/// </summary>
 		protected override void OnClosed(EventArgs ea)
 		{
 			if (currentJob != null && currentJob.IsRunning)
 				currentJob.Stop();
+			DetachJob();
 			base.OnClosed(ea);
 		}
 	}

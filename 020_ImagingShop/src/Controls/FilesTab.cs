@@ -714,7 +714,13 @@ namespace ImagingShop.Controls
 
 			if(inputFiles == null)
 				return;
+			DoBatch(filterScriptProvider, batchType, inputFiles);
+		}
 
+
+		/// <summary>Runs the batch on the given files (an image tab hands its picture's file).</summary>
+		public void DoBatch(IFilterScriptProvider filterScriptProvider, BatchType batchType, string[] inputFiles)
+		{
 			AddRemoveFilesControl filesControl = new AddRemoveFilesControl(inputFiles, false, batchType == BatchType.Raw);
 			ControlDialog dlg = new ControlDialog(filesControl);
 			DialogResult retval = dlg.ShowDialog();

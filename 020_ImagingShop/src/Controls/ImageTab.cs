@@ -437,17 +437,19 @@ namespace ImagingShop.Controls
 		}
 
 		/// <summary>
-		/// Asks for a zoom step of the image box (0 is the original size).
+		/// Asks for a magnification in percent (100 is the original size) within the image box's
+		/// zoom range and shows the picture at the zoom step at or below it.
 		/// </summary>
 		public void ZoomCustom(object obj, EventArgs ea)
 		{
 			NumberValidator validator = new NumberValidator(
 				MainClass.Language.Translate("Insert valid number", Name),
 				MainClass.Language.Translate("Invalid number", Name));
-			validator.Round = 0;
-			TextDialog dlg = new TextDialog(MainClass.Language.Translate("Zoom", Name), imageBox.ZoomInt.ToString(), validator, false);
+			validator.Maximum = imageBox.GetFactor(imageBox.MaxZoom) * 100;
+			validator.Minimum = imageBox.GetFactor(imageBox.MinZoom) * 100;
+			TextDialog dlg = new TextDialog(MainClass.Language.Translate("Zoom", Name), Convert.ToString(Math.Round(imageBox.Zoom * 100, 2)), validator, false);
 			if(dlg.ShowDialog() == DialogResult.OK)
-				imageBox.ChangeZoom((int)validator.GetCorrectValue(dlg.TextValue));
+				imageBox.ChangeZoom(imageBox.StepAtOrBelow(validator.GetCorrectValue(dlg.TextValue) / 100));
 			dlg.Dispose();
 		}
 
@@ -530,9 +532,16 @@ namespace ImagingShop.Controls
 			tool.SelectAll(picture.Bitmap.Width, picture.Bitmap.Height);
 		}
 
+		/// <summary>
+		/// Batch-processes the picture's file through the Files tab (the first tab), the file first
+		/// in its list; the other batches work on the Files tab's files.
+		/// </summary>
 		public void DoBatch(IFilterScriptProvider filterScriptProvider, BatchType batchType)
 		{
-			MainClass.Msg.Show(this, MSG_ONLY_FILES, MsgType.Information, Name);
+			if(batchType == BatchType.Process && path != "")
+				((FilesTab)((ImagingTabControl)Parent).ControlTabs[0]).DoBatch(filterScriptProvider, batchType, new string[] { path });
+			else
+				MainClass.Msg.Show(this, MSG_ONLY_FILES, MsgType.Information, Name);
 		}
 
 		public void DoOptimization()

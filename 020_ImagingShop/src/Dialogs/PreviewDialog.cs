@@ -143,6 +143,12 @@ namespace ImagingShop.Dialogs
 		{
 			ShowProgressEventHandler	call;
 
+			// The closed dialog has let go of its job; a call queued before that is dropped.
+			if (CurrentJob == null)
+			{
+				return;
+			}
+
 			if (InvokeRequired)
 			{
 				call = new ShowProgressEventHandler(JobOnFinished);

@@ -34,7 +34,7 @@ namespace ImagingShop.Forms
 		{
 			get
 			{
-				return Application.StartupPath + MainClass.PATH_HELP;
+				return Path.Combine(Application.StartupPath, MainClass.PATH_HELP.Trim('\\'));
 			}
 		}
 
