@@ -216,11 +216,12 @@ public class CommandsTests
 	[Fact]
 	public void PreviewDialogShowsTheCommandsResult()
 	{
-		AdjustGammaImageCommand cmd = new AdjustGammaImageCommand();
-		cmd.Gamma = 2;
+		AdjustGammaImageCommandControl gamma = new AdjustGammaImageCommandControl(new AdjustGammaImageCommand());
 		Pictures.Picture picture = new Pictures.Picture();
 		picture.Bitmap = Make(4, 4, (x, y) => Color.FromArgb(255, 64, 64, 64));
-		ImagingShop.Dialogs.PreviewDialog dlg = new ImagingShop.Dialogs.PreviewDialog(new Pictures.Picture[] {picture}, new string[] {"x"}, new AdjustGammaImageCommandControl(cmd));
+		ImagingShop.Dialogs.PreviewDialog dlg = new ImagingShop.Dialogs.PreviewDialog(new Pictures.Picture[] {picture}, new string[] {"x"}, gamma);
+		// the dialog opens at the last used gamma (Presets.xml beside the program, shared by every run); the user sets 2
+		((WelmeRa.Controls.TrackBoxText)gamma.Controls[0].Controls[0]).Value = 2;
 		dlg.Show();
 		for (DateTime end = DateTime.Now.AddSeconds(10); DateTime.Now < end && dlg.PictureOutput.Bitmap == null; System.Threading.Thread.Sleep(50))
 			System.Windows.Forms.Application.DoEvents();

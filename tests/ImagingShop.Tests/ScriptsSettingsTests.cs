@@ -212,10 +212,17 @@ public class ScriptsSettingsTests
 		Assert.Null(Registry.ClassesRoot.OpenSubKey("ImagingShop.jpg"));
 		Assert.False(Directory.Exists(temp));
 
-		// /maketrial [days]: a trial of that length
-		Assert.True(Run("/maketrial", "10"));
+		// /maketrial [days]: a trial of that length, where none has begun yet (it leaves one that has begun
+		// alone; a start of the program by another test begins the 30-day trial in this run's data folder)
+		string data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+		Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
 		int left = 0;
-		Assert.True(new TrialInfo().CheckExpiration(30, ref left));
+		try
+		{
+			Assert.True(Run("/maketrial", "10"));
+			Assert.True(new TrialInfo().CheckExpiration(30, ref left));
+		}
+		finally { Environment.SetEnvironmentVariable("XDG_DATA_HOME", data); }
 		Assert.Equal(10, left);
 
 		// /safe does not exit; the program starts without plug-ins
