@@ -13,6 +13,7 @@ using ImagingShop.Forms;
 using ImagingShop.Services;
 using ViewerControls;
 using WelmeRa.Controls;
+using static Ui;
 using Xunit;
 
 // Issue 19: the editor's tools, Paste New Image and its dialogs as the image tab and the tab
@@ -72,58 +73,6 @@ public class EditorJobsTests
 		Point last = screen[screen.Length - 1];
 		typeof(ImageBox).GetMethod("OnMouseUp", Flags).Invoke(box, new object[] { new MouseEventArgs(MouseButtons.Left, 1, last.X, last.Y, 0) });
 		box.Refresh();
-	}
-
-	static Control Find(Control parent, Predicate<Control> match)
-	{
-		foreach (Control c in parent.Controls)
-		{
-			if (match(c)) return c;
-			Control found = Find(c, match);
-			if (found != null) return found;
-		}
-		return null;
-	}
-
-	/// <summary>
-	/// Runs the job; each modal window it opens in turn goes to the next step, run from that
-	/// window's own loop. A window still open half a minute after its step is cancelled.
-	/// </summary>
-	static void Dialogs(MethodInvoker job, params Action<Form>[] steps)
-	{
-		Hashtable seen = new Hashtable();
-		int next = 0;
-		Exception failed = null;
-		Timer timer = new Timer();
-		timer.Interval = 100;
-		timer.Tick += delegate
-		{
-			Form form = null;
-			foreach (Form f in new ArrayList(Application.OpenForms))
-				if (f.Modal && f.Visible && !seen.Contains(f))
-					form = f;
-				else if (f.Modal && f.Visible && DateTime.Now - (DateTime)seen[f] > TimeSpan.FromSeconds(30))
-				{
-					failed = failed ?? new TimeoutException(f.Text + " stayed open.");
-					f.DialogResult = DialogResult.Cancel;
-				}
-			if (form == null)
-				return;
-			seen[form] = DateTime.Now;
-			Action<Form> step = next < steps.Length ? steps[next] : (f => f.DialogResult = DialogResult.Cancel);
-			next++;
-			form.BeginInvoke((MethodInvoker)delegate
-			{
-				try { step(form); }
-				catch (Exception e) { failed = failed ?? e; form.DialogResult = DialogResult.Cancel; }
-			});
-		};
-		timer.Start();
-		try { job(); }
-		finally { timer.Dispose(); }
-		if (failed != null)
-			throw new InvalidOperationException("A step in a dialog failed.", failed);
-		Assert.Equal(steps.Length, next);
 	}
 
 	static bool Grey(Color c)

@@ -17,6 +17,7 @@ using ImagingShop.Forms;
 using ImagingShop.Services;
 using ImagingShop.Wizards;
 using WelmeRa.Controls;
+using static Ui;
 using Xunit;
 
 // Issue 19: the Files tab's properties, find, print and e-mail (Outlook) jobs as the tab control
@@ -64,17 +65,6 @@ public class FilesOptionsJobsTests
 		return path;
 	}
 
-	static Control Find(Control parent, Predicate<Control> match)
-	{
-		foreach (Control c in parent.Controls)
-		{
-			if (match(c)) return c;
-			Control found = Find(c, match);
-			if (found != null) return found;
-		}
-		return null;
-	}
-
 	/// <summary>Clicks the button that reads text (the program's own buttons or the framework's).</summary>
 	static void Press(Control parent, string text)
 	{
@@ -94,47 +84,6 @@ public class FilesOptionsJobsTests
 			Thread.Sleep(20);
 		}
 		Assert.True(done());
-	}
-
-	/// <summary>
-	/// Runs the job; each modal window it opens in turn goes to the next step, run from that
-	/// window's own loop. A window still open half a minute after its step is cancelled.
-	/// </summary>
-	static void Dialogs(MethodInvoker job, params Action<Form>[] steps)
-	{
-		Hashtable seen = new Hashtable();
-		int next = 0;
-		Exception failed = null;
-		System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-		timer.Interval = 100;
-		timer.Tick += delegate
-		{
-			Form form = null;
-			foreach (Form f in new ArrayList(Application.OpenForms))
-				if (f.Modal && f.Visible && !seen.Contains(f))
-					form = f;
-				else if (f.Modal && f.Visible && DateTime.Now - (DateTime)seen[f] > TimeSpan.FromSeconds(30))
-				{
-					failed = failed ?? new TimeoutException(f.Text + " stayed open.");
-					f.DialogResult = DialogResult.Cancel;
-				}
-			if (form == null)
-				return;
-			seen[form] = DateTime.Now;
-			Action<Form> step = next < steps.Length ? steps[next] : (f => f.DialogResult = DialogResult.Cancel);
-			next++;
-			form.BeginInvoke((MethodInvoker)delegate
-			{
-				try { step(form); }
-				catch (Exception e) { failed = failed ?? e; form.DialogResult = DialogResult.Cancel; }
-			});
-		};
-		timer.Start();
-		try { job(); }
-		finally { timer.Dispose(); }
-		if (failed != null)
-			throw new InvalidOperationException("A step in a dialog failed.", failed);
-		Assert.Equal(steps.Length, next);
 	}
 
 	/// <summary>The main window's tab control (its Files tab at the folder, the named files selected), its jobs run as the main window runs them.</summary>

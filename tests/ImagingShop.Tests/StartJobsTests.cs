@@ -8,6 +8,7 @@ using ImagingShop.Controls;
 using ImagingShop.Dialogs;
 using ImagingShop.Forms;
 using ImagingShop.Wizards;
+using static Ui;
 using Xunit;
 
 // The start of ImagingShop as a user meets it: the program's Main run with its arguments, each start in a
@@ -68,17 +69,6 @@ public class StartJobsTests
 		{
 			foreach (Form f in Application.OpenForms)
 				yield return f;
-		}
-
-		static Control Find(Control parent, Predicate<Control> match)
-		{
-			foreach (Control c in parent.Controls)
-			{
-				if (match(c)) return c;
-				Control found = Find(c, match);
-				if (found != null) return found;
-			}
-			return null;
 		}
 
 		public bool Shown { get { return form != null; } }

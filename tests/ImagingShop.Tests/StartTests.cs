@@ -5,21 +5,11 @@ using ImagingShop;
 using ImagingShop.Dialogs;
 using ImagingShop.Wizards;
 using ImagingShop.Wizards.Settings;
+using static Ui;
 using Xunit;
 
 public class StartTests
 {
-	private static Control Find(Control parent, Predicate<Control> match)
-	{
-		foreach (Control c in parent.Controls)
-		{
-			if (match(c)) return c;
-			Control found = Find(c, match);
-			if (found != null) return found;
-		}
-		return null;
-	}
-
 	private static void Click(Form form, string text)
 	{
 		((IButtonControl)Find(form, c => c is IButtonControl && c.Text == text)).PerformClick();

@@ -15,6 +15,7 @@ using ImagingShop.Services;
 using ImagingShop.Wizards;
 using ImagingShop.Wizards.Export;
 using ImagingShop.Wizards.Import;
+using static Ui;
 using Xunit;
 
 // Issue 15: the import and export wizards, walked page by page through the WizardSheet as a user
@@ -47,17 +48,6 @@ public class WizardTests
 			b.Save(path, ImageFormat.Jpeg);
 		}
 		return path;
-	}
-
-	static Control Find(Control parent, Predicate<Control> match)
-	{
-		foreach (Control c in parent.Controls)
-		{
-			if (match(c)) return c;
-			Control found = Find(c, match);
-			if (found != null) return found;
-		}
-		return null;
 	}
 
 	static Control Named(Control parent, string name)
