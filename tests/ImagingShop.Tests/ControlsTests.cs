@@ -9,6 +9,7 @@ using ImagingShop;
 using ImagingShop.Commands;
 using ImagingShop.Controls;
 using ImagingShop.Services;
+using static Ui;
 using Xunit;
 
 // Issue 10: the browser controls (thumbnail engine, sorting, albums) as the program drives them.
@@ -18,12 +19,7 @@ public class ControlsTests
 
 	static ControlsTests()
 	{
-		if (MainClass.DBService == null)
-		{
-			DBService db = new DBService();
-			db.InitializeService();
-			typeof(MainClass).GetField("dbService", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, db);
-		}
+		OpenCatalogue();
 	}
 
 	static string Folder(string name)

@@ -29,21 +29,7 @@ public class FilesOptionsJobsTests
 
 	static FilesOptionsJobsTests()
 	{
-		// the folder tree's kernel32 and the e-mail export's MAPI32 stand-ins (bin/) beside the program
-		string here = Path.GetDirectoryName(typeof(MainClass).Assembly.Location);
-		foreach (string lib in new[] { "libkernel32.so", "libMAPI32.DLL.so" })
-			if (!File.Exists(Path.Combine(here, lib)))
-				File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../bin", lib), Path.Combine(here, lib));
-		if (MainClass.DBService == null)
-		{
-			// the catalogue of this run in the temp folder; the setting itself is left as it was
-			string data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
-			DBService db = new DBService();
-			db.InitializeService();
-			Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
-			typeof(MainClass).GetField("dbService", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, db);
-		}
+		OpenCatalogue();
 	}
 
 	static string Folder(string name)

@@ -10,6 +10,7 @@ using ImagingShop;
 using ImagingShop.Controls;
 using ImagingShop.Services;
 using ViewerControls;
+using static Ui;
 using Xunit;
 
 // Issue 12: the jobs of the Files tab (browsing, notes, file operations, undo, album) as the tab runs them.
@@ -19,12 +20,7 @@ public class FilesTabTests
 
 	static FilesTabTests()
 	{
-		if (MainClass.DBService == null)
-		{
-			DBService db = new DBService();
-			db.InitializeService();
-			typeof(MainClass).GetField("dbService", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, db);
-		}
+		OpenCatalogue();
 	}
 
 	static string Folder(string name)

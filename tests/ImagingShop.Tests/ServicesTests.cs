@@ -11,6 +11,7 @@ using ImagingShop.Commands;
 using ImagingShop.Controls;
 using ImagingShop.Services;
 using Pictures;
+using static Ui;
 using Xunit;
 
 // The test classes share MainClass (its catalogue connection among it), so they run one at a time.
@@ -24,12 +25,7 @@ public class ServicesTests
 
 	static ServicesTests()
 	{
-		if (MainClass.DBService == null)
-		{
-			DBService db = new DBService();
-			db.InitializeService();
-			typeof(MainClass).GetField("dbService", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, db);
-		}
+		OpenCatalogue();
 	}
 
 	static string Folder(string name)

@@ -1,11 +1,24 @@
 using System;
 using System.Collections;
 using System.Windows.Forms;
+using ImagingShop;
+using ImagingShop.Services;
 using Xunit;
 
-/// <summary>Drives the program's windows as a user would: finds their controls and answers their modal windows.</summary>
+/// <summary>What the tests share: the catalogue, and the program's windows driven as a user would (their controls found, their modal windows answered).</summary>
 static class Ui
 {
+	/// <summary>Opens the program's photo catalogue (in the test home's data folder) once, as the program's start does.</summary>
+	public static void OpenCatalogue()
+	{
+		if (MainClass.DBService == null)
+		{
+			DBService db = new DBService();
+			db.InitializeService();
+			typeof(MainClass).GetField("dbService", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, db);
+		}
+	}
+
 	public static Control Find(Control parent, Predicate<Control> match)
 	{
 		foreach (Control c in parent.Controls)
