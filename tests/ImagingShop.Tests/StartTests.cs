@@ -19,11 +19,7 @@ public class StartTests
 	[Fact]
 	public void SettingsWizardWalkedToFinishStoresTrayIconAndSplashChoice()
 	{
-		// The pages draw the program's Data pictures from beside the running executable (here the test host).
-		string data = System.IO.Path.Combine(Application.StartupPath, "Data");
-		System.IO.Directory.CreateDirectory(data);
-		foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../bin/Data")))
-			System.IO.File.Copy(file, System.IO.Path.Combine(data, System.IO.Path.GetFileName(file)), true);
+		// The pages draw the program's Data pictures from beside the running executable (ProgramFolder puts them there).
 		MainClass.CommonSettings.ShowSplash = true;
 		MainClass.RegSettings.trayIcon = 0;
 
