@@ -294,6 +294,12 @@ namespace ImagingShop
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(MainClass.AppDomainOnUnhandledException);
             Application.ThreadException += new ThreadExceptionEventHandler(MainClass.ApplicationOnThreadException);
 
+            // File and folder names given relative to the current folder are made full before they
+            // are used or handed to a running instance; switches stay as they are.
+            for (int i = 0; i < args.Length; i++)
+                if (File.Exists(args[i]) || Directory.Exists(args[i]))
+                    args[i] = Path.GetFullPath(args[i]);
+
             // enable visual styles
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);

@@ -80,6 +80,19 @@ public class LinuxDesktopTests
 	}
 
 	[Fact]
+	public void TreeDrillsToAFolderOutsideTheHomeAfterAFolderOfTheDesktopBranch()
+	{
+		string dir = Folder("tree/outside");
+		DirectoryTreeView tree = new DirectoryTreeView(null);
+		// the last folder picked was one of the desktop branch, which holds no "/" here
+		tree.LastVirtual = true;
+
+		tree.Drill(dir);
+
+		Assert.Equal(dir, tree.SelectedDirectory);
+	}
+
+	[Fact]
 	public void MotorolaOrderExifGivesItsValuesToCaptionAndSort()
 	{
 		MetadataCollection tags = MetadataService.LoadMetadata(Jpeg("mm.jpg", true));

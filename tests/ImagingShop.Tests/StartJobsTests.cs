@@ -121,12 +121,13 @@ public class StartJobsTests
 		return done();
 	}
 
-	/// <summary>Runs body with the home, data and settings folders of the program in a new temporary folder.</summary>
+	/// <summary>Runs body with the home, data and settings folders of the program in a new temporary folder; the current folder is restored after it.</summary>
 	static void InHome(Action<string> body)
 	{
 		string home = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(home);
 		string data = Environment.GetEnvironmentVariable("XDG_DATA_HOME"), config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+		string current = Environment.CurrentDirectory;
 		Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(home, "data"));
 		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, "config"));
 		try { body(home); }
@@ -134,6 +135,7 @@ public class StartJobsTests
 		{
 			Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
 			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+			Environment.CurrentDirectory = current;
 		}
 	}
 
@@ -149,14 +151,17 @@ public class StartJobsTests
 				using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(8, 8))
 					bmp.Save(Path.Combine(folder, name));
 
-			// The first start, with a file: Trial Run, then the main window shows the file's folder with the file selected.
+			// The first start, with a file named from its folder: Trial Run, then the main window shows the file's
+			// folder with the file selected.
 			Thread first, second;
-			Start main = Launch(out first, Path.Combine(folder, "b.png"));
+			Environment.CurrentDirectory = folder;
+			Start main = Launch(out first, "b.png");
 			Assert.True(Until(() => main.Shown), string.Join("|", main.Seen));
 			Assert.Equal(folder + ": b.png", main.Showing());
 
-			// A second start hands its arguments to the first and ends: -show <folder>, then -import.
-			Start start = Launch(out second, "-show", other);
+			// A second start hands its arguments to the first and ends: -show <folder> (named from the current
+			// folder), then -import.
+			Start start = Launch(out second, "-show", "../other");
 			Assert.True(Until(() => !second.IsAlive));
 			Assert.False(start.Shown);
 			Assert.Equal(other + ":", main.Showing());

@@ -357,17 +357,8 @@ namespace ImagingShop.Controls {
 						}
 					}
 				}
-				// Neither an exact match nor a matching branch: restore the update state and keep
-				// or set a selection.
-				if (!selected && tnc == null) {  
-					if (refresh) { 
-						EndUpdate();
-						updating = false; 
-					}
-					if (SelectedNode == null)
-					    SelectDefaultDrive(); 
-					return; 
-				} 
+				// Neither an exact match nor a matching branch: the path is walked from the root
+				// nodes below (on Linux the desktop branch holds no "/").
 				if (path.Length != 0 && tnc != null) {
 					string[] frags = path.Split(Path.PathSeparator, Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 					ArrayList ar = new ArrayList(); 
