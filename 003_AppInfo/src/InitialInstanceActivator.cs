@@ -178,14 +178,16 @@ namespace AppInfo
 
 		public void OnOtherInstance(string[] args)
 		{
-			if (context.MainForm.InvokeRequired)
-				context.MainForm.Invoke(new OtherInstanceCallback(OnOtherInstance), new object[] { args });
+			Form mainForm = context != null ? context.MainForm : null;
+			if (mainForm != null && mainForm.InvokeRequired)
+				mainForm.Invoke(new OtherInstanceCallback(OnOtherInstance), new object[] { args });
 			else
 			{
 				if (callback != null)
 					callback(args);
 
-				context.MainForm.Activate();
+				if (mainForm != null)
+					mainForm.Activate();
 			}
 		}
 
