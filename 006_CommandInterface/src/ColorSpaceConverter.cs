@@ -416,11 +416,10 @@ namespace CommandInterface
 			// K is the smallest of C, M and Y. For example, CMY (0.2,0.5,0.8) gives K 0.2 and C'
 			// 0.
 			k_				= Math.Min(Math.Min(c, m), y);
-			// Pure black gives k=1 and a division by zero here, which in double arithmetic
-			// produces NaN.
-			c_				= (c - k_) / (1 - k_);
-			m_				= (m - k_) / (1 - k_);
-			y_				= (y - k_) / (1 - k_);
+			// Pure black gives k=1, and C, M and Y are then zero.
+			c_				= k_ == 1 ? 0 : (c - k_) / (1 - k_);
+			m_				= k_ == 1 ? 0 : (m - k_) / (1 - k_);
+			y_				= k_ == 1 ? 0 : (y - k_) / (1 - k_);
 			
 			// Denormalize
 			c_				= c_ * 255;
