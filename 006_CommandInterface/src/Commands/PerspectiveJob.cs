@@ -242,6 +242,11 @@ namespace CommandInterface.Commands
 			// transformation
 			bitmap.UnlockBits(bdIn);
 			bout.UnlockBits(bdOut);
+			if (stopped)
+			{
+				bout.Dispose();
+				return;
+			}
 			Bitmap tmp = bitmap;
 			bitmap = bout;
 			tmp.Dispose();
