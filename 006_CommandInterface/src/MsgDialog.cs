@@ -82,9 +82,9 @@ namespace CommandInterface
 			}
 			MsgDialog md = new MsgDialog(message, question, language);
 			DialogResult dr = md.ShowDialog();
-			// The tick is recorded whatever button closed the dialog, so later calls with this id
-			// return the default answer even if No was chosen or the dialog was cancelled.
-			if (md.DontShowAgain)
+			// The tick is recorded only when Yes or OK closed the dialog, so later calls with this id
+			// return the answer that was actually given.
+			if (md.DontShowAgain && (dr == DialogResult.Yes || dr == DialogResult.OK))
 			{
 				if (dontShowDialogs == null)
 					dontShowDialogs = new ArrayList();
