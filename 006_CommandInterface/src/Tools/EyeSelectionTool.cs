@@ -264,6 +264,7 @@ namespace CommandInterface.Tools
                 Math.Abs(pt2.X - pt1.X), Math.Abs(pt3.Y - pt0.Y));
 
             grfx.SmoothingMode = SmoothingMode.HighQuality;
+            grfx.DrawEllipse(light ? Pens.White : Pens.Black, rect);
             grfx.SmoothingMode = SmoothingMode.None;
 
             DrawPoint(grfx, pt0, light);
