@@ -114,6 +114,8 @@ namespace CommandInterface.Tools
 		{
 			updating = true;
 
+			chbOpacity.Checked = tool.Opacity != 0;
+			chbBlur.Checked = tool.Blur != 0;
 			pOpacity.Enabled = chbOpacity.Checked;
 			pBlur.Enabled = chbBlur.Checked;
 
@@ -736,7 +738,7 @@ namespace CommandInterface.Tools
 			//------------------------------
 			// Crop mask
 
-			Bitmap crop = new Bitmap(Math.Max(mask.Width - blur, 0), Math.Max(mask.Height - blur, 0), System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
+			Bitmap crop = new Bitmap(Math.Max(mask.Width - blur, 1), Math.Max(mask.Height - blur, 1), System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
 			Graphics tmpGraph = Graphics.FromImage(crop);
 			tmpGraph.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.Bicubic;
 			tmpGraph.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
