@@ -208,7 +208,7 @@ namespace CustomFilter {
 
       // For example, an all-ones kernel gives a divisor of 25. The assignment raises ValueChanged,
       // which stores the new divisor in the command.
-      nbDivisor.Value = sum;
+      nbDivisor.Value = sum == 0 ? 1 : sum;
       }
 
   // ***********************************************************************
