@@ -71,7 +71,7 @@ namespace WelmeRa.Components
             double num = -1;
             if (!this.ParseDouble (text, ref num))
                 return this.minimum;
-            return num;
+            return Math.Min (Math.Max (num, this.minimum), this.maximum);
         }
 
         bool ParseDouble (string str, ref double num)
