@@ -351,7 +351,7 @@ namespace WelmeRa.Controls {
 				toolTip.SetToolTip(this, TText);
 			}
 			// The state set on mouse down decides the new pushed flag; Over leaves it unchanged.
-			if(state == PushButtonState.Pushed) {
+			if(push && state == PushButtonState.Pushed) {
 				Pushed = true;
 			} else if(state == PushButtonState.Normal) {
 				Pushed = false;
