@@ -312,6 +312,8 @@ namespace WelmeRa.Controls
         /// <param name="mea">Argumentso del evento original</param>
         protected override void OnMouseDown(MouseEventArgs mea)
         {
+            base.OnMouseDown(mea);
+
             // Da el foco al TrackBox -- es importante para revaluar las
             // regiones sobre las que se puede hacer "doble-click"
             this.Focus();
@@ -339,6 +341,8 @@ namespace WelmeRa.Controls
         /// <param name="mea">Argumentso del evento original</param>
         protected override void OnMouseMove(MouseEventArgs mea)
         {
+            base.OnMouseMove(mea);
+
             // No puede modificarse el valor del TrackBox si así indica la propiedad
             if (!editable)
             {
