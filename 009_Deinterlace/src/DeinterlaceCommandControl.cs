@@ -108,6 +108,7 @@ namespace Deinterlace
 
       cbMethod.SelectedIndex = r.Next(cbMethod.Items.Count - 1);
       chbOdd.Checked = (r.Next(100)) > 50;           
+      PerformValueChanged();
     }
 
     #region Event Handlers
