@@ -96,15 +96,15 @@ namespace Deinterlace
 					int oldIndex = cmdInter.Odd ? 1 : 0;
 
 					//First line
-					if (cmdInter.Odd)
+					if (boundingBox.Y % 2 != oldIndex)
 					{
-						ptrRS = (byte*)bitmapData.Scan0 + stride + boundingBox.X * 4;
+						ptrRS = (byte*)bitmapData.Scan0 + (boundingBox.Y + 1) * stride + boundingBox.X * 4;
 					}
 					else
 					{
-						ptrRS = (byte*)bitmapData.Scan0 + boundingBox.X * 4;
+						ptrRS = (byte*)bitmapData.Scan0 + boundingBox.Y * stride + boundingBox.X * 4;
 					}
-					ptrRD = (byte*)bitmapCopyData.Scan0 + boundingBox.X * 4;
+					ptrRD = (byte*)bitmapCopyData.Scan0 + boundingBox.Y * bitmapCopyData.Stride + boundingBox.X * 4;
 					for (x = boundingBox.X; x < boundingBox.Right; ++x)
 					{
 						// Alpha is always forced to opaque in the output.
@@ -218,15 +218,15 @@ namespace Deinterlace
 
 				case 2: //Double the lines of one field
 					//First line
-					if (cmdInter.Odd)
+					if (boundingBox.Y % 2 != (cmdInter.Odd ? 1 : 0))
 					{
-						ptrRS = (byte*)bitmapData.Scan0 + stride + boundingBox.X * 4;
+						ptrRS = (byte*)bitmapData.Scan0 + (boundingBox.Y + 1) * stride + boundingBox.X * 4;
 					}
 					else
 					{
-						ptrRS = (byte*)bitmapData.Scan0 + boundingBox.X * 4;
+						ptrRS = (byte*)bitmapData.Scan0 + boundingBox.Y * stride + boundingBox.X * 4;
 					}
-					ptrRD = (byte*)bitmapCopyData.Scan0 + boundingBox.X * 4;
+					ptrRD = (byte*)bitmapCopyData.Scan0 + boundingBox.Y * bitmapCopyData.Stride + boundingBox.X * 4;
 					for (x = boundingBox.X; x < boundingBox.Right; ++x)
 					{
 						ptrRD[3] = 255;
@@ -371,8 +371,8 @@ namespace Deinterlace
 					// With an odd Bottom, the unpaired last row is copied unchanged.
 					if (boundingBox.Bottom % 2 == 1)
 					{
-						ptrRS = (byte*)bitmapData.Scan0 + (bitmapData.Height - 1) * bitmapData.Stride + boundingBox.X * 4;
-						ptrRD = (byte*)bitmapCopyData.Scan0 + (bitmapCopyData.Height - 1) * bitmapCopyData.Stride + boundingBox.X * 4;
+						ptrRS = (byte*)bitmapData.Scan0 + (boundingBox.Bottom - 1) * bitmapData.Stride + boundingBox.X * 4;
+						ptrRD = (byte*)bitmapCopyData.Scan0 + (boundingBox.Bottom - 1) * bitmapCopyData.Stride + boundingBox.X * 4;
 						for (x = boundingBox.X; x < boundingBox.Right; ++x)
 						{
 							ptrRD[3] = 255;
@@ -398,9 +398,9 @@ namespace Deinterlace
 					}
 
 					//First line
-					ptrRSH1 = (byte*)bitmapData.Scan0 + boundingBox.X * 4;
-					ptrRSH2 = (byte*)bitmapData.Scan0 + bitmapData.Stride + boundingBox.X * 4;
-					ptrRD = (byte*)bitmapCopyData.Scan0 + boundingBox.X * 4;
+					ptrRSH1 = (byte*)bitmapData.Scan0 + boundingBox.Y * bitmapData.Stride + boundingBox.X * 4;
+					ptrRSH2 = (byte*)bitmapData.Scan0 + (boundingBox.Y + 1) * bitmapData.Stride + boundingBox.X * 4;
+					ptrRD = (byte*)bitmapCopyData.Scan0 + boundingBox.Y * bitmapCopyData.Stride + boundingBox.X * 4;
 					for (x = boundingBox.X; x < boundingBox.Right; ++x)
 					{
 						ptrRD[3] = 255;
