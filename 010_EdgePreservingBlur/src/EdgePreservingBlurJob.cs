@@ -119,8 +119,8 @@ namespace EdgePreservingBlur
 								mirrorX = imgX;
 								mirrorY = imgY;
 
-								// Edges are mirrored, so -2 reads 2 and Width reads Width - 1; a
-								// single reflection assumes the radius is smaller than the image.
+								// Edges are mirrored, so -2 reads 2 and Width reads Width - 1; when
+								// the radius exceeds the image, the reflected index is clamped.
 								if (mirrorX < 0)
 									mirrorX = -mirrorX;
 								if (mirrorY < 0)
@@ -129,6 +129,8 @@ namespace EdgePreservingBlur
 									mirrorX = (2 * bitDataIn.Width) - mirrorX - 1;
 								if (mirrorY >= bitDataIn.Height)
 									mirrorY = (2 * bitDataIn.Height) - mirrorY - 1;
+								mirrorX = Math.Min(Math.Max(mirrorX, 0), bitDataIn.Width - 1);
+								mirrorY = Math.Min(Math.Max(mirrorY, 0), bitDataIn.Height - 1);
 
 								pIn = (byte*)(bitDataIn.Scan0) + offsetsY[mirrorY] + offsetsX[mirrorX];
 								sumRed		+= *(pIn + 2) * filter[xx, yy];
@@ -193,6 +195,8 @@ namespace EdgePreservingBlur
 									mirrorX = (2 * bitDataIn.Width) - mirrorX - 1;
 								if (mirrorY >= bitDataIn.Height)
 									mirrorY = (2 * bitDataIn.Height) - mirrorY - 1;
+								mirrorX = Math.Min(Math.Max(mirrorX, 0), bitDataIn.Width - 1);
+								mirrorY = Math.Min(Math.Max(mirrorY, 0), bitDataIn.Height - 1);
 
 								pIn = (byte*)bitDataIn.Scan0 + offsetsY[mirrorY] + offsetsX[mirrorX];
 
