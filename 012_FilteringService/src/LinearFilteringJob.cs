@@ -50,7 +50,7 @@ namespace FilteringService
             // green, red, alpha, so index 2 is red and index 0 is blue.
             PixelFormat format = PixelFormat.Format32bppPArgb;
 
-            Bitmap resultBitmap = new Bitmap(rect.Width, rect.Height, format);
+            Bitmap resultBitmap = bitmap.Clone(rect, format);
 
             BitmapData bitmapData = bitmap.LockBits(rect, ImageLockMode.ReadWrite, format);
             BitmapData resultBitmapData = resultBitmap.LockBits(rect, ImageLockMode.ReadWrite, format);
