@@ -140,7 +140,7 @@ namespace Fractal
 			a1[0] = a1[1] = a1[2] = 0;
 			double[,] a2 = new double[3, 256];
 			double[] a3 = new double[1021];
-			for (k = 0; k < 1020; k++)
+			for (k = 0; k < 1021; k++)
 			{
 				a3[k] = k * 0.25;
 			}
