@@ -26,7 +26,7 @@ namespace ImagingShop.Commands
 		}
 
 		/// <summary>
-		/// The color flag is not passed to the clone, so it starts false whatever this instance
+		/// The color flag is passed to the clone, so it starts with the value this instance
 		/// holds.
 		/// </summary>
 		public override object Clone() {
@@ -37,6 +37,7 @@ namespace ImagingShop.Commands
 			cmd.SelectionInfo = (CommandInterface.SelectionInfo)SelectionInfo.Clone();
 			cmd.preferredSize = preferredSize;
 			cmd.bitmapCount = bitmapCount;
+			cmd.color = color;
 			return cmd;
 		}
 
