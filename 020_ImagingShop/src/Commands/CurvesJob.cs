@@ -53,7 +53,7 @@ namespace ImagingShop.Commands
 
 
 			// Lock the source bitmap
-			System.Drawing.Imaging.BitmapData data1 = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
+			System.Drawing.Imaging.BitmapData data1 = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
 			// Pre-compute X and Y offsets
 			int[] xOffset = null;
