@@ -172,8 +172,8 @@ namespace ImagingShop.Commands
 			c.ditheringAmount = ditheringAmount;
 			c.ditheringColor = ditheringColor;
 			c.paletteMode = paletteMode;
-			// Throws if palette is null, which StringToPalette returns for an empty string.
-			c.palette = (Color[])(palette.Clone());
+			// Palette may be null, which StringToPalette returns for an empty string.
+			c.palette = palette == null ? null : (Color[])(palette.Clone());
 			// The job is shared, not copied, so the clone and this command drive the same job and
 			// control state.
 			c.indexedJob = indexedJob;
