@@ -44,7 +44,7 @@ namespace ImagingShop.Commands
 
 			// The whole bitmap is locked rather than only the box, because the row and column
 			// offset tables index from the bitmap origin.
-			bmData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppPArgb);			
+			bmData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);			
 			this.ComputeOffsets(bmData, ref colOffsets, ref rawOffsets);
 			lutArr = new byte[256];
 			// Lookup table mapping each byte to 255 minus itself, for example 0 to 255 and 200 to
