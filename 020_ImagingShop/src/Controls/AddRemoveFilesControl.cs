@@ -186,7 +186,9 @@ namespace ImagingShop.Controls
 					// locked out while it is decoded.
 					using (FileStream fs = new FileStream(path, 
 							   FileMode.Open, FileAccess.Read, FileShare.Read)) {
-						img = Image.FromStream(fs, false);
+						using (Image tmp = Image.FromStream(fs, false)) {
+							img = new Bitmap(tmp);
+						}
 						fs.Close();
 					}
 				}
