@@ -312,8 +312,9 @@ namespace ImagingShop.Controls
 				writer.WriteEndElement();
 				writer.WriteEndDocument();
 			}
-			catch
+			catch(Exception e)
 			{
+				MainClass.Msg.Show(this, e.Message, CommandInterface.MsgType.Error);
 			}
 			finally
 			{
