@@ -201,12 +201,16 @@ namespace ImagingShop.Controls
 		{
 			foreach (AlbumInfo album in albumInfo)
 			{
-				album.Caption = tbCaption.Text;
-				album.Author = tbAuthor.Text;
+				if (tbCaption.Modified)
+					album.Caption = tbCaption.Text;
+				if (tbAuthor.Modified)
+					album.Author = tbAuthor.Text;
 				// Runs only after Validate has passed, since an unparsable date is not caught
 				// here.
-				album.Date = dateTimeValidator.ParseDateTime(tbDate.Text, null);
-				album.Description = tbDescription.Text;
+				if (tbDate.Modified)
+					album.Date = dateTimeValidator.ParseDateTime(tbDate.Text, null);
+				if (tbDescription.Modified)
+					album.Description = tbDescription.Text;
 
 				if (rbNoThumbnail.Checked)
 				{
