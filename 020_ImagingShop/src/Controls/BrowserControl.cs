@@ -316,6 +316,8 @@ namespace ImagingShop.Controls
 		// not reorder what the control is displaying.
 		ThumbnailCollection oldThumbnails = new ThumbnailCollection(thumbnailCtrl.Thumbnails);
 		ThumbnailCollection newThumbnails = GetThumbnailsFromCurrentDir();
+		// A background load reloads the folder itself when it finishes.
+		if(newThumbnails == null) return;
 
 		// Incorrect NewThumbnails collection
 		if(newThumbnails == null || newThumbnails.Count == 0 || oldThumbnails == null || oldThumbnails.Count == 0 || newThumbnails.Count != oldThumbnails.Count)
@@ -416,6 +418,7 @@ namespace ImagingShop.Controls
 			// If collections differ, set newThumbnails and return
 			if(!ok)
 			{
+				newThumbnails.Sort(MainClass.CommonSettings.SortKey, MainClass.CommonSettings.SortDescending, MainClass.CommonSettings.SortNumeric);
 				thumbnailCtrl.Thumbnails = newThumbnails;
 				return;
 			}
@@ -699,8 +702,9 @@ namespace ImagingShop.Controls
     #endregion
 
     /// <summary>
-    /// Runs the metadata loader and uses its data right after Start, without waiting for a Finished
-    /// event, then applies the same directory and file filters as UpdateThumbnails. The result is
+    /// Runs the metadata loader and uses its data right after Start; when the loader works in the
+    /// background, the folder is reloaded once it finishes and null is returned. Otherwise it
+    /// applies the same directory and file filters as UpdateThumbnails. The result is
     /// not sorted, because Renew sorts it by path itself.
     /// </summary>
     private ThumbnailCollection GetThumbnailsFromCurrentDir()
@@ -710,6 +714,14 @@ namespace ImagingShop.Controls
 		// Create MetadataLoader thread
 		MetadataLoader ml = new MetadataLoader();
 		ml.Start(mlData);
+
+		// Check background execution
+		if(mlData.Background)
+		{
+			ml.Finished += new CommandInterface.ShowProgressEventHandler(MetadataLoaderOnFinished);
+			PerformDoJob(ml, mlData);
+			return null;
+		}
 
 		ThumbnailCollection thumbnails = new ThumbnailCollection();
 
