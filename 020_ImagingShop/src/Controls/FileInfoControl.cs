@@ -332,7 +332,7 @@ namespace ImagingShop.Controls
 			}
 			// attributes
 			// archive
-			if (chbArchive.CheckState != CheckState.Indeterminate)
+			if (chbArchive.Enabled && chbArchive.CheckState != CheckState.Indeterminate)
 			{
 				foreach (FileInfo fi in fileInfo)
 				{
@@ -340,7 +340,7 @@ namespace ImagingShop.Controls
 				}
 			}
 			// readonly
-			if (chbReadOnly.CheckState != CheckState.Indeterminate)
+			if (chbReadOnly.Enabled && chbReadOnly.CheckState != CheckState.Indeterminate)
 			{
 				foreach (FileInfo fi in fileInfo)
 				{
@@ -394,6 +394,12 @@ namespace ImagingShop.Controls
 
 		private void FileCounterOnFinished(object obj, ShowProgressEventArgs spea)
 		{
+			if (handleDestroyed) { return; }
+			if (this.InvokeRequired)
+			{
+				this.Invoke(new ShowProgressEventHandler(FileCounterOnFinished), new object[] { obj, spea });
+				return;
+			}
 			// The final result bypasses the throttle so the last totals are always displayed.
 			ShowCount(spea);
 		}
