@@ -51,6 +51,8 @@ namespace ImagingShop.Controls
 
 			foreach (MenuItem mnuItem in mnuItems)
 				mnuItem.Text = MainClass.Language.Translate(mnuItem.Text, this.Name);
+
+			this.ContextMenu = new ContextMenu(mnuItems);
 		}
 
 		/// <summary>
