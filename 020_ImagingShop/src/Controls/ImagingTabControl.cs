@@ -443,9 +443,9 @@ namespace ImagingShop.Controls {
 				this.progressProvider.DoJob(job, jobParam);
 			}
 
-			// The temp picture is removed as soon as the job has been started. ExportJobOnFinished
-			// clears the temp folder again when the job ends.
-			if(tempService != null) {
+			// The temp picture is removed here only when no job was started. Otherwise
+			// ExportJobOnFinished clears the temp folder when the job ends.
+			if(tempService != null && job == null) {
 				tempService.RemovePicture(tempName);
 				tempService = null;
 			}
