@@ -68,7 +68,7 @@ namespace ImagingShop.Controls
             lbLanguages.Items.Add(MainClass.Language.Translate("default (English)", this.Name));
             // When no packs are installed the list holds only the default entry, and UpdateView
             // leaves it unselected.
-            if (languageSettings.LanguagePacks.Length != 0)
+            if (languageSettings.LanguagePacks != null && languageSettings.LanguagePacks.Length != 0)
             {
                 foreach (Languages.LanguagePack languagePack in languageSettings.LanguagePacks)
                 {
@@ -131,7 +131,7 @@ namespace ImagingShop.Controls
         {
             // With no packs, only the default row exists and nothing is selected. Any index other
             // than -1 would also point past the list.
-            if (languageSettings.LanguagePacks.Length == 0)
+            if (languageSettings.LanguagePacks == null || languageSettings.LanguagePacks.Length == 0)
             {
                 return;
             }
