@@ -64,6 +64,10 @@ namespace ImagingShop.Controls
 				thread.Join();
 			}
 
+			lock(this.pathToLoad)
+			{
+				this.pathToLoad="";
+			}
 			pathLoaded = "";
 			this.slidePanel.Clear();
 		}
@@ -102,7 +106,7 @@ namespace ImagingShop.Controls
 			this.slidePanel.SetSlide(SafeLoader.LoadImage(path, true));
 			
 			// Raising this re-checks pathToLoad, so a path set during the load is picked up next.
-			this.ImageLoadedEvent(this, EventArgs.Empty);
+			this.ImageLoadedEvent(Thread.CurrentThread, EventArgs.Empty);
 		}
 		#endregion SetSlide,LoadImage
 
@@ -122,9 +126,10 @@ namespace ImagingShop.Controls
 			}
 			else
 			{
-				// Wait for operation completion
+				// A running load re-checks pathToLoad when it ends; only its own finishing call waits
 				if (thread != null && thread.IsAlive)
 				{
+					if (obj != thread) return;
 					thread.Join();
 				}
 
