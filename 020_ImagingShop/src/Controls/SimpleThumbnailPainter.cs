@@ -310,10 +310,7 @@ namespace ImagingShop.Controls
 				grfx.DrawImage(img, imgRect, 0, 0, img.Width, img.Height, GraphicsUnit.Pixel, attr);
 
 			// draw preview child-thumbnail
-			if (thumbnail.State != ThumbnailState.Loaded)
-				return;
-
-			img = thumbnail.Image;
+			img = thumbnail.State == ThumbnailState.Loaded ? thumbnail.Image : null;
 
 			const int fx = 123;
 			const int fx2 = 128;
