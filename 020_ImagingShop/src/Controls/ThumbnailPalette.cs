@@ -226,14 +226,15 @@ namespace ImagingShop.Controls {
 
 		public void SaveAll(ThumbnailPalette[] palettes) {
 			string path = this.Path;
+			string tempPath = path + ".tmp";
 
 			XmlTextWriter writer = null;
 			ColorSpaceConverter converter = new ColorSpaceConverter();
 
 			try {
-				// The whole file is rewritten; an exception midway leaves it truncated, and errors
-				// are not reported.
-				writer = new XmlTextWriter(path, Encoding.UTF8);
+				// The palettes are written to a temporary file that then replaces the old one;
+				// errors are passed on to the caller.
+				writer = new XmlTextWriter(tempPath, Encoding.UTF8);
 				writer.Formatting = Formatting.Indented;
 				writer.WriteStartDocument();
 				
@@ -241,7 +242,7 @@ namespace ImagingShop.Controls {
 
 				foreach (ThumbnailPalette palette in palettes) {
 					// El bueno no se guarda...
-					if (palette.name.Equals(ThumbnailPalette.NAME_DEFAULT)) {
+					if (ThumbnailPalette.NAME_DEFAULT.Equals(palette.name)) {
 						continue;
 					}
 
@@ -262,7 +263,23 @@ namespace ImagingShop.Controls {
 
 				writer.WriteEndElement();
 				writer.WriteEndDocument();
+				writer.Close();
+				writer = null;
+
+				if (File.Exists(path)) {
+					File.Replace(tempPath, path, null);
+				} else {
+					File.Move(tempPath, path);
+				}
 			} catch {
+				if (writer != null) {
+					writer.Close();
+					writer = null;
+				}
+				if (File.Exists(tempPath)) {
+					File.Delete(tempPath);
+				}
+				throw;
 			} finally {
 				if (writer != null) {
 					writer.Close();
