@@ -278,6 +278,10 @@ namespace ImagingShop.Dialogs {
 			if (!thumbnail.Plugin.Instance.CreateCommand(lang).CreateControl(ref control)) {
 				MainClass.Msg.Show(this, "This plugin does not have any settings.", MsgType.Warning, this.Name);
 			} else if (control is Form) {
+				if (((Form) control).ShowDialog() == DialogResult.OK) {
+					thumbnail.RefreshThumbnail();
+				}
+
 				((Form) control).Dispose();
 			} else {
 				ImageCommandControlDialog dialog = new ImageCommandControlDialog(control);
