@@ -119,6 +119,7 @@ namespace ImagingShop.Dialogs
 			// database.
 			GetDBItems();
 			UpdateTotalSize();
+			UpdateStats();
 		}
 
 		private void ButtonCloseOnClick(object obj, EventArgs ea)
@@ -135,7 +136,7 @@ namespace ImagingShop.Dialogs
 			// The constructor calls this before tbtRecords exists, so the maximum is only set on
 			// later refreshes.
 			if (tbtRecords != null)
-				tbtRecords.Maximum = dbItems.Length;
+				tbtRecords.Maximum = dbItems == null ? 0 : dbItems.Length;
 		}
 
 		void UpdateTotalSize()
@@ -143,7 +144,7 @@ namespace ImagingShop.Dialogs
 			// The size comes from the database file on disk, not from the record sizes.
 			FileInfo fi = new FileInfo(MainClass.DBService.PathDB);
 			lTotalSize.Text = ViewerControls.RawSize.GetRawSize(fi.Length);
-			lTotalItems.Text = ViewerControls.NumberFormatter.Format(dbItems.Length.ToString());
+			lTotalItems.Text = ViewerControls.NumberFormatter.Format((dbItems == null ? 0 : dbItems.Length).ToString());
 		}
 
 		/// <summary>
