@@ -663,11 +663,12 @@ namespace ImagingShop.Dialogs
 			if(cbPresets.SelectedItem == null)
 				return;
 
-			// This assumes the command control implements IImageCommandControlValues; the cast
-			// throws otherwise. Raising ValueChanged restarts the preview delay.
+			// ValueChanged is raised only when the command control implements
+			// IImageCommandControlValues. Raising ValueChanged restarts the preview delay.
 			commandControl.Command.SetPreset((Preset) cbPresets.SelectedItem);
 			commandControl.UpdateView();
-			((IImageCommandControlValues) commandControl).PerformValueChanged();
+			if(commandControl is IImageCommandControlValues)
+				((IImageCommandControlValues) commandControl).PerformValueChanged();
 		}	// ComboBoxPresetsOnSelectedIndexChanged
 
 		private void ButtonSavePresetOnClick(object obj, EventArgs ea)
