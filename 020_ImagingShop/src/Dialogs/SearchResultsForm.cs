@@ -86,6 +86,14 @@ namespace ImagingShop.Dialogs {
     }
 
     private void SearchServiceOnShowProgress(object obj, CommandInterface.ShowProgressEventArgs spea) {
+      if (this.InvokeRequired) {
+        this.BeginInvoke(
+          new CommandInterface.ShowProgressEventHandler(SearchServiceOnShowProgress),
+          new object[]{obj, spea}
+        );
+        return;
+      }
+
       statusBarPanel.Text = spea.Message;
     }
 
@@ -102,7 +110,7 @@ namespace ImagingShop.Dialogs {
 
       // This must run before bStop is disabled below. Still enabled means the search ran to its
       // end; disabled means the user stopped it.
-      statusBarPanel.Text = MainClass.Language.Translate(bStop.Enabled ? "Finished:" : "Stopped:", this.Name) + " " + thumbnailCtrl.Thumbnails.Count + " " + MainClass.Language.Translate("image(s) found.", this.Name);
+      statusBarPanel.Text = MainClass.Language.Translate(bStop.Enabled ? "Finished:" : "Stopped:", this.Name) + " " + thumbnails.Count + " " + MainClass.Language.Translate("image(s) found.", this.Name);
       bStop.Enabled = false;
 
       // The final collection is handed over uncloned.
