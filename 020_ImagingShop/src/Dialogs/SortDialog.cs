@@ -99,7 +99,9 @@ namespace ImagingShop.Dialogs {
 
     protected override void OnClosed(EventArgs ea) {
       if (this.DialogResult.Equals(DialogResult.OK)) {
-        MainClass.CommonSettings.SortKey = (TagKey)((ListBoxItem)lbItems.SelectedItem).Tag;
+        if (lbItems.SelectedItem != null) {
+          MainClass.CommonSettings.SortKey = (TagKey)((ListBoxItem)lbItems.SelectedItem).Tag;
+        }
         MainClass.CommonSettings.SortDescending = chbDescending.Checked;
         MainClass.CommonSettings.SortNumeric = chbNumeric.Checked;
       }
