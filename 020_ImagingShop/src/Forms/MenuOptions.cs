@@ -93,9 +93,12 @@ namespace ImagingShop.Forms
 				false
 				);
 			dlg.SetSpecialButton(MainClass.Language.Translate("Wizard...", CLASS_NAME));
-			// Subscribing a null delegate adds nothing, so Apply notifies only when
-			// UpdateTranslation already had handlers at this point.
-			dlg.Apply += new EventHandler(this.UpdateTranslation);
+			// Apply is subscribed only when UpdateTranslation already had handlers at this point,
+			// so Apply notifies only those handlers.
+			if (this.UpdateTranslation != null)
+			{
+				dlg.Apply += new EventHandler(this.UpdateTranslation);
+			}
 			dlg.SpecialButtonOnClick += new EventHandler(this.imagingMainForm.RunSettingsWizard);
 			// OK raises UpdateTranslation again, so listeners may hear it twice when Apply was
 			// also pressed; Cancel raises it only through earlier Apply clicks.
