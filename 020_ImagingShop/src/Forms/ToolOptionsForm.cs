@@ -70,7 +70,7 @@ namespace ImagingShop.Forms
 
                 this.toolControls = value;
 
-                if (value == null)
+                if ((value == null) || (value.Length == 0))
                 {
                     this.label.Parent = this;
                     this.tabCtrl.Parent = null;
@@ -105,7 +105,7 @@ namespace ImagingShop.Forms
                     // The size is the largest default size among the tool controls, plus padding
                     // on both sides, plus the tab strip. Example: a 200x150 control with padding
                     // (6,3) and a 20-pixel tab gives 212x176. GetTabRect(0) needs at least one
-                    // page, so an empty array throws here.
+                    // page, so an empty array is shown with the label above instead.
                     Size controlSize = new Size(
                             size.Width + (this.tabCtrl.Padding.X << 1),
                             size.Height + (this.tabCtrl.Padding.Y << 1) +
