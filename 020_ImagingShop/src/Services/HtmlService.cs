@@ -130,7 +130,12 @@ namespace ImagingShop.Services
 					thumbGfx.Dispose();
 					bigPicture.Dispose();
 				}catch{
-					;
+					// nečitelný obrázek dostane prázdnou miniaturu, aby indexy souborů zůstaly zarovnané
+					if(!data.ThumbnailFixed)
+						thumbnail = new Bitmap(thumbnailSize.Width, thumbnailSize.Height, PixelFormat.Format32bppPArgb);
+					else
+						using(Graphics blankGfx = Graphics.FromImage(thumbnail))
+							blankGfx.FillRectangle(thumbBackBrush, 0, 0, thumbnail.Width, thumbnail.Height);
 				}finally{
 					if(fs != null)
 						fs.Close();
@@ -177,8 +182,8 @@ namespace ImagingShop.Services
 				// tak také přípona na jpg)
 				if(data.OptimizerData == null)
 				{
-					// Source names are kept. File.Copy without an overwrite argument throws when
-					// the target already exists, so two inputs with the same name stop the copy.
+					// Source names are kept. File.Copy overwrites an existing target, so with two
+					// inputs of the same name the later one replaces the earlier copy.
 					for(int i=0; i<data.InputFiles.Length; i++)
 						outputImageFiles[i] = imageOutputDir + Path.GetFileName(data.InputFiles[i]);
 				}else
@@ -200,7 +205,7 @@ namespace ImagingShop.Services
 
 					for(int i=0; i<data.InputFiles.Length; i++)
 					{
-						File.Copy(data.InputFiles[i], outputImageFiles[i]);
+						File.Copy(data.InputFiles[i], outputImageFiles[i], true);
 
 						if(CheckStop())
 							goto Exit;
