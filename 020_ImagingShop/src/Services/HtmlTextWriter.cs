@@ -396,8 +396,8 @@ namespace ImagingShop.Services
 		/// </summary>
 		protected void AddAttr(string name, string val)
 		{
-			// The value is written exactly as given; no escaping happens here.
-			text += " " + name + "=\"" + val + "\"";
+			// Ampersands, quotes and angle brackets in the value are written as entities.
+			text += " " + name + "=\"" + (val == null ? "" : val.Replace("&", "&amp;").Replace("\"", "&quot;").Replace("<", "&lt;").Replace(">", "&gt;")) + "\"";
 		}
 
 		/// <summary>
@@ -405,18 +405,18 @@ namespace ImagingShop.Services
 		/// </summary>
 		protected void OpenTextTags(FontStyle style)
 		{
-			// Each check compares the whole flags value, so a combined style such as Bold|Italic
-			// matches none and emits no tags.
-			if(style == FontStyle.Bold)
+			// Each check tests a single flag, so a combined style such as Bold|Italic emits
+			// a tag for every flag set.
+			if((style & FontStyle.Bold) != 0)
 				text += "<b>";
 
-			if(style == FontStyle.Italic)
+			if((style & FontStyle.Italic) != 0)
 				text += "<i>";
 
-			if(style == FontStyle.Underline)
+			if((style & FontStyle.Underline) != 0)
 				text += "<u>";
 
-			if(style == FontStyle.Strikeout)
+			if((style & FontStyle.Strikeout) != 0)
 				text += "<strike>";
 		}
 
@@ -426,16 +426,16 @@ namespace ImagingShop.Services
 		protected void CloseTextTags(FontStyle style)
 		{
 			// Tags are closed in the reverse order of OpenTextTags to keep them nested.
-			if(style == FontStyle.Strikeout)
+			if((style & FontStyle.Strikeout) != 0)
 				text += "</strike>";
 
-			if(style == FontStyle.Underline)
+			if((style & FontStyle.Underline) != 0)
 				text += "</u>";
 
-			if(style == FontStyle.Italic)
+			if((style & FontStyle.Italic) != 0)
 				text += "</i>";
 
-			if(style == FontStyle.Bold)
+			if((style & FontStyle.Bold) != 0)
 				text += "</b>";
 		}
 
