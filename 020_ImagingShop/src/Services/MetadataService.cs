@@ -687,8 +687,8 @@ namespace ImagingShop.Services
 		{
 			if (this.d == 0)
 				return 0;
-			// Rounded to two places, so 1/3 becomes 0.33; a zero denominator gives 0.
-			return Math.Round(Convert.ToDouble(n) / Convert.ToDouble(d), 2);
+			// A zero denominator gives 0.
+			return Convert.ToDouble(n) / Convert.ToDouble(d);
 		}
 
 		public byte[] ToByteArray() 
