@@ -88,7 +88,15 @@ namespace ImagingShop.Services
 		{
 			Bitmap bitmap = null;
 			Image image = SafeLoader.LoadImage(path, true);
-			GetBitmapWithTags(image, out bitmap, ref propertyItems, ref resolution);
+			try
+			{
+				GetBitmapWithTags(image, out bitmap, ref propertyItems, ref resolution);
+			}
+			finally
+			{
+				if (image != null)
+					image.Dispose();
+			}
 			return bitmap;
 		}
 
