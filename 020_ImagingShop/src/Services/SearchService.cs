@@ -45,7 +45,7 @@ namespace ImagingShop.Services
 			lock(data.thumbnails)
 			{
 				// The collection is cleared under a lock, so a consumer that locks it never sees a
-				// half-cleared list. AddRange below does not take the lock.
+				// half-cleared list. AddRange below takes the same lock.
 				data.thumbnails.Clear();
 			}
 
@@ -101,7 +101,10 @@ namespace ImagingShop.Services
 						// thumbnails are read right after it.
 						metadataLoader.Start(mlda);
 
-						data.thumbnails.AddRange(mlda.ImageThumbnails);
+						lock(data.thumbnails)
+						{
+							data.thumbnails.AddRange(mlda.ImageThumbnails);
+						}
 						PerformThumbnailsUpdated();
 						// The stop check comes after the thumbnails are added, so a stop still
 						// keeps the current folder's results.
@@ -127,9 +130,16 @@ namespace ImagingShop.Services
 				return;
 			}
 			
-			// Access errors in any subfolder are not caught here. They come out of Run as
-			// exceptions.
-			string[] direcsaux = Directory.GetDirectories(path);
+			// A folder whose contents cannot be read is skipped along with its subfolders.
+			string[] direcsaux;
+			try
+			{
+				direcsaux = Directory.GetDirectories(path);
+			}
+			catch (System.UnauthorizedAccessException)
+			{
+				return;
+			}
 			foreach (string path2 in direcsaux)
 			{
 				// Child paths are rebuilt from the parent path and the child's name.
