@@ -176,9 +176,10 @@ namespace ImagingShop.Services
 						bmp.Dispose();
 
 						// The first decode skipped validation only to read the size; the stream is
-						// rewound and decoded again as the image returned.
+						// rewound, decoded again and copied into the image returned.
 						st.Seek(0, SeekOrigin.Begin);
-						image									= (Bitmap)Bitmap.FromStream(st);
+						using(Image		decoded						= Bitmap.FromStream(st))
+							image								= new Bitmap(decoded);
 					}
 				}																			// try
 				catch
