@@ -165,9 +165,10 @@ namespace ViewerControls
 
 		protected override void OnMouseDown(MouseEventArgs mea)
 		{
-			// Maps the click to a 16 by 16 grid scaled to the control. With Width 160 and X 80,
-			// 80*255/160 = 127 and 127 >> 4 gives column 7.
-			SelectedIndex = (byte) ((((mea.Y * 255 / Height) >> 4) << 4) + ((mea.X * 255 / Width) >> 4));
+			// Maps the click to the 16 by 16 grid of square cells drawn by OnPaint. With a cell
+			// size of 10 and X 75, 75 / 10 gives column 7.
+			int				size = Math.Max(1, Math.Min(Width, Height) >> 4);
+			SelectedIndex = (byte) ((Math.Min(15, mea.Y / size) << 4) + Math.Min(15, mea.X / size));
 		}
 
 		protected override void OnPaint(PaintEventArgs pea)
