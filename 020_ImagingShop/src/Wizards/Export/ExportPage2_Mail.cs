@@ -244,6 +244,7 @@ namespace ImagingShop.Wizards.Export
 			EventHandler eventHandlerUpdate = new EventHandler(UpdateView);
 			EventHandler eventHandlerContactsOnClick = new EventHandler(ButtonContactsOnClick);
 
+			tbFrom.TextChanged += eventHandlerUpdate;
 			tbTo.TextChanged += eventHandlerUpdate;
 			tbCC.TextChanged += eventHandlerUpdate;
 			tbBCC.TextChanged += eventHandlerUpdate;
