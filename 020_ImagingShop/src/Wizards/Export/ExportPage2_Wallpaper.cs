@@ -230,7 +230,9 @@ namespace ImagingShop.Wizards.Export {
 				return;
 			try {
 				using (FileStream fs = new FileStream(fi.Path, FileMode.Open, FileAccess.Read, FileShare.Read)) {
-					wallpaperService.Image = Image.FromStream(fs, false);
+					using (Image loaded = Image.FromStream(fs, false)) {
+						wallpaperService.Image = new Bitmap(loaded);
+					}
 					fs.Close();
 				}
 			} catch (Exception e) {
