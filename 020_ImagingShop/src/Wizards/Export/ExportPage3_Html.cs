@@ -233,6 +233,7 @@ namespace ImagingShop.Wizards.Export
 			if(od.ShowDialog() == DialogResult.OK)
 			{
 				tbAlbumDir.Text = od.SelectedPath;
+				if (updatedHandler != null) updatedHandler(obj, ea);
 			}
 			od.Dispose();
 		}
