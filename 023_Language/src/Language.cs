@@ -208,8 +208,6 @@ namespace Language {
 				
 				writer.WriteEndDocument();
 			} 
-			catch {
-			}
 			finally {
 				if (writer != null) writer.Close();
 			}
@@ -325,6 +323,7 @@ namespace Language {
 		}
 
 		public int CompareTo(object obj) {
+			if (obj is Eq) return from.CompareTo(((Eq)obj).from);
 			return from.CompareTo(obj.ToString());
 		}
 
