@@ -251,8 +251,8 @@ namespace Languages
 		{
 			if (groups == null ) return text ;
             
-            // A binary search only works on groups sorted by name. Groups loaded in unsorted order
-            // may be missed until Save sorts them. Passing a string works because Group.CompareTo
+            // A binary search only works on groups sorted by name. Load sorts the groups it reads,
+            // and Save sorts them again. Passing a string works because Group.CompareTo
             // compares against obj.ToString().
             int gId = Array.BinarySearch(groups , group) ;
             if (gId >= 0 && gId <  groups.Length) 
@@ -312,7 +312,9 @@ namespace Languages
 				}
 				// Groups are replaced only after the whole file parses. An exception keeps the
 				// previous table.
-				groups = (Group[])list.ToArray(typeof(Group)) ;
+				Group[] loaded = (Group[])list.ToArray(typeof(Group)) ;
+				Array.Sort(loaded) ;
+				groups = loaded ;
 			}
 			catch 
 			{
