@@ -36,9 +36,11 @@ namespace MotionBlur
 			PerformShowProgress();
 
 			Rectangle					rect		= new Rectangle(0, 0, bitmap.Width, bitmap.Height);
-			Bitmap						newBmp		= new Bitmap(bitmap.Width, bitmap.Height, PixelFormat.Format32bppPArgb);
+			// The new bitmap starts as a copy of the source, so pixels outside the processed area
+			// keep their content.
+			Bitmap						newBmp		= bitmap.Clone(rect, PixelFormat.Format32bppPArgb);
 			BitmapData					bmpData		= bitmap.LockBits(rect, ImageLockMode.ReadOnly, PixelFormat.Format32bppPArgb);
-			BitmapData					newBmpData	= newBmp.LockBits(rect, ImageLockMode.WriteOnly, PixelFormat.Format32bppPArgb);
+			BitmapData					newBmpData	= newBmp.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format32bppPArgb);
 			int[]						offsetsX	= null, offsetsY = null;
 			// Scan0 plus offsetsX[x] plus offsetsY[y] gives the address of pixel (x, y). Both
 			// bitmaps share the same size and format, so one pair of tables serves both.
