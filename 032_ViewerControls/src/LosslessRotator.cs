@@ -13,10 +13,10 @@ namespace ViewerControls {
 
     /// <summary>Rotates an image by 90 degrees clockwise or counter-clockwise</summary>
     public bool RotateLossless(string pathInput, string pathOutput, bool clockwise, ref string message) {
-      // Lowercasing and collapsing doubled backslashes lets differently written paths to one file
-      // count as in place.
-      pathInput = pathInput.Replace(@"\\", @"\").ToLower();
-      pathOutput = pathOutput.Replace(@"\\", @"\").ToLower();
+      // Comparing without case and with doubled backslashes collapsed lets differently written paths
+      // to one file count as in place.
+      bool inPlace = string.Equals(pathInput.Replace(@"\\", @"\"), pathOutput.Replace(@"\\", @"\"),
+                                   StringComparison.OrdinalIgnoreCase);
       try {
         string fileTemp = pathInput + EXTENSION_TEMP;
         Image currentImage = null;       
@@ -37,7 +37,7 @@ namespace ViewerControls {
             encoderParameters.Param[0] = encoderParameter;
             // The input file is still open for reading, so the result goes to a temp file and
             // replaces the original afterwards.
-            if (pathInput == pathOutput) {
+            if (inPlace) {
               currentImage.Save(fileTemp, codecInfo, encoderParameters);
             }
             else {
@@ -46,7 +46,7 @@ namespace ViewerControls {
           }
           else {
             currentImage.RotateFlip(clockwise ? RotateFlipType.Rotate90FlipNone: RotateFlipType.Rotate270FlipNone);
-            if (pathInput == pathOutput) {
+            if (inPlace) {
               currentImage.Save(fileTemp, currentImage.RawFormat);
             }
             else {
@@ -59,7 +59,7 @@ namespace ViewerControls {
           currentImage.Dispose();
         }
         // This runs only after the stream and image are released.
-        if (pathInput == pathOutput) {
+        if (inPlace) {
           // Replace the input file with the temp file
           File.Delete(pathInput);
           File.Move(fileTemp, pathInput);
