@@ -49,6 +49,7 @@ namespace ViewerControls
 			set
 			{
 				directory = value;
+				fileIndex = 0;
 				try
 				{
 					files = Directory.GetFiles(directory);
