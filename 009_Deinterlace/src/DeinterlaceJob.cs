@@ -56,11 +56,11 @@ namespace Deinterlace
 
 			Rectangle rect = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
 			// Results go to a separate bitmap so every row is computed from unmodified source
-			// rows.
-			Bitmap bitmapCopy = new Bitmap(rect.Width, rect.Height, PixelFormat.Format32bppPArgb);
+			// rows. It starts as a copy, so pixels outside the bounding box keep their content.
+			Bitmap bitmapCopy = bitmap.Clone(rect, PixelFormat.Format32bppPArgb);
 
 			BitmapData bitmapData = bitmap.LockBits(rect, ImageLockMode.ReadOnly, PixelFormat.Format32bppPArgb);
-			BitmapData bitmapCopyData = bitmapCopy.LockBits(rect, ImageLockMode.WriteOnly, PixelFormat.Format32bppPArgb);
+			BitmapData bitmapCopyData = bitmapCopy.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format32bppPArgb);
 
 			//Pointer to the first pixel
 			byte* ptrRS = (byte*)bitmapData.Scan0;

@@ -56,10 +56,10 @@ namespace EdgePreservingBlur
 			// Both bitmaps are locked as 32bpp premultiplied BGRA, so byte offsets 0, 1, 2 and 3
 			// are blue, green, red and alpha.
 			PixelFormat	format			= PixelFormat.Format32bppPArgb;
-			Bitmap		filteredBitmap	= new Bitmap(rectangle.Width, rectangle.Height, format);
+			Bitmap		filteredBitmap	= bitmap.Clone(rectangle, format);
 
 			BitmapData	bitDataIn	= bitmap.LockBits(rectangle, ImageLockMode.ReadOnly, format);
-			BitmapData	bitDataOut	= filteredBitmap.LockBits(rectangle, ImageLockMode.WriteOnly, format);
+			BitmapData	bitDataOut	= filteredBitmap.LockBits(rectangle, ImageLockMode.ReadWrite, format);
 
 			int strideIn	= bitDataIn.Stride;
 			int widthIn	= bitDataIn.Width;

@@ -33,9 +33,9 @@ namespace Erode {
       // Both bitmaps are locked in the same 4-byte format, so the offset tables computed from the
       // source also address the destination.
       PixelFormat pixFmt = PixelFormat.Format32bppPArgb;
-      Bitmap newBitmap = new Bitmap(bitmapRect.Width, bitmapRect.Height, pixFmt);
+      Bitmap newBitmap = bitmap.Clone(bitmapRect, pixFmt);
       BitmapData bitmapData = bitmap.LockBits(bitmapRect, ImageLockMode.ReadOnly, pixFmt);
-      BitmapData newBitmapData = newBitmap.LockBits(bitmapRect, ImageLockMode.WriteOnly, pixFmt);
+      BitmapData newBitmapData = newBitmap.LockBits(bitmapRect, ImageLockMode.ReadWrite, pixFmt);
       int stride = bitmapData.Stride - bitmapData.Width * 4;
       int[] xOffset = null;
       int[] yOffset = null;
@@ -52,7 +52,7 @@ namespace Erode {
       int halfX = 1;
       int halfY = 1;
       bool stopped = false;
-      // Only the bounding box is processed; pixels outside it are never written to the new bitmap.
+      // Only the bounding box is processed; pixels outside it keep the copied source values.
       for (int y = boundingBox.Y; y < boundingBox.Bottom && !stopped; y++) {
         for (int x = boundingBox.X; x < boundingBox.Right; x++) {
           // Each channel starts at 255 so the first neighbour read always lowers or matches it.

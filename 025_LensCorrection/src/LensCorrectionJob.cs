@@ -63,11 +63,11 @@ namespace LensCorrection
             this.cy = (boundingBox.Y + boundingBox.Bottom - 1) >> 1;
 
             Rectangle rect = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
-            // Output starts fully zeroed; only pixels inside the bounding box are written below.
-            Bitmap bitmapOut = new Bitmap(rect.Width, rect.Height, PixelFormat.Format32bppPArgb);
+            // Output starts as a copy of the input; only pixels inside the bounding box are rewritten.
+            Bitmap bitmapOut = bitmap.Clone(rect, PixelFormat.Format32bppPArgb);
 
             this.bdIn = bitmap.LockBits(rect, ImageLockMode.ReadOnly, PixelFormat.Format32bppPArgb);
-            BitmapData bdOut = bitmapOut.LockBits(rect, ImageLockMode.WriteOnly, PixelFormat.Format32bppPArgb);
+            BitmapData bdOut = bitmapOut.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format32bppPArgb);
 
             hOffset = null;
             vOffset = null;

@@ -35,9 +35,9 @@ namespace PluginPrototype
             // PArgb stores the bytes per pixel as B, G, R, A, so lists[0..2] hold blue, green and
             // red.
             PixelFormat format = PixelFormat.Format32bppPArgb;
-            Bitmap output = new Bitmap(source.Width, source.Height, format);
+            Bitmap output = bitmap.Clone(source, format);
             BitmapData inputData = bitmap.LockBits(source, ImageLockMode.ReadOnly, format);
-            BitmapData outputData = output.LockBits(source, ImageLockMode.WriteOnly, format);
+            BitmapData outputData = output.LockBits(source, ImageLockMode.ReadWrite, format);
             int offset = inputData.Stride - inputData.Width * 4;
             int[] xAdd = null, yAdd = null;
             base.ComputeOffsets(inputData, ref xAdd, ref yAdd);
