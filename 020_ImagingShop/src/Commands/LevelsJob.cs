@@ -31,7 +31,7 @@ namespace ImagingShop.Commands
 			
 			PerformShowProgress();
 
-			BitmapData sourceData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppPArgb);
+			BitmapData sourceData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
 			
 			int[] columnOffset = null, rowOffset = null;
 			
@@ -45,7 +45,7 @@ namespace ImagingShop.Commands
 			byte[] bLut = GenerateLut(cmd.BIn1, cmd.BIn2, cmd.BOut1, cmd.BOut2);
 
 			//////////////////////////////////////////////////////////////////////
-			//Source: 32bppPArgb
+			//Source: 32bppArgb
 
 			for (int y = boundingBox.Y; y < boundingBox.Bottom; y++)
 			{
