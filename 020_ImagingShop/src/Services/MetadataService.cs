@@ -635,9 +635,7 @@ namespace ImagingShop.Services
 		{
 			if (a.Length != 4)
 				return 0;
-			// Bytes with the top bit set give a negative int, which Convert.ToUInt32 rejects with
-			// an OverflowException.
-			return Convert.ToUInt32((a[3] << 24) | (a[2] << 16) | (a[1] << 8) | a[0]);
+			return unchecked((uint)((a[3] << 24) | (a[2] << 16) | (a[1] << 8) | a[0]));
 		}
 
 		private static uint ConvertToUInt16(byte[] a)
