@@ -29,11 +29,12 @@ namespace Languages
         }
 
         /// <summary>
-        /// This compares From with obj.ToString(). For a string argument, it orders by the source
-        /// phrase.
+        /// This compares From with another Eq's From, or else with obj.ToString(). For a string
+        /// argument, it orders by the source phrase.
         /// </summary>
         public int CompareTo(object obj)
         {
+            if (obj is Eq) return this.from.CompareTo(((Eq)obj).from) ;
             return this.from.CompareTo(obj.ToString()) ;
         }
 
