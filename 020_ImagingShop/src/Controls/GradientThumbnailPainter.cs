@@ -260,14 +260,8 @@ namespace ImagingShop.Controls
 			if(image != null)
 				grfx.DrawImage(image, irFolder, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, imageAttr);
 
-			// Tiles that are not yet loaded stop here with only the icon, so they also get no
-			// caption. The attributes are disposed on this path too.
-			if(thumbnail.State != ThumbnailState.Loaded)
-			{
-				imageAttr.Dispose();
-				return;
-			}
-			image = thumbnail.Image;
+			// Tiles that are not yet loaded show only the icon and the caption.
+			image = thumbnail.State == ThumbnailState.Loaded ? thumbnail.Image : null;
 			if(image != null)
 			{
 				// Fractions place the preview inside the folder artwork: x + W/64, y + 3H/32,

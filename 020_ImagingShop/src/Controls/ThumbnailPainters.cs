@@ -527,13 +527,8 @@ namespace ImagingShop.Controls
                     imageAttributes);
             }
             
-            // Returns before the caption is drawn, so folders not yet loaded show no caption.
-            if (thumbnail.State != ThumbnailState.Loaded)
-            {
-                return;
-            }        
-
-            image = thumbnail.Image;
+            // Folders not yet loaded show only the icon and the caption.
+            image = thumbnail.State == ThumbnailState.Loaded ? thumbnail.Image : null;
             if (image != null)
             {
                 // Places the preview inside the folder icon's face as fractions of the icon's
