@@ -64,6 +64,11 @@ public class CommandsTests
 			}
 		Color src = Colorful(2, 1);
 		Assert.Equal((299 * src.R + 587 * src.G + 114 * src.B) / 1000, b.GetPixel(2, 1).R);
+
+		// A selection smaller than its blur still gives a mask; outside it nothing changes.
+		GreyscaleImageCommand small = new GreyscaleImageCommand();
+		small.SelectionInfo = new SelectionInfo("RectangleSelection", "1,1,2,1,1,2,2,2", 0, 16, false);
+		Assert.Equal(Colorful(0, 0), Process(small, Make(4, 4, Colorful))[0].GetPixel(0, 0));
 	}
 
 	[Fact]
@@ -172,6 +177,12 @@ public class CommandsTests
 		for (int y = 0; y < 3; y++)
 			for (int x = 0; x < 4; x++)
 				Assert.Equal(src.GetPixel(x, y), b.GetPixel(x, y));
+
+		// Black has no cyan: its cyan channel in colour stays white.
+		SplitChannelImageCommand cmyk = new SplitChannelImageCommand(ColorSpace.CMYK);
+		cmyk.Color = true;
+		channels = Process(cmyk, Make(1, 1, (x, y) => Color.FromArgb(255, 0, 0, 0)));
+		Assert.Equal(Color.FromArgb(255, 255, 255, 255), channels[0].GetPixel(0, 0));
 	}
 
 	[Theory]

@@ -112,5 +112,21 @@ public class ControlsTests
 		Assert.Equal(new DateTime(2020, 7, 1), read.Date.Date);
 		Assert.Equal(MaskType.Preview, read.MaskType);
 		Assert.Equal("p.jpg", read.PreviewFile);
+
+		// Two albums edited at once: the field the user typed in goes to both, the others keep
+		// each album's own value.
+		AlbumInfo other = new AlbumInfo(Folder("album2"));
+		other.Caption = "Work";
+		other.SaveChanges();
+		AlbumInfoControl ctrl = new AlbumInfoControl(new[] { read, other });
+		System.Windows.Forms.TextBox author = (System.Windows.Forms.TextBox)Find(ctrl, c => c.Name == "tbAuthor");
+		author.Text = "Cid";
+		author.Modified = true;
+		ctrl.ApplyChanges();
+		read.Load();
+		other.Load();
+		Assert.Equal("Holidays", read.Caption);
+		Assert.Equal("Work", other.Caption);
+		Assert.Equal("Cid", other.Author);
 	}
 }

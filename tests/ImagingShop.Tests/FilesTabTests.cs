@@ -184,6 +184,15 @@ public class FilesTabTests
 	}
 
 	[Fact]
+	public void RotatingAsksAgainAfterANoWithDontShowAgainTicked()
+	{
+		FilesTab tab = Tab(Folder("rotate"));
+		for (int i = 0; i < 2; i++)
+			Dialogs(() => tab.DoImageCommand(new CommandInterface.Commands.RotateFlipImageCommand(MainClass.Language, true)),
+				f => { ((CheckBox)Find(f, c => c is CheckBox)).Checked = true; f.DialogResult = DialogResult.No; });
+	}
+
+	[Fact]
 	public void QuickNotesGoIntoTheJpegFile()
 	{
 		string path = Image(Folder("notes"), "n.jpg", 20, ImageFormat.Jpeg);

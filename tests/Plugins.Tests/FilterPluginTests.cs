@@ -73,6 +73,11 @@ public class FilterPluginTests
 		Bitmap r = Run<Deinterlace.DeinterlaceCommand>(new Deinterlace.Deinterlace(), Make(6, 7, (x, y) => y % 2 == 0 ? 200 : 0));
 		for (int y = 0; y < 7; y++)
 			Assert.Equal(100, R(r, 3, y));
+
+		// A box from row 1 is blended from its own top row; row 0, outside it, stays.
+		r = Run<Deinterlace.DeinterlaceCommand>(new Deinterlace.Deinterlace(), Make(6, 7, (x, y) => y % 2 == 0 ? 200 : 0), null, new Rectangle(0, 1, 6, 6));
+		Assert.Equal(200, R(r, 3, 0));
+		Assert.Equal(100, R(r, 3, 1));
 	}
 
 	[Fact]
@@ -83,6 +88,11 @@ public class FilterPluginTests
 		Assert.Equal(0, R(r, 5, 6));
 		Assert.Equal(200, R(r, 6, 6));
 		Assert.InRange(R(r, 2, 6), 1, 40);
+
+		// A radius larger than the image.
+		r = Run<EdgePreservingBlur.EdgePreservingBlurCommand>(new EdgePreservingBlur.EdgePreservingBlur(),
+			Make(3, 3, (x, y) => 90), c => { c.Radius = 5; c.Treshold = 100; });
+		Assert.Equal(90, R(r, 1, 1));
 	}
 
 	[Fact]
