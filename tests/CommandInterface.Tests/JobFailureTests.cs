@@ -3,7 +3,7 @@ using System.Threading;
 using CommandInterface;
 using Xunit;
 
-// Issue 21: a job that fails in its own thread tells why in its finish message.
+// A job that fails in its own thread tells why in its finish message.
 public class JobFailureTests
 {
     sealed class FailingJob : Job

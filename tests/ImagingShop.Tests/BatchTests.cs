@@ -13,7 +13,7 @@ using ImagingShop.Dialogs;
 using ImagingShop.Services;
 using Xunit;
 
-// Issue 14: the File menu's batch jobs (rename, process, RAW), optimize, lossless rotation and
+// The File menu's batch jobs (rename, process, RAW), optimize, lossless rotation and
 // print, run as FilesTab hands them on: output names from RenamingService, then the job.
 public class BatchTests
 {

@@ -7,7 +7,7 @@ using CommandInterface.Commands;
 using ImagingShop.Commands;
 using Xunit;
 
-// Issue 9: the built-in image commands run as the program runs them, through ImageProcessor
+// The built-in image commands run as the program runs them, through ImageProcessor
 // (single input with the selection, multi input, multi output, scripts), and the undo history.
 public class CommandsTests
 {

@@ -12,7 +12,7 @@ using ImagingShop.Services;
 using static Ui;
 using Xunit;
 
-// Issue 10: the browser controls (thumbnail engine, sorting, albums) as the program drives them.
+// The browser controls (thumbnail engine, sorting, albums) as the program drives them.
 public class ControlsTests
 {
 	static readonly string Root = Path.Combine(Path.GetTempPath(), "ctl" + Guid.NewGuid().ToString("N"));

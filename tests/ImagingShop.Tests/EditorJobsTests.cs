@@ -16,7 +16,7 @@ using WelmeRa.Controls;
 using static Ui;
 using Xunit;
 
-// Issue 19: the editor's tools, Paste New Image and its dialogs as the image tab and the tab
+// The editor's tools, Paste New Image and its dialogs as the image tab and the tab
 // control run them, the tools driven by the mouse on the tab's image box.
 public class EditorJobsTests
 {

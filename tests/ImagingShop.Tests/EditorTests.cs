@@ -11,7 +11,7 @@ using ImagingShop.Services;
 using ViewerControls;
 using Xunit;
 
-// Issue 13: the jobs of an image tab as ImageTab runs them (load, commands through the undo
+// The jobs of an image tab as ImageTab runs them (load, commands through the undo
 // history and ImageProcessor, selections, tools, clipboard, navigation, saving).
 public class EditorTests
 {

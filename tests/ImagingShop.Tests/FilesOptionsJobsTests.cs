@@ -20,7 +20,7 @@ using WelmeRa.Controls;
 using static Ui;
 using Xunit;
 
-// Issue 19: the Files tab's properties, find, print and e-mail (Outlook) jobs as the tab control
+// The Files tab's properties, find, print and e-mail (Outlook) jobs as the tab control
 // runs them, and the Options and Help jobs of the main window, the crash dialog among them.
 public class FilesOptionsJobsTests
 {

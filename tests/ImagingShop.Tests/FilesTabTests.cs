@@ -13,7 +13,7 @@ using ViewerControls;
 using static Ui;
 using Xunit;
 
-// Issue 12: the jobs of the Files tab (browsing, notes, file operations, undo, album) as the tab runs them.
+// The jobs of the Files tab (browsing, notes, file operations, undo, album) as the tab runs them.
 public class FilesTabTests
 {
 	static readonly string Root = Path.Combine(Path.GetTempPath(), "ftab" + Guid.NewGuid().ToString("N"));

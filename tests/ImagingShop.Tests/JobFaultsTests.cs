@@ -16,7 +16,7 @@ using Pictures;
 using ViewerControls;
 using Xunit;
 
-// Issue 21: job faults found by use (auto crop, custom zoom, a closed preview dialog, the user guide).
+// Job faults found by use (auto crop, custom zoom, a closed preview dialog, the user guide).
 public class JobFaultsTests
 {
 	static readonly string Root = Path.Combine(Path.GetTempPath(), "jft" + Guid.NewGuid().ToString("N"));

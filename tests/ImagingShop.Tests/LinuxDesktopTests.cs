@@ -8,7 +8,7 @@ using ImagingShop.Controls;
 using ImagingShop.Services;
 using Xunit;
 
-// Issue 20: the folder tree and the Exif values on Linux, below the window.
+// The folder tree and the Exif values on Linux, below the window.
 public class LinuxDesktopTests
 {
 	static readonly string Root = Path.Combine(Path.GetTempPath(), "lnx" + Guid.NewGuid().ToString("N"));

@@ -10,7 +10,7 @@ using ImagingShop.Commands;
 using ImagingShop.Services;
 using Xunit;
 
-// Issue 21: the e-mail's encodings and File > EXIF > Rotate Image of a
+// The e-mail's encodings and File > EXIF > Rotate Image of a
 // 1-bit picture, as the program runs them.
 public class MailExifJobTests
 {

@@ -14,7 +14,7 @@ using ImagingShop.Services;
 using Microsoft.Win32;
 using Xunit;
 
-// Issue 16: scripts, settings kept over a restart, the update check, feedback and the
+// Scripts, settings kept over a restart, the update check, feedback and the
 // command-line switches, run through the program's own classes.
 public class ScriptsSettingsTests
 {

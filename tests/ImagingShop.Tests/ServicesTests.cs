@@ -17,7 +17,7 @@ using Xunit;
 // The test classes share MainClass (its catalogue connection among it), so they run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Issue 8: the services (catalogue, metadata, search, copy, optimizer, EXIF dates, renaming)
+// The services (catalogue, metadata, search, copy, optimizer, EXIF dates, renaming)
 // as the program runs them.
 public class ServicesTests
 {

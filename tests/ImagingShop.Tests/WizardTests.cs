@@ -18,7 +18,7 @@ using ImagingShop.Wizards.Import;
 using static Ui;
 using Xunit;
 
-// Issue 15: the import and export wizards, walked page by page through the WizardSheet as a user
+// The import and export wizards, walked page by page through the WizardSheet as a user
 // would, then the job that the program starts with the package.
 public class WizardTests
 {

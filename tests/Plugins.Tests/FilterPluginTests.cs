@@ -7,7 +7,7 @@ using ImagingShop.Services;
 using Languages;
 using Xunit;
 
-// Issue 5 plug-ins: each job is run as the host runs it: the plug-in's CreateCommand, a clone of
+// Each job is run as the host runs it: the plug-in's CreateCommand, a clone of
 // the command, its CreateJob, and Run on a copy of the picture with the selection's bounding box.
 public class FilterPluginTests
 {

@@ -4,10 +4,10 @@ using CommandInterface;
 using Languages;
 using Xunit;
 
-// Issue 6 plug-ins: each job is run as the host runs it: the plug-in's CreateCommand, a clone of
+// Each job is run as the host runs it: the plug-in's CreateCommand, a clone of
 // the command (the preview runs on a clone), its CreateJob, and Run on a copy of the picture with
 // the selection's bounding box (the whole picture here).
-public class Plugins6Tests
+public class MorePluginTests
 {
 	static Bitmap Make(int w, int h, Func<int, int, Color> color)
 	{
