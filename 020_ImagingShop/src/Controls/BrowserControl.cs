@@ -704,8 +704,7 @@ namespace ImagingShop.Controls
     /// <summary>
     /// Runs the metadata loader and uses its data right after Start; when the loader works in the
     /// background, the folder is reloaded once it finishes and null is returned. Otherwise it
-    /// applies the same directory and file filters as UpdateThumbnails. The result is
-    /// not sorted, because Renew sorts it by path itself.
+    /// applies the same directory and file filters and the same sort as UpdateThumbnails.
     /// </summary>
     private ThumbnailCollection GetThumbnailsFromCurrentDir()
     {

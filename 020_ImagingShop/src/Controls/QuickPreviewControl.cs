@@ -126,7 +126,7 @@ namespace ImagingShop.Controls
 			}
 			else
 			{
-				// A running load re-checks pathToLoad when it ends; only its own finishing call waits
+				// A running load re-checks pathToLoad when it ends; only its own finishing call waits.
 				if (thread != null && thread.IsAlive)
 				{
 					if (obj != thread) return;
