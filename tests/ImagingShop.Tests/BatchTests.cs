@@ -95,7 +95,8 @@ public class BatchTests
 		string[] inputs = { Image(dir, "a.bmp", 20, 10, ImageFormat.Bmp), Image(dir, "b.bmp", 20, 10, ImageFormat.Bmp) };
 		ScriptCommand script = new ScriptCommand(new ICommand[] { new NegativeImageCommand() });
 
-		Run(script, inputs, dir, output, false, new ConversionInfo(ImageFormat.Png, 90, false), true);
+		ConversionInfo png = new ConversionInfo(ImageFormat.Png, 90, false);
+		Run(script, inputs, dir, output, false, png, true);
 
 		foreach (string name in new[] { "a.png", "b.png" })
 			using (Bitmap b = new Bitmap(Path.Combine(output, name)))
@@ -104,6 +105,14 @@ public class BatchTests
 				Assert.Equal(Color.FromArgb(0, 255, 255).ToArgb(), b.GetPixel(2, 5).ToArgb());
 			}
 		Assert.Empty(Directory.GetFiles(dir));
+
+		// stopped after the first file: no input is deleted
+		inputs = new[] { Image(dir, "c.bmp", 20, 10, ImageFormat.Bmp), Image(dir, "d.bmp", 20, 10, ImageFormat.Bmp) };
+		FileProcessor processor = new FileProcessor();
+		processor.CheckStopEvent += () => File.Exists(Path.Combine(output, "c.png"));
+		processor.Start(new FileProcessorData(inputs, new RenamingService().GetOutputFiles(inputs, dir, output, false, true, png), true, script, true, png, true, false));
+		Assert.False(File.Exists(Path.Combine(output, "d.png")));
+		Assert.Equal(2, Directory.GetFiles(dir).Length);
 	}
 
 	[Fact]

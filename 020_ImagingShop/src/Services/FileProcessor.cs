@@ -231,7 +231,7 @@ namespace ImagingShop.Services {
 								for(int i=0;i<data.InputFiles.Length;i++) {
 									if(data.OutputFiles[i]!="") {
 										if(CheckStop()) {
-											break;
+											return;
 										}
 										string text=MainClass.Language.Translate("Processing file",CLASS_NAME)+" "+i.ToString()+" "+MainClass.Language.Translate("of",CLASS_NAME)+" "+data.InputFiles.Length.ToString()+"...";
 										PerformShowProgress(i,data.InputFiles.Length,text);
@@ -276,8 +276,8 @@ namespace ImagingShop.Services {
 									}
 								}
 							}
-							// Early returns above skip this step. Inputs whose path equals their
-							// output are kept, and delete failures are ignored.
+							// Early returns above, a stop among them, skip this step. Inputs whose
+							// path equals their output are kept, and delete failures are ignored.
 							if(data.Delete) {
 								for(int i=0;i<data.InputFiles.Length;i++) {
 									if(File.Exists(data.InputFiles[i]) && !RenamingService.SamePath(data.InputFiles[i],data.OutputFiles[i])) {
