@@ -96,9 +96,13 @@ public class ScriptsSettingsTests
 		string file = MainClass.ApplicationInfo.GetApplicationDataPath(false) + MainClass.PATH_SCRIPTS + "Neg.xml";
 		Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file.Replace('\\', '/')));
 		script.Save(file);
+		// a broken script beside it gets no item and is kept
+		string broken = file.Replace('\\', '/').Replace("Neg.xml", "Broken.xml");
+		File.WriteAllText(broken, "<Script");
 
 		MenuScript menu = new MenuScript(new bool[100], null);
 		Assert.True(File.Exists(file.Replace('\\', '/')));
+		Assert.True(File.Exists(broken));
 		Assert.Equal("Tests", menu.ScriptMenuItems[0].Text);
 		ScriptCommand loaded = (ScriptCommand)((WelmeRa.Components.IconMenuItem)menu.ScriptMenuItems[0].MenuItems[0]).Tag;
 		Assert.Equal("Neg", loaded.Name);

@@ -267,9 +267,7 @@ namespace ImagingShop.Forms
                 }
                 catch
                 {
-                    // A script file that fails to load is deleted, so any unreadable or broken XML
-                    // file in the folder is lost.
-                    File.Delete(scriptFilename);
+                    // A script file that fails to load gets no menu item and is left as it is.
                 }
             }
         }
