@@ -189,8 +189,10 @@ namespace ViewerControls
                 return true;
             }
             // For example "a.jpg" gives "a.jpg.temp". A file of that name is overwritten and then
-            // deleted in finally.
+            // deleted in finally, unless it is the only copy left (see tempOnly).
             string pathTemp = pathInput + EXTENSION_TEMP;
+            // True from the deletion of the original until the picture is saved back to it.
+            bool tempOnly = false;
 
             try
             {
@@ -257,8 +259,10 @@ namespace ViewerControls
                         // The original is deleted only after the temp copy has loaded. img reads
                         // from the temp file, so overwriting pathInput does not disturb it.
                         File.Delete(pathInput);
+                        tempOnly = true;
                         fs.Seek(0, SeekOrigin.Begin);
                         img.Save(pathInput, e, myEncoderParameters1);
+                        tempOnly = false;
                         img.Dispose();
                         fs.Close();
                     }
@@ -277,7 +281,7 @@ namespace ViewerControls
                 // Delete tmp copy
                 try
                 {
-                    if (File.Exists(pathTemp))
+                    if (File.Exists(pathTemp) && !tempOnly)
                         File.Delete(pathTemp);
                 }
                 catch
