@@ -126,6 +126,27 @@ public class CommandsTests
 	}
 
 	[Fact]
+	public void ResizeStoppedInEitherPassKeepsTheSource()
+	{
+		foreach (bool secondPass in new[] { false, true })
+		{
+			ResizeImageCommand cmd = new ResizeImageCommand();
+			cmd.Width = 7;
+			cmd.Height = 3;
+			cmd.Filter = InterpolationFilter.Box;
+			Bitmap b = Make(10, 10, Colorful);
+			BitmapJobSingle job = cmd.CreateJob();
+			int covered = 0;
+			job.ShowProgress += (o, e) => covered = e.Covered;
+			// the first pass counts the 10 source rows
+			job.CheckStopEvent += () => !secondPass || covered >= 10;
+			job.Run(ref b, cmd, new System.Drawing.Rectangle(0, 0, 10, 10));
+			Assert.Equal(new Size(10, 10), b.Size);
+			Assert.Equal(Colorful(3, 4), b.GetPixel(3, 4));
+		}
+	}
+
+	[Fact]
 	public void AddBordersNeedsBothSidesPositive()
 	{
 		ResizeImageCommand cmd = new ResizeImageCommand(true);

@@ -298,6 +298,8 @@ namespace ImagingShop.Commands
 								{
 									bitmap.UnlockBits(imgData1);
 									img1.UnlockBits(imgData2);
+									originalBitmap.Dispose();
+									originalBitmap = null;
 									goto ResampleExit;
 								}
 							}
@@ -333,6 +335,8 @@ namespace ImagingShop.Commands
 								{
 									bitmap.UnlockBits(imgData1);
 									img1.UnlockBits(imgData2);
+									originalBitmap.Dispose();
+									originalBitmap = null;
 									goto ResampleExit;
 								}
 							}
@@ -425,6 +429,8 @@ namespace ImagingShop.Commands
 								{
 									bitmap.UnlockBits(imgData1);
 									img1.UnlockBits(imgData2);
+									originalBitmap.Dispose();
+									originalBitmap = null;
 									goto ResampleExit;
 								}
 
@@ -479,6 +485,8 @@ namespace ImagingShop.Commands
 								{
 									img1.UnlockBits(imgData1);
 									originalBitmap.UnlockBits(imgData2);
+									originalBitmap.Dispose();
+									originalBitmap = null;
 									goto ResampleExit;
 								}
 							}
@@ -511,6 +519,8 @@ namespace ImagingShop.Commands
 								{
 									img1.UnlockBits(imgData1);
 									originalBitmap.UnlockBits(imgData2);
+									originalBitmap.Dispose();
+									originalBitmap = null;
 									goto ResampleExit;
 								}
 							}
@@ -600,6 +610,8 @@ namespace ImagingShop.Commands
 								{
 									img1.UnlockBits(imgData1);
 									originalBitmap.UnlockBits(imgData2);
+									originalBitmap.Dispose();
+									originalBitmap = null;
 									goto ResampleExit;
 								}
 
@@ -612,9 +624,8 @@ namespace ImagingShop.Commands
 						img1.UnlockBits(imgData1);
 						originalBitmap.UnlockBits(imgData2);
 
-						// Every cancel path jumps here after unlocking both bitmaps.
-						// originalBitmap is then still non-null, so the partly filled result
-						// replaces the source below.
+						// Every cancel path jumps here after unlocking both bitmaps and dropping
+						// the blank or partly filled result, so the source is kept below.
 						ResampleExit:
 							resampleFilter = null;
 					}
