@@ -225,6 +225,44 @@ public class CommandsTests
 	}
 
 	[Fact]
+	public void ColourOrderedDitheringSavesItsColours()
+	{
+		// as PictureIOService saves an indexed file
+		IndexedImageCommand cmd = new IndexedImageCommand();
+		cmd.Dithering = DitheringMethod.Ordered2x2;
+		cmd.DitheringColor = true;
+		cmd.SaveOutput = true;
+		cmd.OutputPath = Path.Combine(Path.GetTempPath(), "CommandsTests.dither.png");
+		cmd.OutputFormat = System.Drawing.Imaging.ImageFormat.Png;
+		cmd.Resolution = new SizeF(96, 96);
+		Bitmap b = Make(2, 2, (x, y) => x == 0 ? Color.White : Color.Red);
+		cmd.CreateJob().Run(ref b, cmd, System.Drawing.Rectangle.Empty);
+		using (Bitmap saved = new Bitmap(cmd.OutputPath))
+		{
+			Assert.Equal(Color.White.ToArgb(), saved.GetPixel(0, 1).ToArgb());
+			Assert.Equal(Color.Red.ToArgb(), saved.GetPixel(1, 0).ToArgb());
+		}
+	}
+
+	[Theory]
+	[InlineData(DitheringMethod.Ordered2x2)]
+	[InlineData(DitheringMethod.NearestNeighbor)]
+	[InlineData(DitheringMethod.Random)]
+	[InlineData(DitheringMethod.FloydSteinberg)]
+	public void StoppedIndexedPreviewLeavesTheBitmapUnlocked(DitheringMethod method)
+	{
+		IndexedImageCommand cmd = new IndexedImageCommand();
+		cmd.Dithering = method;
+		cmd.PaletteMode = PaletteDetermination.Custom;
+		cmd.Palette = new[] { Color.Black, Color.White };
+		BitmapJobSingle job = cmd.CreateJob();
+		job.CheckStopEvent += () => true;
+		Bitmap b = Make(4, 4, Colorful);
+		job.Run(ref b, cmd, System.Drawing.Rectangle.Empty);
+		b.UnlockBits(b.LockBits(new System.Drawing.Rectangle(0, 0, 4, 4), System.Drawing.Imaging.ImageLockMode.ReadOnly, b.PixelFormat));
+	}
+
+	[Fact]
 	public void ScriptSavedAndLoadedRunsTheSameSteps()
 	{
 		AdjustRGBImageCommand rgb = new AdjustRGBImageCommand();

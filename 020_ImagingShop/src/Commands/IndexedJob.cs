@@ -179,6 +179,10 @@ namespace ImagingShop.Commands {
 					map[i] = ((float)(mul * i) / (float)(map.Length - 1));
 				
 				newBitmap = new Bitmap(bitmap.Width, bitmap.Height, PixelFormat.Format8bppIndexed);
+				// Black-and-white output keeps the default palette, whose entries 0 and 255 are
+				// black and white.
+				if (imgCmd.DitheringColor)
+					SetPalette(ref newBitmap, palette);
 				BitmapData bmdSrc = bitmap.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
 				BitmapData bmdDest = newBitmap.LockBits(rect, ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
 				int srcOffset = bmdSrc.Stride - bmdSrc.Width * 4;
@@ -205,9 +209,8 @@ namespace ImagingShop.Commands {
 							p_Src[1] = (byte)(p_Green == 1 ? 255 : 0);
 							p_Src[2] = (byte)(p_Red == 1 ? 255 : 0);
 							
-							// Index is blue*4 + green*2 + red, so the 8bpp index bits do not
-							// follow the order of the colour array announced above; the
-							// destination palette is also never set in this branch.
+							// Index is blue*4 + green*2 + red, the position of that colour in
+							// the palette above.
 							p_Dest[0] = (byte)((p_Blue << 2) + (p_Green << 1) + p_Red);
 							
 							p_Src += 4;
@@ -217,8 +220,12 @@ namespace ImagingShop.Commands {
 							if (spea.Covered % updateFreq == 0) {
 								// While saving, the job cannot be stopped, so the output file is
 								// always written completely.
-								if (!imgCmd.SaveOutput && PerformCheckStop())
+								if (!imgCmd.SaveOutput && PerformCheckStop()) {
+									bitmap.UnlockBits(bmdSrc);
+									newBitmap.UnlockBits(bmdDest);
+									newBitmap.Dispose();
 									return;
+								}
 								this.PerformShowProgress();
 							}
 							spea.Covered++;			
@@ -248,8 +255,12 @@ namespace ImagingShop.Commands {
 							
 							// Display progress
 							if (spea.Covered % updateFreq == 0) {
-								if (!imgCmd.SaveOutput && PerformCheckStop())
+								if (!imgCmd.SaveOutput && PerformCheckStop()) {
+									bitmap.UnlockBits(bmdSrc);
+									newBitmap.UnlockBits(bmdDest);
+									newBitmap.Dispose();
 									return;
+								}
 								this.PerformShowProgress();
 							}
 							spea.Covered++;			
@@ -361,8 +372,12 @@ namespace ImagingShop.Commands {
 
 								// Display progress
 								if (spea.Covered % updateFreq == 0) {
-									if (!imgCmd.SaveOutput && PerformCheckStop())
+									if (!imgCmd.SaveOutput && PerformCheckStop()) {
+										bitmap.UnlockBits(bmdSrc);
+										newBitmap.UnlockBits(bmdDest);
+										newBitmap.Dispose();
 										return;
+									}
 									this.PerformShowProgress();
 								}
 								spea.Covered++;			
@@ -401,8 +416,12 @@ namespace ImagingShop.Commands {
 							
 							// Display progress
 							if (spea.Covered % updateFreq == 0) {
-								if (!imgCmd.SaveOutput && PerformCheckStop())
+								if (!imgCmd.SaveOutput && PerformCheckStop()) {
+									bitmap.UnlockBits(bmdSrc);
+									newBitmap.UnlockBits(bmdDest);
+									newBitmap.Dispose();
 									return;
+								}
 								this.PerformShowProgress();
 							}
 							spea.Covered++;			
@@ -534,8 +553,12 @@ namespace ImagingShop.Commands {
 
 							// Display progress
 							if (spea.Covered % updateFreq == 0) {
-								if (!imgCmd.SaveOutput && PerformCheckStop())
+								if (!imgCmd.SaveOutput && PerformCheckStop()) {
+									bitmap.UnlockBits(bmdSrc);
+									newBitmap.UnlockBits(bmdDest);
+									newBitmap.Dispose();
 									return;
+								}
 								this.PerformShowProgress();
 							}
 							spea.Covered++;			
