@@ -193,6 +193,30 @@ public class FilesTabTests
 	}
 
 	[Fact]
+	public void ACommandOnTwoImagesOfOneSizeOpensItsDialog()
+	{
+		string dir = Folder("same");
+		Image(dir, "a.png", 8, ImageFormat.Png);
+		Image(dir, "b.png", 8, ImageFormat.Png);
+		FilesTab tab = Tab(dir);
+		Select(tab, "a.png", "b.png");
+		tab.ThumbnailControl.Focus();
+		Dialogs(() => tab.DoImageCommand(new ImagingShop.Commands.ArithmeticImageCommand()),
+			f => { Assert.IsType<ImagingShop.Dialogs.PreviewDialog>(f); f.DialogResult = DialogResult.Cancel; });
+	}
+
+	[Fact]
+	public void AllFiltersTellsWhenTheFirstImageDoesNotLoad()
+	{
+		string dir = Folder("filters");
+		File.WriteAllText(Path.Combine(dir, "broken.png"), "no picture");
+		FilesTab tab = Tab(dir);
+		Select(tab, "broken.png");
+		tab.ThumbnailControl.Focus();
+		Dialogs(tab.AllFilters, f => f.DialogResult = DialogResult.OK);
+	}
+
+	[Fact]
 	public void QuickNotesGoIntoTheJpegFile()
 	{
 		string path = Image(Folder("notes"), "n.jpg", 20, ImageFormat.Jpeg);

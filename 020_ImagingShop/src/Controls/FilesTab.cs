@@ -916,10 +916,9 @@ namespace ImagingShop.Controls
 					}
 
 					SameSizeDialog sizeDialog = new SameSizeDialog(sizes);
-					bool result = false;
+					bool result = true;
 					// The size dialog appears only when there are two or more inputs and their
-					// sizes differ. Matching sizes leave result false, so the following check
-					// returns and the command does not run even though the sizes match.
+					// sizes differ; the command then runs only if it is closed with OK.
 					if(!sizeDialog.SameSizes(sizes) && cmdImage is ImageCommandMultiInput && ((ImageCommandMultiInput)cmdImage).NeedSameSize && totalInputs > 1)
 					{
 						result = (sizeDialog.ShowDialog().Equals(DialogResult.OK));
@@ -1062,8 +1061,9 @@ namespace ImagingShop.Controls
 			try
 			{
 				PictureIOService pictureIOService = new PictureIOService();
-				// message can be ignored here since it just needs a random image from the selection
-				pictureIOService.LoadPictureSafe(paths[0], ref picture, ref message);
+				// the first image of the selection serves as the dialog's sample
+				if(!pictureIOService.LoadPictureSafe(paths[0], ref picture, ref message))
+					throw new Exception(message);
 				pictureIOService = null;
 			}
 			catch(Exception ex)
