@@ -156,6 +156,17 @@ public class EditorJobsTests
 	}
 
 	[Fact]
+	public void APolygonOnOneLineSelectsNothing()
+	{
+		ImageTab tab = Open("line.png", 20, 20, (x, y) => Color.FromArgb(200, 40, 40));
+		Hidden(tab, "SelectTool", ToolboxItems.PolygoneSelection);
+		foreach (Point p in new[] { new Point(2, 5), new Point(10, 5), new Point(17, 5) })
+			Drag(tab, p);
+		tab.DoImageCommand(new GreyscaleImageCommand());
+		Assert.Equal(Color.FromArgb(200, 40, 40).ToArgb(), tab.Picture.Bitmap.GetPixel(10, 5).ToArgb());
+	}
+
+	[Fact]
 	public void PasteNewImageOpensTheCopiedPartInANewTab()
 	{
 		ImageTab tab = Open("paste.png", 30, 20, (x, y) => Color.FromArgb(8 * x, 10 * y, 0));

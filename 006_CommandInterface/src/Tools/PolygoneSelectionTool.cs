@@ -214,6 +214,13 @@ namespace CommandInterface.Tools
 		public override void CreateMask(ref Rectangle boundingBox, ref byte[,] mask)
 		{
 			boundingBox									= BoundingBox;
+			// A box without area (no points, or all on one line) selects nothing, and no bitmap
+			// can be made for it.
+			if(boundingBox.Width == 0 || boundingBox.Height == 0)
+			{
+				mask									= new byte[boundingBox.Width, boundingBox.Height];
+				return;
+			}
 			// The mask bitmap is the size of the bounding box, and the polygon is shifted so that
 			// the box's top-left corner becomes (0,0).
 			Bitmap bmpMask								= new Bitmap(boundingBox.Width, boundingBox.Height, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
