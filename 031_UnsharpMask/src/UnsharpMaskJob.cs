@@ -76,7 +76,8 @@ namespace UnsharpMask {
             PerformShowProgress();
 
 
-            Rectangle r = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
+            // Only the bounding box is sharpened, as only it was blurred.
+            Rectangle r = boundingBox;
 
             BitmapData dataBlurred = blurred.LockBits(r, ImageLockMode.ReadOnly, PixelFormat.Format32bppPArgb);
             BitmapData dataBitmap = bitmap.LockBits(r, ImageLockMode.ReadWrite, PixelFormat.Format32bppPArgb);
@@ -117,8 +118,8 @@ namespace UnsharpMask {
                         // Bitmap minus blur, so a positive value brightens.
                         iDif = lut[ib - ia + 255];
 
-                        // Alpha is forced opaque on every pixel, even when the threshold skips the
-                        // colour change.
+                        // Alpha is forced opaque on every pixel of the box, even when the threshold
+                        // skips the colour change.
                         pBitmap[3] = (byte)255;
                         // The threshold tests the difference after scaling by Amount, not the raw
                         // difference.

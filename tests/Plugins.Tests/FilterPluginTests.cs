@@ -209,6 +209,12 @@ public class FilterPluginTests
 		Assert.True(R(r, 6, 3) > 105);
 		Assert.InRange(R(r, 0, 3), 58, 62);
 		Assert.InRange(R(r, 11, 3), 98, 102);
+
+		// a pixel outside the box keeps its alpha
+		Bitmap src = Make(12, 6, (x, y) => x < 6 ? 60 : 100);
+		src.SetPixel(0, 5, Color.Transparent);
+		r = Run<UnsharpMask.UnsharpMaskCommand>(new UnsharpMask.UnsharpMask(), src, c => c.Amount = 100, new Rectangle(0, 0, 12, 3));
+		Assert.Equal(0, r.GetPixel(0, 5).A);
 	}
 
 	[Fact]
