@@ -66,6 +66,29 @@ public class ServicesTests
 		return path;
 	}
 
+	/// <summary>A JPEG whose Exif block holds only the focal length.</summary>
+	static void FocalLengthJpeg(string dir, string name, int mm)
+	{
+		MemoryStream tiff = new MemoryStream();
+		BinaryWriter w = new BinaryWriter(tiff);
+		w.Write(new byte[] { 0x49, 0x49, 0x2A, 0 }); w.Write(8);
+		w.Write((short)1); w.Write(unchecked((short)0x8769)); w.Write((short)4); w.Write(1); w.Write(26); w.Write(0);
+		w.Write((short)1); w.Write(unchecked((short)0x920A)); w.Write((short)5); w.Write(1); w.Write(44); w.Write(0);
+		w.Write(mm); w.Write(1);
+		MemoryStream jpeg = new MemoryStream();
+		using (Bitmap b = new Bitmap(8, 8))
+			b.Save(jpeg, ImageFormat.Jpeg);
+		byte[] j = jpeg.ToArray();
+		using (FileStream f = File.Create(Path.Combine(dir, name)))
+		{
+			f.Write(j, 0, 2);
+			f.Write(new byte[] { 0xFF, 0xE1, 0, (byte)(8 + tiff.Length) }, 0, 4);
+			f.Write(Encoding.ASCII.GetBytes("Exif\0\0"), 0, 6);
+			f.Write(tiff.ToArray(), 0, (int)tiff.Length);
+			f.Write(j, 2, j.Length - 2);
+		}
+	}
+
 	static MetadataLoaderData LoadFolder(string dir, ISearchFilter filter)
 	{
 		MetadataLoaderData data = new MetadataLoaderData(dir, filter);
@@ -146,6 +169,13 @@ public class ServicesTests
 		SearchServiceData byTitle = new SearchServiceData(dir, false);
 		byTitle.SetNotesCriteria(true, "holiday", false, false, "", false, false, "", false, false, "", KeywordComparationType.OR, false, "", false);
 		Assert.Equal(new[] { "beach.jpg" }, Search(byTitle));
+
+		FocalLengthJpeg(dir, "wide.jpg", 24);
+		FocalLengthJpeg(dir, "tele.jpg", 200);
+		SearchServiceData byFocalLength = new SearchServiceData(dir, false);
+		byFocalLength.SetMetadataCriteria(false, 0, NumberComparationType.Equal, false, 0, NumberComparationType.Equal, false, 0, NumberComparationType.Equal,
+			false, 0, NumberComparationType.Equal, false, FlashValue.DidNotFire, true, 100, NumberComparationType.More);
+		Assert.Equal(new[] { "tele.jpg" }, Search(byFocalLength));
 	}
 
 	[Fact]

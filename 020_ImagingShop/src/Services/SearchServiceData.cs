@@ -478,6 +478,15 @@ namespace ImagingShop.Services
 						return false;
 					}
 				}
+				if (cmpFocalLength)
+				{
+					// The focal length is the value typed by the user, not an index.
+					if ( !metadata.ContainsTag(AppInfo.TagKey.FocalLength) ||
+						 !CompareNumbers((double)metadata.GetTag(AppInfo.TagKey.FocalLength).Data, focalLength, focalLengthType) )
+					{
+						return false;
+					}
+				}
 			}
 
 			// A criteria group that was never set is skipped, so with no criteria every file
