@@ -393,9 +393,15 @@ namespace AppInfo {
 			}
 			catch {}
 			if(add) {
+				// The content type is the MIME type of the FORMATS group that holds the extension.
+				string contentType = "image/bmp";
+				string[] formats = FORMATS.Split(SPLITCHAR);
+				for(int i = 0; i < formats.Length; i++)
+					if(Array.IndexOf(formats[i].Split(','), extension.Remove(0, 1).ToUpper()) >= 0)
+						contentType = MIME_TYPES.Split(SPLITCHAR)[i];
 				rk = rk.CreateSubKey(extension);
 				rk.SetValue("", extDescription);
-				rk.SetValue("Content Type", "image/bmp");
+				rk.SetValue("Content Type", contentType);
 				rk.SetValue("PerceivedType", "image");
 				rk.Close();
 			}

@@ -204,7 +204,10 @@ public class ViewerTests
 			new AppInfo.AppInfo().SetApplicationPath(imagingShop, false);
 			Click(viewer, "Set file associations...");
 			using (RegistryKey xpm = Registry.ClassesRoot.OpenSubKey(".xpm"))
+			{
 				Assert.Equal("ImagingShop.xpm", xpm.GetValue(""));
+				Assert.Equal("image/xpm", xpm.GetValue("Content Type"));
+			}
 			using (RegistryKey command = Registry.ClassesRoot.OpenSubKey(@"ImagingShop.xpm\shell\Open\Command"))
 				Assert.Equal("\"/opt/viewer/Viewer.exe\" \"%1\"", command.GetValue(""));
 			check = false;
