@@ -175,9 +175,9 @@ namespace Bokeh
                 gammaTable[i] = Math.Min(Math.Max((int)Math.Round((double)255 * Math.Pow((double)i / 255.0, 1.0 / cmd.Gamma), 0), 0), 255);
             }
 
-            // Accumulators are int: the channel sums add products up to 65025 for every covering
-            // pixel, so values may grow large with big radii on bright images.
-            int[,,] bokeh = new int[4, bitmap.Width, bitmap.Height];
+            // Accumulators are long: the channel sums add products up to 65025 for every covering
+            // pixel, which passes the int range with big radii on bright images.
+            long[,,] bokeh = new long[4, bitmap.Width, bitmap.Height];
 
             Rectangle lockRect = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
             BitmapData bitmapData = bitmap.LockBits(lockRect, ImageLockMode.ReadWrite, PixelFormat.Format32bppPArgb);
@@ -264,11 +264,11 @@ namespace Bokeh
             {
                 for (x = 0; x < bitmapData.Width; x++)
                 {
-                    int numerator = bokeh[3, x, y];
+                    long numerator = bokeh[3, x, y];
 
-                    int redValue = bokeh[2, x, y];
-                    int greenValue = bokeh[1, x, y];
-                    int blueValue = bokeh[0, x, y];
+                    long redValue = bokeh[2, x, y];
+                    long greenValue = bokeh[1, x, y];
+                    long blueValue = bokeh[0, x, y];
 
                     // A pixel reached by no light keeps a sum of zero; skipping the division
                     // avoids a divide-by-zero and leaves its channels at 0.
