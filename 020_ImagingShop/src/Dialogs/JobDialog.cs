@@ -73,6 +73,12 @@ namespace ImagingShop.Dialogs
 		// ********** PRIVATE METHODS **********
 		private void JobOnShowProgress(object obj,ShowProgressEventArgs spea)
 		{
+			// Progress arrives on the job's thread; the track box is set in the UI thread.
+			if(InvokeRequired)
+			{
+				BeginInvoke(new ShowProgressEventHandler(JobOnShowProgress),new object[] {obj,spea});
+				return;
+			}
 			tbProgress.Value=spea.Percentage;
 			tbProgress.Text=spea.Message;
 		}
