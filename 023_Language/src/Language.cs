@@ -150,6 +150,8 @@ namespace Language {
 						reader.Name == XML_GROUP) {
 
 						Group group = new Group(groupName, (Eq[])eqList.ToArray(typeof(Eq)));
+						// Translate searches the Eqs and the groups by halves, so both are sorted.
+						Array.Sort(group.Eqs);
 						groupList.Add(group);
 						eqList.Clear();
 					}
@@ -157,7 +159,9 @@ namespace Language {
 
 				// Groups are replaced only when the whole file was read; a parse error leaves the
 				// earlier groups in place.
-				groups = (Group[])groupList.ToArray(typeof(Group));
+				Group[] loaded = (Group[])groupList.ToArray(typeof(Group));
+				Array.Sort(loaded);
+				groups = loaded;
 			} 
 			catch {
 			}
