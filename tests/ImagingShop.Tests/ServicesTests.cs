@@ -45,6 +45,12 @@ public class ServicesTests
 		w.Write((short)0x132); w.Write((short)2); w.Write(d.Length); w.Write(38);
 		w.Write(unchecked((short)0x9C9B)); w.Write((short)1); w.Write(t.Length); w.Write(38 + d.Length);
 		w.Write(0); w.Write(d); w.Write(t);
+		return WithExif(dir, name, tiff);
+	}
+
+	/// <summary>A 40x30 red JPEG whose Exif block is the given TIFF data.</summary>
+	static string WithExif(string dir, string name, MemoryStream tiff)
+	{
 		MemoryStream jpeg = new MemoryStream();
 		using (Bitmap b = new Bitmap(40, 30))
 		{
@@ -75,18 +81,7 @@ public class ServicesTests
 		w.Write((short)1); w.Write(unchecked((short)0x8769)); w.Write((short)4); w.Write(1); w.Write(26); w.Write(0);
 		w.Write((short)1); w.Write(unchecked((short)0x920A)); w.Write((short)5); w.Write(1); w.Write(44); w.Write(0);
 		w.Write(mm); w.Write(1);
-		MemoryStream jpeg = new MemoryStream();
-		using (Bitmap b = new Bitmap(8, 8))
-			b.Save(jpeg, ImageFormat.Jpeg);
-		byte[] j = jpeg.ToArray();
-		using (FileStream f = File.Create(Path.Combine(dir, name)))
-		{
-			f.Write(j, 0, 2);
-			f.Write(new byte[] { 0xFF, 0xE1, 0, (byte)(8 + tiff.Length) }, 0, 4);
-			f.Write(Encoding.ASCII.GetBytes("Exif\0\0"), 0, 6);
-			f.Write(tiff.ToArray(), 0, (int)tiff.Length);
-			f.Write(j, 2, j.Length - 2);
-		}
+		WithExif(dir, name, tiff);
 	}
 
 	static MetadataLoaderData LoadFolder(string dir, ISearchFilter filter)
