@@ -138,8 +138,8 @@ namespace Languages
         }
 
         /// <summary>
-        /// The whole file is rewritten, and errors are swallowed. A failure partway can leave a
-        /// truncated file.
+        /// The whole file is rewritten. A failure is thrown on to the caller, and one partway can
+        /// leave a truncated file.
         /// </summary>
         public void Save(string path , string name , string code )
         {
@@ -179,6 +179,7 @@ namespace Languages
             } 
 			catch 
             {
+                throw ;
             }
             finally
             {

@@ -167,9 +167,6 @@ namespace Watermark
             foreach (FontFamily ff in ffs)
             {
                 InstalledFont f = new InstalledFont();
-                // Fallback for families that support none of the listed styles.
-                f.Font = new Font(ff, Font.Size, this.Font.Style);
-                f.FontStyle = this.Font.Style;
 
                 foreach (FontStyle fs in styles)
                 {
@@ -179,6 +176,12 @@ namespace Watermark
                         f.FontStyle = fs;
                         break;
                     }
+                }
+                // Fallback for families that support none of the listed styles.
+                if (f.Font == null)
+                {
+                    f.Font = new Font(ff, Font.Size, this.Font.Style);
+                    f.FontStyle = this.Font.Style;
                 }
 
                 ifs[i] = f;

@@ -159,6 +159,16 @@ public class BatchTests
 			Assert.Equal(new Size(32, 24), b.Size);
 		MetadataTag tag = MetadataService.LoadMetadata(output).GetTag(TagKey.DateTime);
 		Assert.Equal(new DateTime(2005, 6, 7, 8, 9, 10), new DateTime(Convert.ToInt64(tag.Data)));
+
+		// a .png output entry beside the input is saved as .jpg over it: "delete" keeps that file, with its tags
+		data = new FileOptimizerData(new[] { input }, new[] { Path.Combine(dir, "a.png") }, true);
+		data.Resize = true;
+		data.AspectRatioMode = AspectRatioMode.Width;
+		data.Width = 50;
+		new FileOptimizer().Start(data);
+		using (Bitmap b = new Bitmap(input))
+			Assert.Equal(new Size(32, 24), b.Size);
+		Assert.Equal(tag.Data, MetadataService.LoadMetadata(input).GetTag(TagKey.DateTime).Data);
 	}
 
 	/// <summary>A 32x24 DNG of 16-bit RGGB samples, which dcraw reads.</summary>

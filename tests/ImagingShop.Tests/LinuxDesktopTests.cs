@@ -41,14 +41,20 @@ public class LinuxDesktopTests
 				tiff.WriteByte((byte)(value >> 8 * (motorola ? size - 1 - i : i)));
 		};
 		put(motorola ? 0x4D4Du : 0x4949u, 2); put(42, 2); put(8, 4);
-		put(2, 2);                                                     // IFD0: 2 entries
-		put(0x011A, 2); put(5, 2); put(1, 4); put(38, 4);              // XResolution at 38
-		put(0x8769, 2); put(4, 2); put(1, 4); put(46, 4);              // Exif IFD at 46
+		put(3, 2);                                                     // IFD0: 3 entries
+		put(0x011A, 2); put(5, 2); put(1, 4); put(50, 4);              // XResolution at 50
+		put(0x8769, 2); put(4, 2); put(1, 4); put(58, 4);              // Exif IFD at 58
+		put(0x8825, 2); put(4, 2); put(1, 4); put(88, 4);              // GPS IFD at 88
 		put(0, 4);
 		put(300, 4); put(1, 4);                                        // 300/1
-		put(1, 2);                                                     // Exif IFD: 1 entry
+		put(2, 2);                                                     // Exif IFD: 2 entries
 		put(0x8827, 2); put(3, 2); put(1, 4); put(100, 2); put(0, 2);  // ISO 100
+		put(0x9209, 2); put(3, 2); put(1, 4); put(25, 2); put(0, 2);   // Flash: fired, auto mode
 		put(0, 4);
+		put(1, 2);                                                     // GPS IFD: 1 entry
+		put(2, 2); put(5, 2); put(3, 4); put(106, 4);                  // GPSLatitude at 106
+		put(0, 4);
+		put(48, 4); put(1, 4); put(51, 4); put(1, 4); put(30, 4); put(1, 4);  // 48° 51' 30"
 		MemoryStream jpeg = new MemoryStream();
 		using (Bitmap b = new Bitmap(64, 48))
 			b.Save(jpeg, ImageFormat.Jpeg);
@@ -99,6 +105,8 @@ public class LinuxDesktopTests
 
 		Assert.Equal(300.0, Convert.ToDouble(tags.GetTag(TagKey.XResolution).Data));
 		Assert.Equal(100L, Convert.ToInt64(tags.GetTag(TagKey.ISOSpeedRatings).Data));
+		Assert.Equal("Flash fired", tags.GetTag(TagKey.Flash).ToString());
+		Assert.Equal(48.0, Convert.ToDouble(tags.GetTag(TagKey.GPSLatitude).Data));
 	}
 
 	[Fact]
@@ -111,6 +119,9 @@ public class LinuxDesktopTests
 		SizeF resolution = SizeF.Empty;
 		new PictureIOService().LoadBitmap(path, ref items, ref resolution).Dispose();
 
-		Assert.Equal("100", new ExifService(items).Properties[0x8827]);
+		ExifService exif = new ExifService(items);
+		Assert.Equal("100", exif.Properties[0x8827]);
+		Assert.Equal("Flash fired", exif.Translation.GetValue("Flash", (string)exif.Properties[0x9209]));
+		Assert.Equal("48/1", exif.Properties[2]);
 	}
 }

@@ -20,5 +20,8 @@ public class LanguageTests
         Assert.Equal("Schließen", lang.Translate("Close", "MainMenu"));
         Assert.Equal("Import Photos...", lang.Translate("Import Photos...", "MainMenu"));
         Assert.Equal("Close", lang.Translate("Close", "NoSuchGroup"));
+
+        // a save that cannot write tells its caller
+        Assert.ThrowsAny<IOException>(() => lang.Save(Path.Combine(file, "no-folder", "x.xml"), "Deutsch", "de-DE"));
     }
 }

@@ -167,14 +167,14 @@ namespace ImagingShop.Services
 				return null;
 			}
 
-			// Splits the value in half: the first half is the numerator and the second half is the
-			// denominator, each as 4 little-endian bytes. This reads one rational only; when Len
-			// is not 8, the halves are not 4 bytes long and both converters return 0.
-			byte[] a = new byte[item.Len / 2];
-			byte[] b = new byte[item.Len / 2];
+			// The first 4 bytes are the numerator and the next 4 the denominator, each little-endian.
+			// This reads the first rational only, so a tag of several (GPS latitude: degrees,
+			// minutes, seconds) gives its first.
+			byte[] a = new byte[4];
+			byte[] b = new byte[4];
 			// For example, bytes 0A 00 00 00 01 00 00 00 give 10/1.
-			Array.Copy(item.Value, 0, a, 0, item.Len / 2);
-			Array.Copy(item.Value, item.Len / 2, b, 0, item.Len / 2);
+			Array.Copy(item.Value, 0, a, 0, 4);
+			Array.Copy(item.Value, 4, b, 0, 4);
 			Rational val = null;
 
 			if (signed == true)
@@ -1288,7 +1288,8 @@ namespace ImagingShop.Services
 					}
 					break;
 				case "Flash":
-					// Only the exact codes 0, 1, 5 and 7 are mapped. Every other flash code is
+					// The codes 0, 1, 5 and 7 are mapped. Other codes add the mode and red-eye
+					// bits, and bit 0 tells whether the flash fired; a value that is no number is
 					// shown as reserved.
 					if (v == "0")
 					{
@@ -1304,17 +1305,18 @@ namespace ImagingShop.Services
 						{
 							if (v == "5")
 							{
-								translator = "Strobe strVal = light not detected";
+								translator = "Strobe light not detected";
 							}
 							else
 							{
 								if (v == "7")
 								{
-									translator = "Strobe strVal = light detected";
+									translator = "Strobe light detected";
 								}
 								else
 								{
-									translator = reserved;
+									int code;
+									translator = !int.TryParse(v, out code) ? reserved : ((code & 1) == 1) ? "Flash fired" : "Flash did not fire";
 								}
 							}
 						}

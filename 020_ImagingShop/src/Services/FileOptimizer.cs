@@ -282,6 +282,8 @@ namespace ImagingShop.Services {
 					image.Dispose();
 					original.Dispose();
 					fs.Close();
+					// The tags are read before the save, which may write over the input itself.
+					byte[] exifSource = fod.KeepExif ? File.ReadAllBytes(fod.InputFiles[i]) : null;
 					string path = Path.GetDirectoryName(fod.OutputFiles[i]);
 					string name = Path.GetFileNameWithoutExtension(fod.OutputFiles[i]);
 					// The extension is always replaced with .jpg, whatever OutputFiles holds.
@@ -290,7 +292,7 @@ namespace ImagingShop.Services {
 						clon.Save(output, imageCodecInfo, encoderParams);
 					clon.Dispose();
 					if (fod.KeepExif)
-						CopyExif(fod.InputFiles[i], path + "\\" + name + ".jpg");
+						CopyExif(exifSource, path + "\\" + name + ".jpg");
 				// catch.
 				} catch (Exception e) {
 					MainClass.Msg.Show(this, e);
@@ -306,9 +308,9 @@ namespace ImagingShop.Services {
 			// Eliminamos los ficheros originales.
 			if (!failed && !CheckStop() && fod.Delete) {
 				for (int i = 0; i < fod.InputFiles.Length; i++) {
-					// Skips the case where the input is the output itself, as the file system
-					// tells paths apart (RenamingService.SamePath).
-					if (File.Exists(fod.InputFiles[i]) && !RenamingService.SamePath(fod.InputFiles[i], fod.OutputFiles[i])) {
+					// Skips the case where the input is the output itself (saved with .jpg), as
+					// the file system tells paths apart (RenamingService.SamePath).
+					if (File.Exists(fod.InputFiles[i]) && !RenamingService.SamePath(fod.InputFiles[i], Path.ChangeExtension(fod.OutputFiles[i], ".jpg"))) {
 						try {
 							// Delete errors are ignored, and the remaining files are still
 							// processed.
@@ -325,10 +327,9 @@ namespace ImagingShop.Services {
 		/// <summary>
 		/// Copies the EXIF block (the APP1 "Exif" segment) of a JPEG file into a saved JPEG that
 		/// has none, right after its start marker: libgdiplus writes no property items, so the
-		/// kept tags come from the original file itself.
+		/// kept tags come from the original file's bytes.
 		/// </summary>
-		private static void CopyExif(string from, string to) {
-			byte[] source = File.ReadAllBytes(from);
+		private static void CopyExif(byte[] source, string to) {
 			byte[] target = File.ReadAllBytes(to);
 			int exif = FindExif(source);
 			if (exif < 0 || FindExif(target) >= 0)

@@ -223,8 +223,9 @@ namespace ImagingShop.Services
 		{
 			// Das Verzeichnis.
 			string pathDir= Path.GetDirectoryName( fi.FullName );
-			// Stored with doubled backslashes collapsed and always a trailing separator.
-			pathDir= pathDir.Replace( @"\\" , @"\" );
+			// Stored with doubled backslashes collapsed (past the first character, which keeps a
+			// network path's leading pair) and always a trailing separator.
+			pathDir= pathDir.Substring( 0 , 1 ) + pathDir.Substring( 1 ).Replace( @"\\" , @"\" );
 			if( pathDir[ pathDir.Length - 1 ] != Path.DirectorySeparatorChar )
 			{
 				pathDir= pathDir + Path.DirectorySeparatorChar;

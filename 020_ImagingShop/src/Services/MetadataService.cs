@@ -130,9 +130,8 @@ namespace ImagingShop.Services
 		}
         
 		/// <summary>
-		/// Returns null if the item type does not match the requested signedness. The value is
-		/// split in halves, so only a single 8-byte rational converts; longer arrays give halves of
-		/// the wrong size and a 0/0 result.
+		/// Returns null if the item type does not match the requested signedness. Only the first
+		/// 8-byte rational is read, so longer arrays give their first value.
 		/// </summary>
 		public static Rational GetRational(PropertyItem item, bool signed)
 		{
@@ -140,10 +139,10 @@ namespace ImagingShop.Services
 				(!signed && item.Type != (int)TagType.Rational))
 				return null;
 
-			byte[] numerator = new byte[item.Len / 2];
-			byte[] denominator = new byte[item.Len / 2];
-			Array.Copy(item.Value, 0, numerator, 0, item.Len / 2);
-			Array.Copy(item.Value, item.Len / 2, denominator, 0, item.Len / 2);
+			byte[] numerator = new byte[4];
+			byte[] denominator = new byte[4];
+			Array.Copy(item.Value, 0, numerator, 0, 4);
+			Array.Copy(item.Value, 4, denominator, 0, 4);
 
 			Rational rat = null;
 			if (signed)
@@ -511,7 +510,17 @@ namespace ImagingShop.Services
 					else if (strVal == Convert.ToString(7))
 						strVal = "Strobe light detected";
 					else
-						strVal = otherwise;
+					{
+						// Other codes add the mode and red-eye bits; bit 0 tells whether it fired.
+						try
+						{
+							strVal = ((Convert.ToInt32(strVal) & 1) == 1) ? "Flash fired" : "Flash did not fire";
+						}
+						catch
+						{
+							strVal = otherwise;
+						}
+					}
 					break;
 				case TagKey.ExposureProgram:
 					if (strVal == "0")
