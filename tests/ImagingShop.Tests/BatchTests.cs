@@ -161,10 +161,8 @@ public class BatchTests
 		Assert.Equal(new DateTime(2005, 6, 7, 8, 9, 10), new DateTime(Convert.ToInt64(tag.Data)));
 
 		// a .png output entry beside the input is saved as .jpg over it: "delete" keeps that file, with its tags
-		data = new FileOptimizerData(new[] { input }, new[] { Path.Combine(dir, "a.png") }, true);
-		data.Resize = true;
-		data.AspectRatioMode = AspectRatioMode.Width;
-		data.Width = 50;
+		data.OutputFiles = new[] { Path.Combine(dir, "a.png") };
+		data.Delete = true;
 		new FileOptimizer().Start(data);
 		using (Bitmap b = new Bitmap(input))
 			Assert.Equal(new Size(32, 24), b.Size);
